@@ -1,0 +1,11 @@
+using RimWorld;
+using TaranMagicFramework;
+using Verse;
+using Verse.AI;
+
+namespace NarutoMod
+{
+    public class Ability_SandDefense : Ability_Toggleable
+    {
+    }
+}

@@ -1,0 +1,60 @@
+/*
+ * Area genjutsu: each hostile within the tier's radius of the targeted cell, and in line of sight
+ * when the tier requires it, falls into a short coma unless it resists. Activation is gated by the
+ * shared Sharingan check.
+ */
+using System.Linq;
+using RimWorld;
+using TaranMagicFramework;
+using Verse;
+
+namespace NarutoMod
+{
+    public class Ability_SharinganGenjutsu : Ability
+    {
+        public void DoAction(Pawn target)
+        {
+            // Start checks for this marker to skip pawns already affected, so it must be added
+            // here; StopAll then drops the current job before the coma is applied.
+            target.health.AddHediff(WN_DefOf.WN_ChakraNetworkDisturbed);
+            target.jobs.StopAll();
+            Hediff hediff = HediffMaker.MakeHediff(WN_DefOf.WN_Coma, target);
+            hediff.TryGetComp<HediffComp_Disappears>().ticksToDisappear = 360; // 6 seconds
+            target.health.AddHediff(hediff);
+        }
+        public override void Start(bool consumeEnergy = true)
+        {
+            base.Start(consumeEnergy);
+            var realTargets = GenRadial.RadialDistinctThingsAround(this.curTarget.Cell, pawn.Map, AbilityTier.AOERadius, true).OfType<Pawn>().Where((Pawn x) => x.HostileTo(pawn)).ToList();
+            foreach (Pawn pawn in realTargets)
+            {
+                if (!AbilityTier.requireLineOfSight || GenSight.LineOfSight(this.pawn.Position, pawn.Position, this.pawn.Map))
+                {
+                    if (pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_ChakraNetworkDisturbed, false) == null)
+                    {
+                        // The loop's pawn is the target, not the caster. It is affected with
+                        // chance 1 minus its ChakraGenResistance (0.3 gives 70%), or always when
+                        // HasSharinganOrByakuganActive returns true for it.
+                        if (Thing_TakeDamage_Patch.HasSharinganOrByakuganActive(pawn) || Rand.Chance(1f - pawn.GetStatValue(WN_DefOf.WN_ChakraGenResistance)))
+                        {
+                            DoAction(pawn);
+                        }
+                        else
+                        {
+                            Messages.Message("WN.ResistedGenjutsu".Translate(pawn.Named("PAWN")), pawn, MessageTypeDefOf.CautionInput);
+                        }
+                    }
+                }
+            }
+        }
+        public override System.Func<string> CanBeActivatedValidator()
+        {
+            return delegate ()
+            {
+                string sharinganError;
+                // An empty string lets the ability activate; otherwise the error text is returned.
+                return WN_Utils.SharinganAbilityCanActivate(pawn, out sharinganError) ? "" : sharinganError;
+            };
+        }
+    }
+}
