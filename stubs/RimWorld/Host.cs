@@ -1,0 +1,137 @@
+// Stand-in for the host game's start: loads a mod folder the way the game does. Not the real game.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Xml.Linq;
+
+namespace Verse
+{
+    public static class GameHost
+    {
+        public static ModContentPack mod;
+        public static readonly List<Assembly> modAssemblies = new List<Assembly>();
+        public static readonly List<Mod> mods = new List<Mod>();
+        public static int defsLoaded;
+
+        // Steps 1 to 6 of the game's start; a second call does nothing.
+        public static void Start(string modRoot, string configFolder = null)
+        {
+            if (mod != null) return;
+            if (configFolder != null) GenFilePaths.ConfigFolderPath = configFolder;
+            var about = XElement.Load(Path.Combine(modRoot, "About", "About.xml"));
+            mod = new ModContentPack
+            {
+                RootDir = modRoot,
+                Name = (string)about.Element("name"),
+                PackageId = ((string)about.Element("packageId")).ToLowerInvariant(),
+            };
+            LoadAssemblies(Path.Combine(modRoot, "Assemblies"));
+            LoadDefs(modRoot);
+            LoadKeyed(Path.Combine(modRoot, "Languages", "English", "Keyed"));
+            foreach (var type in modAssemblies.SelectMany(a => a.GetTypes()).Where(t => typeof(Mod).IsAssignableFrom(t) && !t.IsAbstract))
+            {
+                mods.Add((Mod)Activator.CreateInstance(type, mod));
+            }
+            BindDefOfs();
+            foreach (var type in GenTypes.AllTypes.Where(t => t.IsDefined(typeof(StaticConstructorOnStartup), false)))
+            {
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+            }
+        }
+
+        private static void LoadAssemblies(string folder)
+        {
+            if (!Directory.Exists(folder)) return;
+            foreach (var path in Directory.GetFiles(folder, "*.dll").OrderBy(p => p))
+            {
+                Assembly assembly;
+                try { assembly = Assembly.Load(AssemblyName.GetAssemblyName(path)); }
+                catch (FileNotFoundException) { assembly = Assembly.LoadFrom(path); }
+                modAssemblies.Add(assembly);
+                // The mods it depends on (the framework, Harmony) are loaded before it, as the game does.
+                foreach (var reference in assembly.GetReferencedAssemblies()) Assembly.Load(reference);
+            }
+        }
+
+        private static void LoadDefs(string modRoot)
+        {
+            var nodes = new List<XElement>();
+            var own = typeof(GameHost).Assembly;
+            foreach (var res in own.GetManifestResourceNames().Where(r => r.EndsWith(".xml")).OrderBy(r => r))
+            {
+                using (var s = own.GetManifestResourceStream(res)) nodes.AddRange(XElement.Load(s).Elements());
+            }
+            string defsDir = Path.Combine(modRoot, "Defs");
+            if (Directory.Exists(defsDir))
+            {
+                foreach (var file in Directory.GetFiles(defsDir, "*.xml", SearchOption.AllDirectories).OrderBy(p => p))
+                {
+                    nodes.AddRange(XElement.Load(file).Elements());
+                }
+            }
+            var named = nodes.Where(n => n.Attribute("Name") != null).ToDictionary(n => n.Attribute("Name").Value);
+            var defs = new List<Def>();
+            foreach (var node in nodes.Where(n => (string)n.Attribute("Abstract") != "True"))
+            {
+                var resolved = Inherit(node, named);
+                var type = GenTypes.GetTypeInAnyAssembly(resolved.Name.LocalName);
+                if (type == null || !typeof(Def).IsAssignableFrom(type))
+                {
+                    Log.Error("No def type " + resolved.Name.LocalName);
+                    continue;
+                }
+                var def = (Def)DirectXmlToObject.ObjectFromXml(resolved, type);
+                def.modContentPack = mod;
+                GenDefDatabase.AddDef(def);
+                defs.Add(def);
+            }
+            DirectXmlToObject.ResolvePendingRefs();
+            foreach (var def in defs) def.ResolveReferences();
+            foreach (var def in defs) def.PostLoad();
+            defsLoaded = defs.Count;
+        }
+
+        private static XElement Inherit(XElement node, Dictionary<string, XElement> named)
+        {
+            var parentName = node.Attribute("ParentName")?.Value;
+            if (parentName == null) return node;
+            var parent = Inherit(named[parentName], named);
+            var result = new XElement(node);
+            if (result.Attribute("Class") == null && parent.Attribute("Class") != null) result.SetAttributeValue("Class", parent.Attribute("Class").Value);
+            foreach (var child in parent.Elements())
+            {
+                if (result.Element(child.Name) == null) result.Add(new XElement(child));
+            }
+            return result;
+        }
+
+        private static void LoadKeyed(string folder)
+        {
+            if (!Directory.Exists(folder)) return;
+            foreach (var file in Directory.GetFiles(folder, "*.xml"))
+            {
+                foreach (var e in XElement.Load(file).Elements()) LanguageDatabase.keyed[e.Name.LocalName] = e.Value;
+            }
+        }
+
+        private static void BindDefOfs()
+        {
+            foreach (var type in GenTypes.AllTypes.Where(t => t.IsDefined(typeof(RimWorld.DefOf), false)))
+            {
+                foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Static))
+                {
+                    string name = field.GetCustomAttribute<RimWorld.DefAlias>()?.defName ?? field.Name;
+                    var def = GenDefDatabase.GetDef(field.FieldType, name, false);
+                    if (def == null && !field.IsDefined(typeof(MayRequireAttribute), false))
+                    {
+                        Log.Error("Failed to find " + field.FieldType.Name + " named " + name + " for " + type.Name + "." + field.Name);
+                    }
+                    field.SetValue(null, def);
+                }
+            }
+        }
+    }
+}
