@@ -3,7 +3,6 @@
  * primary weapon if it is the WN_ExecutionerBlade def. All values are capped at max hit points.
  */
 using HarmonyLib;
-using HarmonyLib.Tools;
 using RimWorld;
 using TaranMagicFramework;
 using UnityEngine;

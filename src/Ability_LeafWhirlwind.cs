@@ -3,7 +3,6 @@
  * with a distance of 2, stunned for 240 ticks and dealt 32 blunt damage with the caster as
  * instigator. A razor wind animation is then spawned on the cell the caster faces.
  */
-using HarmonyLib.Tools;
 using RimWorld;
 using System.Linq;
 using TaranMagicFramework;

@@ -2,7 +2,6 @@
  * Summons the WN_Gamabunta pawn kind through the shared summon base. Its overlay is drawn at eight
  * times scale, with a summon duration of 20000 ticks.
  */
-using HarmonyLib.Tools;
 using MonoMod.Utils;
 using RimWorld;
 using TaranMagicFramework;

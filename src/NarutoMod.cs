@@ -6,6 +6,7 @@
  * requirement here is met only by pawns with an unlocked ninjutsu class.
  */
 using HarmonyLib;
+using TaranMagicFramework;
 using RimWorld;
 using UnityEngine;
 using Verse;

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Verse
 {
-    public class Def
+    public partial class Def
     {
         public string defName = "UnnamedDef";
         public string label;
@@ -24,9 +24,9 @@ namespace Verse
         public override string ToString() => defName;
     }
 
-    public class DefModExtension { }
+    public partial class DefModExtension { }
 
-    public static class DefDatabase<T> where T : Def
+    public static partial class DefDatabase<T> where T : Def
     {
         private static readonly List<T> defsList = new List<T>();
         private static readonly Dictionary<string, T> defsByName = new Dictionary<string, T>();
@@ -63,7 +63,7 @@ namespace Verse
 
     }
 
-    public static class GenDefDatabase
+    public static partial class GenDefDatabase
     {
         public static Def GetDef(Type defType, string defName, bool errorOnFail = true)
         {
@@ -81,40 +81,40 @@ namespace Verse
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public class MayRequireAttribute : Attribute
+    public partial class MayRequireAttribute : Attribute
     {
         public string modId;
         public MayRequireAttribute(string modId) { this.modId = modId; }
     }
 
-    public class MayRequireIdeologyAttribute : MayRequireAttribute
+    public partial class MayRequireIdeologyAttribute : MayRequireAttribute
     {
         public MayRequireIdeologyAttribute() : base("Ludeon.RimWorld.Ideology") { }
     }
 
-    public class MayRequireRoyaltyAttribute : MayRequireAttribute
+    public partial class MayRequireRoyaltyAttribute : MayRequireAttribute
     {
         public MayRequireRoyaltyAttribute() : base("Ludeon.RimWorld.Royalty") { }
     }
 
-    public class MayRequireBiotechAttribute : MayRequireAttribute
+    public partial class MayRequireBiotechAttribute : MayRequireAttribute
     {
         public MayRequireBiotechAttribute() : base("Ludeon.RimWorld.Biotech") { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public class StaticConstructorOnStartup : Attribute { }
+    public partial class StaticConstructorOnStartup : Attribute { }
 }
 
 namespace RimWorld
 {
     [AttributeUsage(AttributeTargets.Field)]
-    public class DefAlias : Attribute
+    public partial class DefAlias : Attribute
     {
         public string defName;
         public DefAlias(string defName) { this.defName = defName; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public class DefOf : Attribute { }
+    public partial class DefOf : Attribute { }
 }

@@ -1,39 +1,57 @@
 // Stand-in for the game's def types: not the real game.
+using System;
+using System.Collections.Generic;
 namespace Verse
 {
-    public class ThingDef : BuildableDef { }
-    public class BuildableDef : Def { }
-    public class HediffDef : Def { }
-    public class BodyPartDef : Def { }
-    public class DamageDef : Def { }
-    public class DamageArmorCategoryDef : Def { }
-    public class EffecterDef : Def { }
-    public class JobDef : Def { }
-    public class MentalStateDef : Def { }
-    public class ShaderTypeDef : Def { }
-    public class SoundDef : Def { }
-    public class ThinkTreeDef : Def { }
-    public class WeatherDef : Def { }
-    public class PawnKindDef : Def { }
-    public class RecipeDef : Def { }
-    public class GeneDef : Def { }
-    public class GeneCategoryDef : Def { }
+    public partial class ThingDef : BuildableDef
+    {
+        public Type thingClass = typeof(Thing);
+        public List<CompProperties> comps = new List<CompProperties>();
+        public RaceProperties race;
+    }
+    public partial class BuildableDef : Def { }
+    public partial class HediffDef : Def
+    {
+        public Type hediffClass = typeof(HediffWithComps);
+        public List<HediffCompProperties> comps;
+        public float initialSeverity = 0.5f;
+    }
+    public partial class BodyPartDef : Def { }
+    public partial class DamageDef : Def { }
+    public partial class DamageArmorCategoryDef : Def { }
+    public partial class EffecterDef : Def { }
+    public partial class JobDef : Def { }
+    public partial class MentalStateDef : Def { }
+    public partial class ShaderTypeDef : Def { }
+    public partial class SoundDef : Def { }
+    public partial class ThinkTreeDef : Def { }
+    public partial class WeatherDef : Def { }
+    public partial class PawnKindDef : Def
+    {
+        public ThingDef race;
+    }
+    public partial class RecipeDef : Def { }
+    public partial class GeneDef : Def { }
+    public partial class GeneCategoryDef : Def { }
 }
 
 namespace Verse.AI
 {
-    public class DutyDef : Def { }
+    public partial class DutyDef : Def { }
 }
 
 namespace RimWorld
 {
     using Verse;
-    public class StatDef : Def { }
-    public class TraitDef : Def { }
-    public class TattooDef : Def { }
-    public class HistoryEventDef : Def { }
-    public class PreceptDef : Def { }
-    public class ThoughtDef : Def { }
-    public class FactionDef : Def { }
-    public class RoyalTitleDef : Def { }
+    public partial class StatDef : Def { }
+    public partial class TraitDef : Def { }
+    public partial class TattooDef : Def { }
+    public partial class HistoryEventDef : Def { }
+    public partial class PreceptDef : Def { }
+    public partial class ThoughtDef : Def { }
+    public partial class FactionDef : Def
+    {
+        public bool isPlayer;
+    }
+    public partial class RoyalTitleDef : Def { }
 }

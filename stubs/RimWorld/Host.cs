@@ -9,7 +9,7 @@ using System.Xml.Linq;
 
 namespace Verse
 {
-    public static class GameHost
+    public static partial class GameHost
     {
         public static ModContentPack mod;
         public static readonly List<Assembly> modAssemblies = new List<Assembly>();
@@ -40,6 +40,45 @@ namespace Verse
             {
                 RuntimeHelpers.RunClassConstructor(type.TypeHandle);
             }
+        }
+
+        // Step 7: a new game with the game components, a player and a hostile faction, and a map with colonists.
+        public static Game NewGame(int colonists = 3)
+        {
+            var game = new Game();
+            game.FillComponents();
+            var player = new RimWorld.Faction { def = DefDatabase<RimWorld.FactionDef>.GetNamed("PlayerColony"), loadID = 0, Name = "Colony" };
+            game.factionManager.Add(player);
+            game.factionManager.Add(new RimWorld.Faction { def = DefDatabase<RimWorld.FactionDef>.GetNamed("Pirate"), loadID = 1, Name = "Pirates", hostileToPlayer = true });
+            var map = NewMap();
+            for (int i = 0; i < colonists; i++)
+            {
+                var pawn = PawnGenerator.GeneratePawn(DefDatabase<PawnKindDef>.GetNamed("Colonist"), player);
+                GenSpawn.Spawn(pawn, new IntVec3(10 + i * 2, 0, 10), map);
+            }
+            return game;
+        }
+
+        public static Map NewMap(int size = 50)
+        {
+            var map = new Map { uniqueID = Find.Maps.Count, Size = new IntVec3(size, 1, size) };
+            Find.Maps.Add(map);
+            return map;
+        }
+
+        public static void Tick(int ticks)
+        {
+            for (int i = 0; i < ticks; i++) Find.TickManager.DoSingleTick();
+        }
+
+        // Saves the running game to XML and loads it back as the current game.
+        public static XElement SaveAndLoad()
+        {
+            var game = Current.Game;
+            var saved = Scribe.SaveToElement("savegame", () => Scribe_Deep.Look(ref game, "game"));
+            Current.Game = null;
+            Scribe.LoadFromElement(saved, () => Scribe_Deep.Look(ref game, "game"));
+            return saved;
         }
 
         private static void LoadAssemblies(string folder)

@@ -21,7 +21,7 @@ namespace Verse
 
     public enum LookMode { Undefined, Value, Deep, Reference, Def, LocalTargetInfo, TargetInfo, GlobalTargetInfo, BodyPart }
 
-    public static class Scribe
+    public static partial class Scribe
     {
         public static LoadSaveMode mode = LoadSaveMode.Inactive;
         internal static XElement cur;
@@ -110,12 +110,6 @@ namespace Verse
 
         internal static object Resolve(string id) => id != null && refs.TryGetValue(id, out var r) ? r : null;
 
-        // Things the load registry knows although they were saved elsewhere (maps, pawns in the world).
-        public static void RegisterLoaded(ILoadReferenceable r)
-        {
-            if (mode == LoadSaveMode.LoadingVars && r.GetUniqueLoadID() is string id) refs[id] = r;
-        }
-
         internal static object ReadItem(XElement node, Type type, LookMode look, object[] ctorArgs)
         {
             switch (look)
@@ -146,7 +140,7 @@ namespace Verse
         }
     }
 
-    public static class Scribe_Values
+    public static partial class Scribe_Values
     {
         public static void Look<T>(ref T value, string label, T defaultValue = default, bool forceSave = false)
         {
@@ -162,7 +156,7 @@ namespace Verse
         }
     }
 
-    public static class Scribe_Defs
+    public static partial class Scribe_Defs
     {
         public static void Look<T>(ref T value, string label) where T : Def
         {
@@ -178,7 +172,7 @@ namespace Verse
         }
     }
 
-    public static class Scribe_Deep
+    public static partial class Scribe_Deep
     {
         public static void Look<T>(ref T target, string label, params object[] ctorArgs)
         {
@@ -193,7 +187,7 @@ namespace Verse
         }
     }
 
-    public static class Scribe_References
+    public static partial class Scribe_References
     {
         public static void Look<T>(ref T refee, string label, bool saveDestroyedThings = false) where T : ILoadReferenceable
         {
@@ -208,7 +202,7 @@ namespace Verse
         }
     }
 
-    public static class Scribe_Collections
+    public static partial class Scribe_Collections
     {
         public static void Look<T>(ref List<T> list, string label, LookMode lookMode = LookMode.Undefined, params object[] ctorArgs)
         {

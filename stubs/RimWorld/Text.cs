@@ -2,10 +2,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace Verse
 {
-    public static class Log
+    public static partial class Log
     {
         public static readonly List<string> messages = new List<string>();
         public static readonly List<string> errors = new List<string>();
@@ -28,7 +29,7 @@ namespace Verse
         }
     }
 
-    public struct TaggedString
+    public partial struct TaggedString
     {
         private readonly string rawText;
         public TaggedString(string text) { rawText = text; }
@@ -44,7 +45,7 @@ namespace Verse
         public override string ToString() => RawText;
     }
 
-    public struct NamedArgument
+    public partial struct NamedArgument
     {
         public object arg;
         public string label;
@@ -54,15 +55,16 @@ namespace Verse
         public static implicit operator NamedArgument(float f) => new NamedArgument(f, null);
         public static implicit operator NamedArgument(TaggedString s) => new NamedArgument(s.RawText, null);
         public static implicit operator NamedArgument(Def d) => new NamedArgument(d?.label, null);
-        public override string ToString() => arg?.ToString() ?? "";
+        public static implicit operator NamedArgument(Thing t) => new NamedArgument(t, null);
+        public override string ToString() => arg is Thing t ? t.LabelShort : arg is Def d ? d.label : arg?.ToString() ?? "";
     }
 
-    public static class LanguageDatabase
+    public static partial class LanguageDatabase
     {
         public static readonly Dictionary<string, string> keyed = new Dictionary<string, string>();
     }
 
-    public static class Translator
+    public static partial class Translator
     {
         public static TaggedString Translate(this string key)
         {
@@ -75,7 +77,7 @@ namespace Verse
             for (int i = 0; i < args.Length; i++)
             {
                 text = text.Replace("{" + i + "}", args[i].ToString());
-                if (args[i].label != null) text = text.Replace("{" + args[i].label + "}", args[i].ToString());
+                if (args[i].label != null) text = Regex.Replace(text, "\\{" + args[i].label + "(_\\w+)?\\}", args[i].ToString());
             }
             return text;
         }
@@ -83,7 +85,7 @@ namespace Verse
         public static bool CanTranslate(this string key) => LanguageDatabase.keyed.ContainsKey(key);
     }
 
-    public static class GenText
+    public static partial class GenText
     {
         public static string CapitalizeFirst(this string s)
         {
@@ -92,5 +94,7 @@ namespace Verse
         }
 
         public static bool NullOrEmpty(this string s) => string.IsNullOrEmpty(s);
+
+        public static NamedArgument Named(this object arg, string label) => new NamedArgument(arg, label);
     }
 }

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public struct Vector2
+    public partial struct Vector2
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
@@ -12,7 +12,7 @@ namespace UnityEngine
         public override string ToString() => "(" + x.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + y.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")";
     }
 
-    public struct Vector3
+    public partial struct Vector3
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
@@ -24,7 +24,7 @@ namespace UnityEngine
         public override string ToString() => "(" + string.Join(",", new[] { x, y, z }.Select(v => v.ToString(System.Globalization.CultureInfo.InvariantCulture))) + ")";
     }
 
-    public struct Color
+    public partial struct Color
     {
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
@@ -32,21 +32,21 @@ namespace UnityEngine
         public override string ToString() => "(" + string.Join(",", new[] { r, g, b, a }.Select(v => v.ToString(System.Globalization.CultureInfo.InvariantCulture))) + ")";
     }
 
-    public struct Rect
+    public partial struct Rect
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
     }
 
-    public class Object { }
+    public partial class Object { }
 
-    public class Texture : Object { }
+    public partial class Texture : Object { }
 
-    public class Texture2D : Texture { }
+    public partial class Texture2D : Texture { }
 
-    public class Material : Object { }
+    public partial class Material : Object { }
 
-    public static class Mathf
+    public static partial class Mathf
     {
         public static float Min(float a, float b) => Math.Min(a, b);
         public static float Max(float a, float b) => Math.Max(a, b);

@@ -10,7 +10,7 @@ using UnityEngine;
 
 namespace Verse
 {
-    public static class GenTypes
+    public static partial class GenTypes
     {
         private static readonly Dictionary<string, Type> cache = new Dictionary<string, Type>();
 
@@ -35,7 +35,7 @@ namespace Verse
         }
     }
 
-    public static class ParseHelper
+    public static partial class ParseHelper
     {
         public static object FromString(string str, Type type)
         {
@@ -92,7 +92,7 @@ namespace Verse
             (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>));
     }
 
-    public static class DirectXmlToObject
+    public static partial class DirectXmlToObject
     {
         // Def references are set once every def is loaded.
         private static readonly List<Action> pendingRefs = new List<Action>();

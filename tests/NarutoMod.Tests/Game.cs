@@ -1,6 +1,7 @@
-// Shared helpers: start the stand-in game with the mod once per run.
+// Shared helpers: start the stand-in game with the mod once per run, a fresh game per test.
 using System;
 using System.IO;
+using System.Linq;
 using Verse;
 using Xunit;
 
@@ -19,5 +20,14 @@ namespace NarutoMod.Tests
             if (GameHost.mod == null && Directory.Exists(ConfigDir)) Directory.Delete(ConfigDir, true);
             GameHost.Start(dir, ConfigDir);
         }
+
+        public static Map NewGame()
+        {
+            Start();
+            GameHost.NewGame();
+            return Find.CurrentMap;
+        }
+
+        public static Pawn Colonist(int i = 0) => Find.CurrentMap.listerThings.AllThings.OfType<Pawn>().Where(p => p.IsColonist).ElementAt(i);
     }
 }

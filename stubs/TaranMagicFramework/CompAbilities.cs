@@ -1,0 +1,128 @@
+// Replacement of the framework mod's ability comp on pawns, written from the mod's calls.
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using RimWorld;
+using Verse;
+
+namespace TaranMagicFramework
+{
+    public partial class CompAbilities : ThingComp
+    {
+        public Dictionary<AbilityClassDef, AbilityClass> abilityClasses = new Dictionary<AbilityClassDef, AbilityClass>();
+        public Dictionary<AbilityResourceDef, AbilityResource> abilityResources = new Dictionary<AbilityResourceDef, AbilityResource>();
+        private bool wasDowned;
+
+        public Pawn Pawn => parent as Pawn;
+
+        public override void PostSpawnSetup(bool respawningAfterLoad)
+        {
+            base.PostSpawnSetup(respawningAfterLoad);
+            MakeMissingClasses();
+        }
+
+        private void MakeMissingClasses()
+        {
+            foreach (var def in DefDatabase<AbilityClassDef>.AllDefs)
+            {
+                if (!abilityClasses.ContainsKey(def)) abilityClasses[def] = CreateAbilityClass(def, def.unlockedByDefault);
+            }
+        }
+
+        public AbilityClass GetAbilityClass(AbilityClassDef def)
+        {
+            MakeMissingClasses();
+            return def != null && abilityClasses.TryGetValue(def, out var c) ? c : null;
+        }
+
+        public AbilityClass CreateAbilityClass(AbilityClassDef def, bool unlocked)
+        {
+            var c = new AbilityClass { pawn = Pawn, def = def, compAbilities = this, Unlocked = unlocked };
+            c.Init();
+            return c;
+        }
+
+        internal AbilityResource GetOrMakeResource(AbilityResourceDef def)
+        {
+            if (def == null) return null;
+            if (!abilityResources.TryGetValue(def, out var r))
+            {
+                abilityResources[def] = r = new AbilityResource { def = def, compAbilities = this };
+                r.energy = r.MaxEnergy;
+            }
+            return r;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public IEnumerable<Gizmo> AbilityGizmos()
+        {
+            foreach (var ability in abilityClasses.Values.SelectMany(c => c.LearnedAbilities).ToList())
+            {
+                if (!ability.ShouldShowGizmos || !(ability.def.showWhenNotDrafted || Pawn.Drafted)) continue;
+                foreach (var gizmo in ability.GetGizmos())
+                {
+                    GizmoPostProcess(gizmo);
+                    yield return gizmo;
+                }
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void GizmoPostProcess(Gizmo gizmo) { }
+
+        public float GetStatValueForStat(StatDef stat) => Pawn.GetStatValue(stat);
+
+        public override void CompTick()
+        {
+            base.CompTick();
+            MakeMissingClasses();
+            foreach (var c in abilityClasses.Values.ToList()) c.Tick();
+            foreach (var r in abilityResources.Values.ToList()) r.Tick();
+            var pawn = Pawn;
+            if (pawn.Downed && !wasDowned)
+            {
+                foreach (var ability in abilityClasses.Values.SelectMany(c => c.LearnedAbilities).ToList()) ability.Notify_CasterDowned();
+            }
+            wasDowned = pawn.Downed;
+        }
+
+        public override void Notify_Killed(Map prevMap, DamageInfo? dinfo = null)
+        {
+            foreach (var ability in abilityClasses.Values.SelectMany(c => c.LearnedAbilities).ToList()) ability.Notify_CasterKilled();
+        }
+
+        public override void PostExposeData()
+        {
+            base.PostExposeData();
+            Scribe_Collections.Look(ref abilityResources, "abilityResources", LookMode.Def, LookMode.Deep);
+            Scribe_Collections.Look(ref abilityClasses, "abilityClasses", LookMode.Def, LookMode.Deep);
+            Scribe_Values.Look(ref wasDowned, "wasDowned");
+            if (Scribe.mode != LoadSaveMode.LoadingVars) return;
+            abilityResources = abilityResources ?? new Dictionary<AbilityResourceDef, AbilityResource>();
+            abilityClasses = abilityClasses ?? new Dictionary<AbilityClassDef, AbilityClass>();
+            foreach (var r in abilityResources.Values) r.compAbilities = this;
+            foreach (var c in abilityClasses.Values)
+            {
+                c.pawn = Pawn;
+                c.compAbilities = this;
+                c.abilityResource = GetOrMakeResource(c.def.abilityResource);
+                foreach (var ability in c.LearnedAbilities) c.Bind(ability);
+            }
+        }
+    }
+
+    [StaticConstructorOnStartup]
+    public static class CompAbilitiesOnHumanlikes
+    {
+        static CompAbilitiesOnHumanlikes()
+        {
+            foreach (var def in DefDatabase<ThingDef>.AllDefs)
+            {
+                if (def.race != null && def.race.Humanlike && !def.comps.Any(p => p.compClass == typeof(CompAbilities)))
+                {
+                    def.comps.Add(new CompProperties { compClass = typeof(CompAbilities) });
+                }
+            }
+        }
+    }
+}

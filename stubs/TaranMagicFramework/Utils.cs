@@ -1,0 +1,61 @@
+// Replacement of the framework mod's helpers, AI workers and stances, written from the mod's calls.
+using System.Collections.Generic;
+using System.Linq;
+using Verse;
+
+namespace TaranMagicFramework
+{
+    public static partial class TMagicUtils
+    {
+        public static Ability GetAbility(this Pawn pawn, AbilityDef def) =>
+            pawn?.GetComp<CompAbilities>()?.abilityClasses.Values.Select(c => c.GetLearnedAbility(def)).FirstOrDefault(a => a != null);
+
+        public static bool HasActiveAbility(this Pawn pawn, AbilityDef def) => pawn.GetAbility(def)?.Active == true;
+
+        public static IEnumerable<AbilityClass> GetUnlockedAbilityClasses(this Pawn pawn) =>
+            pawn?.GetComp<CompAbilities>()?.abilityClasses.Values.Where(c => c.Unlocked).ToList() ?? new List<AbilityClass>();
+
+        public static AbilityClass GetUnlockedTree(Pawn pawn, AbilityTreeDef tree) => pawn.GetUnlockedAbilityClasses().FirstOrDefault(c => c.TreeUnlocked(tree));
+
+        public static void AddHediffWithoutAbilityExtension(Pawn pawn, Hediff hediff) => pawn.health.AddHediff(hediff);
+
+        public static void RemoveHediffWithoutAbilityExtension(Pawn pawn, Hediff hediff) => pawn.health.RemoveHediff(hediff);
+
+        public static void ResolveAllGraphicsSafely(PawnGraphicSet graphics) => graphics?.ResolveAllGraphics();
+    }
+
+    public partial class TargetData
+    {
+        public LocalTargetInfo? first;
+        public LocalTargetInfo target;
+        public TargetData(LocalTargetInfo? first, LocalTargetInfo target) { this.first = first; this.target = target; }
+    }
+
+    public partial class AIAbilityWorker
+    {
+        public virtual bool CanActivate(Ability ability, out TargetData targetData)
+        {
+            targetData = null;
+            return !ability.Active && ability.CanBeActivated(ability.EnergyCost, out _, true, ability.CanBeActivatedValidator());
+        }
+
+        public virtual float Priority(Ability ability) => 1f;
+    }
+
+    public partial class Stance_Wait : Stance_Busy
+    {
+        public Stance_Wait(int ticks, LocalTargetInfo focusTarg) : base(ticks, focusTarg, null) { }
+    }
+
+    public partial class Stance_Ability : Stance_Busy
+    {
+        public Ability ability;
+        public Stance_Ability(Ability ability, int ticks, LocalTargetInfo focusTarg) : base(ticks, focusTarg, null) { this.ability = ability; }
+
+        public override void StanceTick()
+        {
+            if (ability?.Active != true) Expire();
+            else base.StanceTick();
+        }
+    }
+}
