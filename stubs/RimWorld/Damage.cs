@@ -20,11 +20,18 @@ namespace Verse
     public partial struct DamageInfo
     {
         public enum SourceCategory { ThingOrUnknown, Collapse }
+        public DamageDef Def;
+        public float Amount;
+        public float ArmorPenetrationInt;
+        public Thing Instigator;
         public BodyPartRecord HitPart;
         public ThingDef Weapon;
         public bool IgnoreArmor;
         public BodyPartHeight Height;
         public BodyPartDepth Depth;
+
+        public DamageInfo(DamageDef def, float amount, float armorPenetration = 0f, float angle = -1f, Thing instigator = null, BodyPartRecord hitPart = null, ThingDef weapon = null)
+            : this(def, amount, armorPenetration, angle, instigator, hitPart, weapon, SourceCategory.ThingOrUnknown) { }
 
         public DamageInfo(DamageDef def, float amount, float armorPenetration, float angle, Thing instigator, BodyPartRecord hitPart, ThingDef weapon, SourceCategory category, Thing intendedTarget = null, bool instigatorGuilty = true, bool spawnFilth = true)
         {

@@ -204,16 +204,6 @@ namespace Verse
         public BodyPartRecord parent;
     }
 
-    public partial struct DamageInfo
-    {
-        public DamageDef Def;
-        public float Amount;
-        public float ArmorPenetrationInt;
-        public Thing Instigator;
-        public DamageInfo(DamageDef def, float amount, float armorPenetration = 0f, float angle = -1f, Thing instigator = null, BodyPartRecord hitPart = null, ThingDef weapon = null)
-            : this(def, amount, armorPenetration, angle, instigator, hitPart, weapon, SourceCategory.ThingOrUnknown) { }
-    }
-
     public partial class DamageWorker
     {
         public partial class DamageResult { }
