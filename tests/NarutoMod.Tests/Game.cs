@@ -11,7 +11,7 @@ namespace NarutoMod.Tests
 {
     public static class Game
     {
-        public static readonly string ConfigDir = Path.Combine(Path.GetTempPath(), "narutomod-tests-config");
+        public static readonly string ConfigDir = Path.Combine(Path.GetTempPath(), "narutomod-tests-" + System.Diagnostics.Process.GetCurrentProcess().Id);
 
         public static void Start()
         {
