@@ -2,6 +2,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using RimWorld;
+using TaranMagicFramework;
 using Verse;
 using Xunit;
 
@@ -13,10 +16,9 @@ namespace NarutoMod.Tests
     {
         public static readonly string ConfigDir = Path.Combine(Path.GetTempPath(), "narutomod-tests-" + System.Diagnostics.Process.GetCurrentProcess().Id);
 
-        public static void Start()
+        public static void Start([CallerFilePath] string source = "")
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "About", "About.xml"))) dir = Path.GetDirectoryName(dir);
+            string dir = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", ".."));
             if (GameHost.mod == null && Directory.Exists(ConfigDir)) Directory.Delete(ConfigDir, true);
             GameHost.Start(dir, ConfigDir);
         }
@@ -26,6 +28,22 @@ namespace NarutoMod.Tests
             Start();
             GameHost.NewGame();
             return Find.CurrentMap;
+        }
+
+        public static Pawn Spawn(IntVec3 cell, bool hostile = false, string kind = "Colonist")
+        {
+            var pawn = PawnGenerator.GeneratePawn(DefDatabase<PawnKindDef>.GetNamed(kind), Find.FactionManager.AllFactions.First(f => f.IsPlayer != hostile));
+            GenSpawn.Spawn(pawn, cell, Find.CurrentMap);
+            return pawn;
+        }
+
+        // Unlocks the class whose trees hold the ability and learns it at the given tier index.
+        public static Ability Learn(Pawn pawn, AbilityDef def, int level = 0)
+        {
+            var comp = pawn.GetComp<CompAbilities>();
+            var abilityClass = DefDatabase<AbilityClassDef>.AllDefs.Select(comp.GetAbilityClass).First(c => c.def.abilityTrees.Any(def.abilityTrees.Contains));
+            abilityClass.Unlocked = true;
+            return abilityClass.LearnAbility(def, false, level);
         }
 
         public static Pawn Colonist(int i = 0) => Find.CurrentMap.listerThings.AllThings.OfType<Pawn>().Where(p => p.IsColonist).ElementAt(i);
