@@ -40,7 +40,7 @@ namespace NarutoMod
 		{
 			// When the ideology has no ninjutsu-teacher role at all, null is returned at once.
 			// That allows the start and also skips the base checks.
-			Precept_Role warmonger = ritual.ideo.RolesListForReading.FirstOrDefault((Precept_Role r) => r.def == NarutoMod.WN_DefOf.WN_IdeoRole_NinjutsuTeacher);
+			Precept_Role warmonger = ritual.ideo.RolesListForReading.FirstOrDefault((Precept_Role r) => r.def == global::NarutoMod.WN_DefOf.WN_IdeoRole_NinjutsuTeacher);
 			if (warmonger == null)
 			{
 				return null;

@@ -32,6 +32,8 @@ namespace Verse
 
     public partial class VerbProperties
     {
+        public Type verbClass;
+        public ThingDef defaultProjectile;
         public float defaultCooldownTime = 2f;
         public DamageDef meleeDamageDef;
 
@@ -78,10 +80,25 @@ namespace Verse
         public abstract DamageWorker.DamageResult ApplyMeleeDamageToTarget(LocalTargetInfo target);
     }
 
+    // One hit of the verb's damage def at the tool's power; each damage info is applied in turn while the target stands.
     public partial class Verb_MeleeAttackDamage : Verb_MeleeAttack
     {
-        public override DamageWorker.DamageResult ApplyMeleeDamageToTarget(LocalTargetInfo target) =>
-            target.Thing.TakeDamage(new DamageInfo(verbProps.meleeDamageDef ?? RimWorld.DamageDefOf.Blunt, tool?.power ?? 1f, 0f, -1f, caster));
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private IEnumerable<DamageInfo> DamageInfosToApply(LocalTargetInfo target)
+        {
+            yield return new DamageInfo(verbProps.meleeDamageDef ?? RimWorld.DamageDefOf.Blunt, tool?.power ?? 1f, 0f, -1f, caster);
+        }
+
+        public override DamageWorker.DamageResult ApplyMeleeDamageToTarget(LocalTargetInfo target)
+        {
+            var result = new DamageWorker.DamageResult();
+            foreach (var dinfo in DamageInfosToApply(target))
+            {
+                if (target.Thing.Destroyed) break;
+                result = target.Thing.TakeDamage(dinfo);
+            }
+            return result;
+        }
     }
 
     public partial class Pawn_MeleeVerbs
@@ -92,7 +109,7 @@ namespace Verse
         public Pawn_MeleeVerbs(Pawn pawn) { this.pawn = pawn; }
 
         // The race's first tool, or a bare blunt hit of 1 when the race has none.
-        public Verb TryGetMeleeVerb(Thing target) => meleeVerb ??= new Verb_MeleeAttackDamage { caster = pawn, tool = pawn.def.tools?.FirstOrDefault() };
+        public Verb TryGetMeleeVerb(Thing target) => meleeVerb ??= new Verb_MeleeAttackDamage { caster = pawn, tool = pawn.def.tools?.FirstOrDefault(), verbProps = new VerbProperties { verbClass = typeof(Verb_MeleeAttackDamage) } };
 
         public bool TryMeleeAttack(Thing target, Verb verbToUse = null, bool surpriseAttack = false)
         {

@@ -14,7 +14,14 @@ namespace Verse
         public HediffDef hediff;
         public DamageArmorCategoryDef armorCategory;
         private DamageWorker workerInt;
-        public DamageWorker Worker => workerInt ??= (DamageWorker)Activator.CreateInstance(workerClass);
+        public DamageWorker Worker => workerInt ??= MakeWorker();
+
+        private DamageWorker MakeWorker()
+        {
+            var w = (DamageWorker)Activator.CreateInstance(workerClass);
+            w.def = this;
+            return w;
+        }
     }
 
     public partial struct DamageInfo
@@ -26,7 +33,7 @@ namespace Verse
         public Thing Instigator;
         public BodyPartRecord HitPart;
         public ThingDef Weapon;
-        public bool IgnoreArmor;
+        public bool IgnoreArmor, AllowDamagePropagation;
         public BodyPartHeight Height;
         public BodyPartDepth Depth;
 
@@ -41,10 +48,12 @@ namespace Verse
             Instigator = instigator;
             HitPart = hitPart;
             Weapon = weapon;
+            AllowDamagePropagation = true;
         }
 
         public void SetAmount(float newAmount) => Amount = newAmount;
         public void SetIgnoreArmor(bool ignoreArmor) => IgnoreArmor = ignoreArmor;
+        public void SetAllowDamagePropagation(bool val) => AllowDamagePropagation = val;
         public void SetBodyRegion(BodyPartHeight height = BodyPartHeight.Undefined, BodyPartDepth depth = BodyPartDepth.Undefined)
         {
             Height = height;
@@ -66,7 +75,7 @@ namespace Verse
             var result = new DamageResult();
             if (victim is Pawn pawn)
             {
-                if (pawn.Dead || dinfo.Def.hediff == null) return result;
+                if (pawn.Dead || dinfo.Def.hediff == null || dinfo.Amount <= 0f) return result;
                 var set = pawn.health.hediffSet;
                 var part = dinfo.HitPart;
                 if (part == null || set.PartIsMissing(part))
@@ -164,6 +173,7 @@ namespace Verse
         public override void PostApplyDamage(DamageInfo dinfo, float totalDamageDealt)
         {
             foreach (var h in health.hediffSet.hediffs.ToList()) h.Notify_PawnPostApplyDamage(dinfo, totalDamageDealt);
+            if (!Destroyed) health.CheckForStateChange(dinfo, null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -175,6 +185,8 @@ namespace Verse
             health.SetDead();
             foreach (var c in AllComps.ToList()) c.Notify_Killed(map, dinfo);
             if (map == null) return;
+            DropAndForbidEverything();
+            PawnDiedOrDownedThoughtsUtility.TryGiveThoughts(this, dinfo, PawnDiedOrDownedThoughtsKind.Died);
             DeSpawn(DestroyMode.KillFinalize);
             var name = "Corpse_" + def.defName;
             var corpseDef = DefDatabase<ThingDef>.GetNamedSilentFail(name);

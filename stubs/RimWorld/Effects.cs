@@ -44,13 +44,6 @@ namespace Verse
 
     public partial class FleckDef : Def { }
 
-    public partial struct FleckCreationData
-    {
-        public FleckDef def;
-        public Vector3 spawnPosition;
-        public float scale, rotationRate, velocityAngle, velocitySpeed;
-    }
-
     public partial class FleckManager
     {
         public void CreateFleck(FleckCreationData fleckData) { }
@@ -76,7 +69,11 @@ namespace Verse
         public Thing parent;
         public virtual string InspectStringAddon => null;
         public override IntVec3 Position { get => parent != null && parent.Spawned ? parent.Position : base.Position; set => base.Position = value; }
-        public virtual void AttachTo(Thing parent) => this.parent = parent;
+        public virtual void AttachTo(Thing parent)
+        {
+            this.parent = parent;
+            parent.TryGetComp<CompAttachBase>()?.AddAttachment(this);
+        }
         public override void ExposeData()
         {
             base.ExposeData();
@@ -95,21 +92,27 @@ namespace Verse
             bool damageFalloff = false, float? direction = null, List<Thing> ignoredThings = null, FloatRange? affectedAngle = null, bool doVisualEffects = true,
             float propagationSpeed = 1f, float excludeRadius = 0f, bool doSoundEffects = true, ThingDef postExplosionSpawnThingDefWater = null, float screenShakeFactor = 1f)
         {
+            var explosion = (Explosion)ThingMaker.MakeThing(ThingDefOf.Explosion);
+            explosion.instigator = instigator;
+            explosion.damType = damType;
+            explosion.damAmount = Math.Max(damAmount, 0);
+            explosion.armorPenetration = armorPenetration;
+            explosion.weapon = weapon;
+            explosion.intendedTarget = intendedTarget;
+            GenSpawn.Spawn(explosion, center, map);
             var hit = new List<Thing>();
             foreach (var c in GenRadial.RadialCellsAround(center, radius, true))
             {
-                if (!c.InBounds(map) || c.DistanceTo(center) < excludeRadius || !GenSight.LineOfSight(center, c, map)) continue;
-                hit.AddRange(c.GetThingList(map).Where(t => !hit.Contains(t) && (ignoredThings == null || !ignoredThings.Contains(t))));
+                if (c.InBounds(map) && c.DistanceTo(center) >= excludeRadius && GenSight.LineOfSight(center, c, map)) damType.Worker.ExplosionAffectCell(explosion, c, hit, ignoredThings, doVisualEffects);
             }
-            foreach (var t in hit)
-                if (!t.Destroyed) t.TakeDamage(new DamageInfo(damType, Math.Max(damAmount, 0), armorPenetration, -1f, instigator, null, weapon, DamageInfo.SourceCategory.ThingOrUnknown, intendedTarget));
+            explosion.Destroy();
         }
     }
 
     public static partial class AttachmentUtility
     {
-        public static bool HasAttachment(this Thing t, ThingDef def) =>
-            t.Spawned && t.Map.listerThings.AllThings.Any(a => a is AttachableThing at && at.parent == t && a.def == def);
+        public static bool HasAttachment(this Thing t, ThingDef def) => t.TryGetComp<CompAttachBase>()?.HasAttachment(def) ?? false;
+        public static Thing GetAttachment(this Thing t, ThingDef def) => t.TryGetComp<CompAttachBase>()?.GetAttachment(def);
     }
 }
 
@@ -146,6 +149,13 @@ namespace Verse.Sound
 namespace RimWorld
 {
     using Verse;
+
+    public partial struct FleckCreationData
+    {
+        public FleckDef def;
+        public Vector3 spawnPosition;
+        public float scale, rotationRate, velocityAngle, velocitySpeed;
+    }
 
     [DefOf]
     public static partial class SoundDefOf
@@ -189,7 +199,7 @@ namespace RimWorld
     [DefOf]
     public static partial class ThingDefOf
     {
-        public static ThingDef Fire, Filth_MachineBits, Wall;
+        public static ThingDef Fire, Filth_MachineBits, Wall, Explosion;
     }
 
     public partial class Filth : Thing { }

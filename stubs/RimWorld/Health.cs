@@ -31,6 +31,7 @@ namespace Verse
         {
             if (part != null) hediff.Part = part;
             hediff.pawn = pawn;
+            if (hediffSet.hediffs.Any(h => h.TryMergeWith(hediff))) return;
             hediffSet.hediffs.Add(hediff);
             hediff.PostAdd(dinfo);
         }
@@ -76,7 +77,12 @@ namespace Verse
         public void ExposeData()
         {
             Scribe_Collections.Look(ref hediffs, "hediffs", LookMode.Deep);
-            if (Scribe.mode == LoadSaveMode.LoadingVars) foreach (var h in hediffs) h.pawn = pawn;
+            if (Scribe.mode != LoadSaveMode.LoadingVars) return;
+            foreach (var h in hediffs)
+            {
+                h.pawn = pawn;
+                if (h.partIndex >= 0) h.part = pawn.RaceProps.body.AllParts[h.partIndex];
+            }
         }
     }
 
@@ -88,6 +94,7 @@ namespace Verse
         public int loadID;
         public float severityInt;
         public BodyPartRecord part;
+        public int partIndex = -1;
         private static int nextID = 1;
 
         public virtual BodyPartRecord Part { get => part; set => part = value; }
@@ -95,6 +102,7 @@ namespace Verse
         public virtual bool ShouldRemove => false;
 
         public virtual void PostMake() { }
+        public virtual bool TryMergeWith(Hediff other) => false;
         public virtual void PostAdd(DamageInfo? dinfo) { }
         public virtual void PostRemoved() { }
         public virtual void Tick() => ageTicks++;
@@ -106,6 +114,8 @@ namespace Verse
             Scribe_Values.Look(ref loadID, "loadID");
             Scribe_Values.Look(ref ageTicks, "ageTicks");
             Scribe_Values.Look(ref severityInt, "severity");
+            if (Scribe.mode == LoadSaveMode.Saving) partIndex = part == null ? -1 : part.body.AllParts.IndexOf(part);
+            Scribe_Values.Look(ref partIndex, "partIndex", -1);
         }
 
         public string GetUniqueLoadID() => "Hediff_" + loadID;

@@ -99,7 +99,7 @@ namespace Verse
         {
             var nodes = new List<XElement>();
             var own = typeof(GameHost).Assembly;
-            foreach (var res in own.GetManifestResourceNames().Where(r => r.EndsWith(".xml")).OrderBy(r => r))
+            foreach (var res in own.GetManifestResourceNames().Where(r => r.EndsWith(".xml") && !r.Contains(".Keyed.")).OrderBy(r => r))
             {
                 using (var s = own.GetManifestResourceStream(res)) nodes.AddRange(XElement.Load(s).Elements());
             }
@@ -123,6 +123,7 @@ namespace Verse
                     continue;
                 }
                 var def = (Def)DirectXmlToObject.ObjectFromXml(resolved, type);
+                if (def == null) continue;
                 def.modContentPack = mod;
                 GenDefDatabase.AddDef(def);
                 defs.Add(def);
@@ -147,8 +148,14 @@ namespace Verse
             return result;
         }
 
+        // The stand-in's own strings (other mods' keys that src shows) first, then the mod's folder.
         private static void LoadKeyed(string folder)
         {
+            var own = typeof(GameHost).Assembly;
+            foreach (var res in own.GetManifestResourceNames().Where(r => r.Contains(".Keyed.")))
+            {
+                using (var s = own.GetManifestResourceStream(res)) foreach (var e in XElement.Load(s).Elements()) LanguageDatabase.keyed[e.Name.LocalName] = e.Value;
+            }
             if (!Directory.Exists(folder)) return;
             foreach (var file in Directory.GetFiles(folder, "*.xml"))
             {

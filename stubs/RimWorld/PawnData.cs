@@ -91,7 +91,11 @@ namespace Verse
         public Pawn_EquipmentTracker(Pawn pawn) { this.pawn = pawn; }
 
         public ThingWithComps Primary => equipment.FirstOrDefault();
-        public void AddEquipment(ThingWithComps newEq) => equipment.Add(newEq);
+        public void AddEquipment(ThingWithComps newEq)
+        {
+            newEq.holdingOwner = this;
+            equipment.Add(newEq);
+        }
         public void ExposeData() => Scribe_Collections.Look(ref equipment, "equipment", LookMode.Deep);
     }
 
@@ -232,6 +236,7 @@ namespace RimWorld
         public Need_Food food;
         public Need_Rest rest;
         public Need_Mood mood;
+        public Need_MechEnergy energy;
         private List<Need> needs = new List<Need>();
 
         public Pawn_NeedsTracker(Pawn pawn)
@@ -240,6 +245,7 @@ namespace RimWorld
             needs.Add(food = new Need_Food(pawn));
             needs.Add(rest = new Need_Rest(pawn));
             if (pawn.RaceProps.Humanlike) needs.Add(mood = new Need_Mood(pawn));
+            if (pawn.RaceProps.IsMechanoid) needs.Add(energy = new Need_MechEnergy(pawn));
         }
 
         public T TryGetNeed<T>() where T : Need => needs.OfType<T>().FirstOrDefault();
@@ -250,6 +256,7 @@ namespace RimWorld
             food = TryGetNeed<Need_Food>();
             rest = TryGetNeed<Need_Rest>();
             mood = TryGetNeed<Need_Mood>();
+            energy = TryGetNeed<Need_MechEnergy>();
         }
     }
 
@@ -418,7 +425,12 @@ namespace RimWorld
         public Pawn pawn;
         public List<Thought_Memory> Memories = new List<Thought_Memory>();
         public MemoryThoughtHandler(Pawn pawn) { this.pawn = pawn; }
-        public void TryGainMemory(ThoughtDef def, Pawn otherPawn = null) => Memories.Add(new Thought_Memory { def = def, otherPawn = otherPawn });
+        public void TryGainMemory(ThoughtDef def, Pawn otherPawn = null, Precept sourcePrecept = null) => TryGainMemory(new Thought_Memory { def = def }, otherPawn);
+        public void TryGainMemory(Thought_Memory newThought, Pawn otherPawn = null)
+        {
+            if (otherPawn != null) newThought.otherPawn = otherPawn;
+            Memories.Add(newThought);
+        }
     }
 
     public partial class ThoughtHandler

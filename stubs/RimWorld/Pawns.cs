@@ -61,14 +61,7 @@ namespace Verse
     {
         private static int nextName = 1;
 
-        public static Pawn GeneratePawn(PawnKindDef kindDef, Faction faction = null)
-        {
-            var pawn = (Pawn)ThingMaker.MakeThing(kindDef.race);
-            pawn.kindDef = kindDef;
-            pawn.Name = new Name { first = "Pawn", nick = kindDef.label + " " + nextName++, last = "Test" };
-            pawn.SetFaction(faction);
-            return pawn;
-        }
+        public static Pawn GeneratePawn(PawnKindDef kindDef, Faction faction = null) => GeneratePawn(new PawnGenerationRequest(kindDef, faction));
     }
 
     public partial class Name : IExposable
@@ -117,7 +110,7 @@ namespace RimWorld
         public TraitSet(Pawn pawn) { this.pawn = pawn; }
 
         public bool HasTrait(TraitDef def) => allTraits.Any(t => t.def == def);
-        public void GainTrait(Trait trait) => allTraits.Add(trait);
+        public void GainTrait(Trait trait, bool suppressConflicts = false) => allTraits.Add(trait);
         public void ExposeData() => Scribe_Collections.Look(ref allTraits, "allTraits", LookMode.Deep);
     }
 

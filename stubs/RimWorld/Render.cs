@@ -142,8 +142,9 @@ namespace Verse
 
     public partial class Pawn
     {
-        public Pawn_DrawTracker drawer;
-        public Pawn_DrawTracker Drawer => drawer ?? (drawer = new Pawn_DrawTracker(this));
+        private Pawn_DrawTracker drawerInt;
+        public Pawn_DrawTracker drawer { get => drawerInt ??= new Pawn_DrawTracker(this); set => drawerInt = value; }
+        public Pawn_DrawTracker Drawer => drawer;
     }
 
     public partial class Pawn_DrawTracker

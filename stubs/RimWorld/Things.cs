@@ -190,6 +190,7 @@ namespace Verse
         {
             var thing = (Thing)Activator.CreateInstance(def.thingClass);
             thing.def = def;
+            thing.stuffInt = stuff;
             thing.thingIDNumber = nextID++;
             thing.PostMake();
             thing.HitPoints = thing.MaxHitPoints;

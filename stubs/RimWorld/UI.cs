@@ -16,7 +16,12 @@ namespace Verse
     {
         public readonly List<Window> Windows = new List<Window>();
         public void Add(Window window) => Windows.Add(window);
-        public bool TryRemove(Window window, bool doCloseSound = true) => Windows.Remove(window);
+        public bool TryRemove(Window window, bool doCloseSound = true)
+        {
+            if (!Windows.Remove(window)) return false;
+            window.PreClose();
+            return true;
+        }
     }
 
     public static partial class Find
@@ -114,6 +119,7 @@ namespace Verse
         public static readonly List<Message> sent = new List<Message>();
         public static void Message(string text, LookTargets lookTargets, MessageTypeDef def, bool historical = true) =>
             sent.Add(new Message { text = text, lookTargets = lookTargets, def = def });
+        public static void Message(string text, MessageTypeDef def, bool historical = true) => sent.Add(new Message { text = text, def = def });
     }
 }
 

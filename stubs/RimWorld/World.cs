@@ -61,6 +61,7 @@ namespace Verse
             foreach (var map in Find.Maps.ToList())
             {
                 map.lordManager.LordManagerTick();
+                map.fireWatcher.FireWatcherTick();
                 foreach (var thing in map.listerThings.AllThings.ToList())
                 {
                     if (thing.Spawned) thing.Tick();

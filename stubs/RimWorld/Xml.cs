@@ -48,12 +48,14 @@ namespace Verse
             if (type.IsEnum) return Enum.Parse(type, str);
             if (type == typeof(bool)) return bool.Parse(str);
             if (type == typeof(Type)) return GenTypes.GetTypeInAnyAssembly(str);
-            if (type == typeof(IntVec3) || type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Color))
+            if (typeof(RimWorld.QuestGen.ISlateRef).IsAssignableFrom(type)) return Activator.CreateInstance(type, str);
+            if (type == typeof(IntVec3) || type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Color) || type == typeof(CurvePoint))
             {
                 float[] v = str.Trim('(', ')').Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
                 if (type == typeof(IntVec3)) return new IntVec3((int)v[0], (int)v[1], (int)v[2]);
                 if (type == typeof(Vector2)) return new Vector2(v[0], v[1]);
                 if (type == typeof(Vector3)) return new Vector3(v[0], v[1], v[2]);
+                if (type == typeof(CurvePoint)) return new CurvePoint(v[0], v[1]);
                 return new Color(v[0], v[1], v[2], v.Length > 3 ? v[3] : 1f);
             }
             if (type == typeof(IntRange) || type == typeof(FloatRange))
@@ -87,7 +89,8 @@ namespace Verse
             type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(Type) || ParsesFromText(type);
 
         private static bool ParsesFromText(Type type) =>
-            type == typeof(IntVec3) || type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Color) ||
+            type == typeof(IntVec3) || type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Color) || type == typeof(CurvePoint) ||
+            typeof(RimWorld.QuestGen.ISlateRef).IsAssignableFrom(type) ||
             type == typeof(IntRange) || type == typeof(FloatRange) || type == typeof(decimal) ||
             (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>));
     }
@@ -102,9 +105,26 @@ namespace Verse
             var cls = node.Attribute("Class");
             if (cls != null)
             {
-                type = GenTypes.GetTypeInAnyAssembly(cls.Value) ?? throw new Exception("No type " + cls.Value);
+                type = GenTypes.GetTypeInAnyAssembly(cls.Value);
+                if (type == null)
+                {
+                    Log.Error("Could not find type " + cls.Value);
+                    return null;
+                }
             }
             if (ParseHelper.IsValueType(type)) return ParseHelper.FromString(node.Value, type);
+            if (typeof(IDictionary).IsAssignableFrom(type))
+            {
+                var dict = (IDictionary)Activator.CreateInstance(type);
+                Type[] kv = type.GetGenericArguments();
+                foreach (var li in node.Elements("li"))
+                {
+                    string key = li.Element("key").Value.Trim();
+                    object value = ObjectFromXml(li.Element("value"), kv[1]);
+                    pendingRefs.Add(() => dict[ParseHelper.FromString(key, kv[0])] = value);
+                }
+                return dict;
+            }
             if (typeof(IList).IsAssignableFrom(type))
             {
                 var list = (IList)Activator.CreateInstance(type);

@@ -3,8 +3,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using RimWorld;
 using UnityEngine;
 using Verse;
+using Verse.AI;
 
 namespace TaranMagicFramework
 {
@@ -33,6 +35,7 @@ namespace TaranMagicFramework
         public virtual float EnergyCost => AbilityTier.EnergyCostFor(pawn, abilityResource?.def);
         public virtual float? ResourceRegenRate => AbilityTier.resourceRegenRate;
         public virtual float MaxEnergyOffset => 0f;
+        public virtual TargetingParameters TargetingParameters => AbilityTier.targetingParameters;
 
         public void AssignLoadID() => loadID = nextLoadID++;
         public string GetUniqueLoadID() => "Ability_" + loadID;
@@ -47,6 +50,26 @@ namespace TaranMagicFramework
             tier.Start(this);
             if (tier.hediffProps?.hediff != null) AddHediff(tier.hediffProps);
             if (tier.overlayProps?.overlay != null) MakeAnimation(tier.overlayProps);
+            var verbProps = tier.verbProperties;
+            if (verbProps == null || !curTarget.IsValid || !pawn.Spawned) return;
+            if (verbProps.defaultProjectile != null)
+            {
+                var projectile = (Projectile)GenSpawn.Spawn(verbProps.defaultProjectile, pawn.Position, pawn.Map);
+                if (projectile is Bullet_Ability bullet) bullet.ability = this;
+                projectile.Launch(pawn, pawn.DrawPos, curTarget, curTarget, ProjectileHitFlags.IntendedTarget);
+            }
+            else if (verbProps.verbClass != null && curTarget.HasThing)
+            {
+                var verb = (Verb)Activator.CreateInstance(verbProps.verbClass);
+                verb.caster = pawn;
+                verb.verbProps = verbProps;
+                verb.tool = pawn.meleeVerbs.TryGetMeleeVerb(curTarget.Thing).tool;
+                if (verb is Verb_MeleeAttackDamageAbility abilityVerb) abilityVerb.ability = this;
+                var job = JobMaker.MakeJob(JobDefOf.AttackMelee, curTarget);
+                job.verbToUse = verb;
+                job.maxNumMeleeAttacks = tier.meleeAttacks;
+                pawn.jobs.StartJob(job, JobCondition.InterruptForced);
+            }
         }
 
         public virtual void End()
@@ -74,6 +97,7 @@ namespace TaranMagicFramework
             reason = null;
             if (abilityResource != null && abilityResource.energy < energyCost) reason = "TMF.NotEnoughEnergy".Translate();
             else if (checkCooldown && !HasCharge) reason = "TMF.OnCooldown".Translate();
+            else if (pawn.InMentalState && !CanUseWhileInMentalState) reason = "TMF.InMentalState".Translate();
             else if (AbilityTier.cannotBeActiveWithHediffs?.Any(h => pawn.health.hediffSet.HasHediff(h)) == true) reason = "TMF.CannotBeActiveWithHediff".Translate();
             else if (validator?.Invoke() is string s && s.Length > 0) reason = s;
             return reason == null;
@@ -103,20 +127,38 @@ namespace TaranMagicFramework
             yield return GetCommandActivateAbility();
         }
 
-        public Command GetCommandActivateAbility() => new CommandAbility(this) { defaultLabel = def.LabelCap, defaultDesc = def.description, icon = AbilityIcon() };
-
-        public Gizmo GetToggleAbilityGizmo() => new Command_ToggleAbility(this)
+        public Command GetCommandActivateAbility()
         {
-            defaultLabel = def.LabelCap,
-            defaultDesc = def.description,
-            icon = AbilityIcon(),
-            isActive = () => Active,
-            toggleAction = () =>
+            var command = new CommandAbility(this) { defaultLabel = def.LabelCap, defaultDesc = def.description, icon = AbilityIcon() };
+            if (!CanBeActivated(EnergyCost, out var reason, true, CanBeActivatedValidator())) command.Disable(reason);
+            return command;
+        }
+
+        public Gizmo GetToggleAbilityGizmo()
+        {
+            var command = new Command_ToggleAbility(this)
             {
-                if (Active) End();
-                else if (CanBeActivated(EnergyCost, out _, true, CanBeActivatedValidator())) DoCast((Thing)null);
-            },
-        };
+                defaultLabel = def.LabelCap,
+                defaultDesc = def.description,
+                icon = AbilityIcon(),
+                isActive = () => Active,
+                toggleAction = () =>
+                {
+                    if (Active) End();
+                    else TryCast(pawn);
+                },
+            };
+            if (!Active && !CanBeActivated(EnergyCost, out var reason, true, CanBeActivatedValidator())) command.Disable(reason);
+            return command;
+        }
+
+        // The cast that a click or a picked target asks for: checked again, refused with a message.
+        public void TryCast(LocalTargetInfo target)
+        {
+            if (!IsValid(target, true)) return;
+            if (CanBeActivated(EnergyCost, out var reason, true, CanBeActivatedValidator())) DoCast(target);
+            else Messages.Message(reason, MessageTypeDefOf.RejectInput, false);
+        }
 
         public Mote_Animation MakeAnimation(AnimationDef def)
         {
@@ -173,7 +215,7 @@ namespace TaranMagicFramework
         public string GetAbilityInfo(bool includeDescription) => AbilityTier.GetTierInfo(pawn, abilityClass.def, this, def, includeDescription);
 
         public IEnumerable<Thing> GetHostileTargets() =>
-            pawn.Map.listerThings.AllThings.Where(t => t.Spawned && t.Faction != null && t.Faction.HostileTo(pawn.Faction) && !(t is Pawn p && (p.Dead || p.Downed))).ToList();
+            pawn.Map.listerThings.AllThings.Where(t => t.Spawned && t.HostileTo(pawn) && !(t is Pawn p && (p.Dead || p.Downed))).ToList();
 
         public virtual void ExposeData()
         {

@@ -1,4 +1,5 @@
 // Replacement of the framework mod's ability comp on pawns, written from the mod's calls.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -70,6 +71,29 @@ namespace TaranMagicFramework
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GizmoPostProcess(Gizmo gizmo) { }
 
+        public override IEnumerable<Gizmo> CompGetGizmosExtra() => Pawn.Faction != null && Pawn.Faction == Faction.OfPlayer ? AbilityGizmos() : Enumerable.Empty<Gizmo>();
+
+        // A pawn the player doesn't control casts, once a second, the ability whose AI worker (read now) offers the highest priority.
+        private void TryCastByAI()
+        {
+            Ability best = null;
+            TargetData bestTarget = null;
+            float bestPriority = float.MinValue;
+            foreach (var ability in abilityClasses.Values.SelectMany(c => c.LearnedAbilities).ToList())
+            {
+                var workerType = ability.AbilityTier.aiAbilityWorker;
+                if (workerType == null || !ability.ShouldShowGizmos) continue;
+                var worker = (AIAbilityWorker)Activator.CreateInstance(workerType);
+                if (!worker.CanActivate(ability, out var targetData) || targetData == null) continue;
+                float priority = worker.Priority(ability);
+                if (priority <= bestPriority) continue;
+                best = ability;
+                bestTarget = targetData;
+                bestPriority = priority;
+            }
+            best?.DoCast(bestTarget.target);
+        }
+
         public float GetStatValueForStat(StatDef stat) => Pawn.GetStatValue(stat);
 
         public override void CompTick()
@@ -79,6 +103,7 @@ namespace TaranMagicFramework
             foreach (var c in abilityClasses.Values.ToList()) c.Tick();
             foreach (var r in abilityResources.Values.ToList()) r.Tick();
             var pawn = Pawn;
+            if (pawn.Spawned && !pawn.Dead && !pawn.Downed && !pawn.IsColonistPlayerControlled && Find.TickManager.TicksGame % 60 == 0) TryCastByAI();
             if (pawn.Downed && !wasDowned)
             {
                 foreach (var ability in abilityClasses.Values.SelectMany(c => c.LearnedAbilities).ToList()) ability.Notify_CasterDowned();

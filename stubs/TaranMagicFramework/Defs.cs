@@ -66,6 +66,9 @@ namespace TaranMagicFramework
         public AcquireRequirement acquireRequirement = new AcquireRequirement();
         public List<HediffDef> cannotBeActiveWithHediffs;
         public Type aiAbilityWorker;
+        public TargetingParameters targetingParameters;
+        public VerbProperties verbProperties;
+        public int meleeAttacks = 1;
 
         public virtual float EnergyCostFor(Pawn pawn, AbilityResourceDef abilityResourceDef, bool doMasteryCheck = true) => energyCost;
 

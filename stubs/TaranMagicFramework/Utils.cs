@@ -33,10 +33,17 @@ namespace TaranMagicFramework
 
     public partial class AIAbilityWorker
     {
+        // Usable now with a hostile on the map: aimed at the nearest hostile it may target, or at the caster when it takes no target.
         public virtual bool CanActivate(Ability ability, out TargetData targetData)
         {
             targetData = null;
-            return !ability.Active && ability.CanBeActivated(ability.EnergyCost, out _, true, ability.CanBeActivatedValidator());
+            if (ability.Active || !ability.CanBeActivated(ability.EnergyCost, out _, true, ability.CanBeActivatedValidator())) return false;
+            var targetParams = ability.TargetingParameters;
+            var target = ability.GetHostileTargets().Where(t => targetParams == null || targetParams.CanTarget(t) && ability.IsValid(t))
+                .OrderBy(t => t.Position.DistanceTo(ability.pawn.Position)).FirstOrDefault();
+            if (target == null) return false;
+            targetData = new TargetData(null, targetParams == null ? ability.pawn : target);
+            return true;
         }
 
         public virtual float Priority(Ability ability) => 1f;

@@ -47,5 +47,21 @@ namespace NarutoMod.Tests
         }
 
         public static Pawn Colonist(int i = 0) => Find.CurrentMap.listerThings.AllThings.OfType<Pawn>().Where(p => p.IsColonist).ElementAt(i);
+
+        // Casts as the player does: finds the ability's gizmo among the pawn's gizmos (drafting the pawn if it
+        // shows only then), clicks it unless disabled, and picks the target (the pawn itself if none) on the map.
+        public static CommandAbility Cast(Pawn pawn, AbilityDef def, LocalTargetInfo? target = null)
+        {
+            CommandAbility Gizmo() => pawn.GetGizmos().OfType<CommandAbility>().FirstOrDefault(c => c.Ability.def == def);
+            var gizmo = Gizmo();
+            if (gizmo == null && pawn.drafter != null && !pawn.Drafted)
+            {
+                pawn.drafter.Drafted = true;
+                gizmo = Gizmo();
+            }
+            if (gizmo?.disabled == false) gizmo.ProcessInput(null);
+            if (Find.Targeter.IsTargeting) Find.Targeter.Pick(target ?? pawn);
+            return gizmo;
+        }
     }
 }
