@@ -58,7 +58,7 @@ namespace NarutoMod
         /// several defenses can fire on one hit (sand block and substitution can both roll). Any
         /// cancelled hit hands back an empty damage result.
         /// </summary>
-        public static bool Prefix(Thing __instance, DamageInfo dinfo, ref DamageWorker.DamageResult __result)
+        public static bool Prefix(Thing __instance, ref DamageInfo dinfo, ref DamageWorker.DamageResult __result)
         {
             bool allow = true;
             if (__instance is Pawn victim)

@@ -81,7 +81,7 @@ namespace Verse
         }
     }
 
-    public enum GasType : byte { }
+    public enum GasType : byte { RotStink, BlindSmoke, ToxGas }
 
     public static partial class GenExplosion
     {
@@ -95,17 +95,29 @@ namespace Verse
             var explosion = (Explosion)ThingMaker.MakeThing(ThingDefOf.Explosion);
             explosion.instigator = instigator;
             explosion.damType = damType;
-            explosion.damAmount = Math.Max(damAmount, 0);
+            explosion.damAmount = damAmount < 0 ? damType.defaultDamage : damAmount;
             explosion.armorPenetration = armorPenetration;
             explosion.weapon = weapon;
             explosion.intendedTarget = intendedTarget;
+            explosion.radius = radius;
+            explosion.propagationSpeed = propagationSpeed;
+            explosion.chanceToStartFire = chanceToStartFire;
+            explosion.postExplosionSpawnThingDef = postExplosionSpawnThingDef;
+            explosion.postExplosionSpawnChance = postExplosionSpawnChance;
+            explosion.postExplosionGasType = postExplosionGasType;
+            explosion.ignoredThings = ignoredThings;
+            // A cone: the flat angle from the centre, measured like atan2(-dz, dx) in degrees, within the range.
+            bool InAngle(IntVec3 c) => affectedAngle == null || c == center || InRange(affectedAngle.Value, (float)(Math.Atan2(-(c.z - center.z), c.x - center.x) * 180.0 / Math.PI));
+            explosion.cellsToAffect = GenRadial.RadialCellsAround(center, radius, true)
+                .Where(c => c.InBounds(map) && c.DistanceTo(center) >= excludeRadius && InAngle(c) && GenSight.LineOfSight(center, c, map)).ToList();
             GenSpawn.Spawn(explosion, center, map);
-            var hit = new List<Thing>();
-            foreach (var c in GenRadial.RadialCellsAround(center, radius, true))
-            {
-                if (c.InBounds(map) && c.DistanceTo(center) >= excludeRadius && GenSight.LineOfSight(center, c, map)) damType.Worker.ExplosionAffectCell(explosion, c, hit, ignoredThings, doVisualEffects);
-            }
-            explosion.Destroy();
+        }
+
+        private static bool InRange(FloatRange range, float angle)
+        {
+            for (float a = angle - 720f; a <= angle + 720f; a += 360f)
+                if (a >= range.min && a <= range.max) return true;
+            return false;
         }
     }
 

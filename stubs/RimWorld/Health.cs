@@ -33,6 +33,7 @@ namespace Verse
             hediff.pawn = pawn;
             if (hediffSet.hediffs.Any(h => h.TryMergeWith(hediff))) return;
             hediffSet.hediffs.Add(hediff);
+            result?.hediffs.Add(hediff);
             hediff.PostAdd(dinfo);
         }
 

@@ -22,7 +22,7 @@ namespace Verse
     public partial class Thing
     {
         public IThingHolder holdingOwner;
-        public IThingHolder ParentHolder => holdingOwner;
+        public IThingHolder ParentHolder => holdingOwner ?? (Spawned ? Map : null);
     }
 
     public partial class Pawn_EquipmentTracker : IThingHolder { }

@@ -61,7 +61,7 @@ namespace RimWorld
     [DefOf]
     public static partial class ThoughtDefOf
     {
-        public static ThoughtDef WitnessedDeathAlly, ColonistDowned;
+        public static ThoughtDef WitnessedDeathAlly, WitnessedDeathNonAlly, WitnessedDeathFamily, ColonistDowned;
     }
 
     public enum PawnDiedOrDownedThoughtsKind { Died, Downed }
@@ -96,21 +96,27 @@ namespace RimWorld
             foreach (var t in thoughts) t.addTo.needs?.mood?.thoughts.memories.TryGainMemory(t.thought, t.otherPawn);
         }
 
-        // Each humanlike of the victim's faction who saw it gets a thought. The witness is local 4, and
-        // Witnessed is followed by the brfalse that skips the unseen (the shape the game's method has).
+        // Every humanlike who saw it gets a thought: kin and allies always, others unless hostile to the victim's
+        // faction; a downing only moves allies. The witness is local 4, and Witnessed is followed by the brfalse
+        // that skips the unseen (the shape the game's method has).
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void AppendThoughts_ForHumanlike(Pawn victim, DamageInfo? dinfo, PawnDiedOrDownedThoughtsKind thoughtsKind, List<IndividualThoughtToAdd> outIndividualThoughts)
         {
             List<Pawn> pawns = victim.Map.listerThings.AllThings.OfType<Pawn>().ToList();
-            ThoughtDef thought = thoughtsKind == PawnDiedOrDownedThoughtsKind.Died ? ThoughtDefOf.WitnessedDeathAlly : ThoughtDefOf.ColonistDowned;
+            bool died = thoughtsKind == PawnDiedOrDownedThoughtsKind.Died;
             Faction faction = victim.Faction;
             int i = 0;
             Pawn witness = null;
             while (i < pawns.Count)
             {
                 witness = pawns[i++];
-                bool gains = !ThoughtUtility.Witnessed(witness, victim) ? false : witness != victim && witness.RaceProps.Humanlike && witness.Faction == faction;
-                if (gains) outIndividualThoughts.Add(new IndividualThoughtToAdd(thought, witness, victim));
+                ThoughtDef thought = !ThoughtUtility.Witnessed(witness, victim) ? null
+                    : witness == victim || witness.Dead || witness.needs?.mood == null || !witness.RaceProps.Humanlike ? null
+                    : !died ? (witness.Faction == faction ? ThoughtDefOf.ColonistDowned : null)
+                    : witness.GetRelations(victim).Any() ? ThoughtDefOf.WitnessedDeathFamily
+                    : witness.Faction == faction ? ThoughtDefOf.WitnessedDeathAlly
+                    : witness.Faction != null && witness.Faction.HostileTo(faction) ? null : ThoughtDefOf.WitnessedDeathNonAlly;
+                if (thought != null) outIndividualThoughts.Add(new IndividualThoughtToAdd(thought, witness, victim));
             }
         }
     }

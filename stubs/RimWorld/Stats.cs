@@ -57,8 +57,10 @@ namespace RimWorld
             return val;
         }
 
+        // The base value, plus a pawn's hediff stage offsets.
         public virtual float GetValueUnfinalized(StatRequest req, bool applyPostProcess = true) =>
-            req.Def?.statBases?.FirstOrDefault(m => m.stat == stat)?.value ?? stat.defaultBaseValue;
+            (req.Def?.statBases?.FirstOrDefault(m => m.stat == stat)?.value ?? stat.defaultBaseValue)
+            + ((req.Thing as Pawn)?.health?.hediffSet.hediffs.Sum(h => h.CurStage?.statOffsets?.Where(m => m.stat == stat).Sum(m => m.value) ?? 0f) ?? 0f);
 
         public virtual void FinalizeValue(StatRequest req, ref float val, bool applyPostProcess)
         {

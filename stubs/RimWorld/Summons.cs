@@ -6,6 +6,7 @@ using RimWorld;
 using RimWorld.Planet;
 using UnityEngine;
 using Verse.AI;
+using Verse.AI.Group;
 
 namespace Verse
 {
@@ -27,6 +28,44 @@ namespace Verse
         public bool ThingDestroyed => thingInt != null && thingInt.Destroyed;
     }
 
+    public partial class Pawn
+    {
+        // A pawn that changes faction leaves its lord.
+        public override void SetFaction(Faction newFaction, Pawn recruiter = null)
+        {
+            this.GetLord()?.ownedPawns.Remove(this);
+            base.SetFaction(newFaction, recruiter);
+        }
+    }
+
+    public static partial class GenAdj
+    {
+        public static IEnumerable<IntVec3> CellsAdjacent8WayAndInside(this Thing thing) => GenRadial.RadialCellsAround(thing.Position, 1.5f, true);
+    }
+
+    public static partial class Gen
+    {
+        public static IEnumerable<T> YieldSingle<T>(this T val) { yield return val; }
+    }
+
+    public partial class DamageWorker
+    {
+        public partial class DamageResult
+        {
+            public List<Hediff> hediffs = new List<Hediff>();
+        }
+    }
+
+    public partial class HediffStage
+    {
+        public List<StatModifier> statOffsets;
+    }
+
+    public partial class HediffSet
+    {
+        public BodyPartRecord GetBrain() => GetNotMissingParts().FirstOrDefault(p => p.def.defName == "Brain");
+    }
+
     public static partial class Find
     {
         public static WorldTargeter WorldTargeter => Current.Game.worldTargeter;
@@ -35,6 +74,20 @@ namespace Verse
     public partial class Game
     {
         public WorldTargeter worldTargeter = new WorldTargeter();
+    }
+}
+
+namespace Verse.Sound
+{
+    public partial struct SoundInfo
+    {
+        public static implicit operator SoundInfo(Thing t) => InMap(t);
+    }
+
+    public static partial class SoundStarter
+    {
+        public static void PlayOneShot(this SoundDef soundDef, SoundInfo info) { }
+        public static void PlayOneShotOnCamera(this SoundDef soundDef, Map onlyThisMap = null) { }
     }
 }
 
@@ -66,7 +119,31 @@ namespace Verse.AI.Group
 
 namespace RimWorld
 {
+    using Verse;
     using Verse.AI.Group;
+
+    public partial class HediffCompProperties_GetsPermanent : HediffCompProperties
+    {
+        public HediffCompProperties_GetsPermanent() { compClass = typeof(HediffComp_GetsPermanent); }
+    }
+
+    public partial class HediffComp_GetsPermanent : HediffComp
+    {
+        public bool isPermanent;
+        public bool IsPermanent { get => isPermanent; set => isPermanent = value; }
+        public override void CompExposeData() => Scribe_Values.Look(ref isPermanent, "isPermanent");
+    }
+
+    public static partial class HediffDefOf
+    {
+        public static HediffDef ToxicBuildup;
+    }
+
+    [DefOf]
+    public static partial class PawnKindDefOf
+    {
+        public static PawnKindDef Thrumbo, Megaspider, Spelopede;
+    }
 
     public partial class AssignedMech
     {
@@ -113,6 +190,8 @@ namespace RimWorld
 
 namespace RimWorld.Planet
 {
+    using Verse;
+
     public partial class MapParent : WorldObject
     {
         public Map map;

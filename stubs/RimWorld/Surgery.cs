@@ -11,7 +11,6 @@ namespace Verse
         public Type workerClass = typeof(RecipeWorker);
         public Type ingredientValueGetterClass;
         public HediffDef addsHediff;
-        public List<BodyPartDef> appliedOnFixedBodyParts = new List<BodyPartDef>();
         public List<IngredientCount> ingredients = new List<IngredientCount>();
         public float surgerySuccessChanceFactor = 1f;
         private RecipeWorker workerInt;

@@ -12,6 +12,8 @@ namespace TaranMagicFramework
 
         public static bool HasActiveAbility(this Pawn pawn, AbilityDef def) => pawn.GetAbility(def)?.Active == true;
 
+        public static void AdjustSeverity(this Pawn pawn, HediffDef hediffDef, float amount) => HealthUtility.AdjustSeverity(pawn, hediffDef, amount);
+
         public static IEnumerable<AbilityClass> GetUnlockedAbilityClasses(this Pawn pawn) =>
             pawn?.GetComp<CompAbilities>()?.abilityClasses.Values.Where(c => c.Unlocked).ToList() ?? new List<AbilityClass>();
 
@@ -57,12 +59,7 @@ namespace TaranMagicFramework
     public partial class Stance_Ability : Stance_Busy
     {
         public Ability ability;
+        // Held until the ability's End releases it (or its ticks run out).
         public Stance_Ability(Ability ability, int ticks, LocalTargetInfo focusTarg) : base(ticks, focusTarg, null) { this.ability = ability; }
-
-        public override void StanceTick()
-        {
-            if (ability?.Active != true) Expire();
-            else base.StanceTick();
-        }
     }
 }

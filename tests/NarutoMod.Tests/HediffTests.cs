@@ -11,17 +11,18 @@ namespace NarutoMod.Tests
     public class HediffTests
     {
         static T Def<T>(string name) where T : Def => DefDatabase<T>.GetNamed(name);
-        static Thing Put(string def, Pawn near, int dx = 3) => GenSpawn.Spawn(Def<ThingDef>(def), near.Position + new IntVec3(dx, 0, 2), near.Map);
+        static Thing Put(string def, Pawn near) => GenSpawn.Spawn(Def<ThingDef>(def), near.Position + new IntVec3(3, 0, 2), near.Map);
         static List<FloatMenuOption> RightClick(Thing thing, Pawn pawn) => FloatMenuMakerMap.ChoicesAtFor(thing.DrawPos, pawn);
         static BodyPartRecord Eye(Pawn pawn) => pawn.RaceProps.body.AllParts.First(p => p.def.defName == "Eye");
         static bool Has(Pawn pawn, HediffDef def, BodyPartRecord part) => pawn.health.hediffSet.hediffs.Any(h => h.def == def && h.Part == part);
-        static void Operate(string recipe, Pawn patient, Pawn surgeon = null) =>
-            Def<RecipeDef>(recipe).Worker.ApplyOnPawn(patient, Eye(patient), surgeon ?? Game.Colonist(1), new List<Thing>(), null);
+        static void Operate(string recipe, Pawn patient) =>
+            Def<RecipeDef>(recipe).Worker.ApplyOnPawn(patient, Eye(patient), Game.Colonist(1), new List<Thing>(), null);
 
-        static Pawn Toad()
+        static Pawn Toad(int melee = 0)
         {
             var toad = PawnGenerator.GeneratePawn(WN_DefOf.WN_Gamabunta, Faction.OfPlayer);
             toad.skills = new Pawn_SkillTracker(toad); // the tracker H-DynComps gives CompSkills pawns
+            toad.skills.GetSkill(SkillDefOf.Melee).Level = melee;
             GenSpawn.Spawn(toad, new IntVec3(30, 0, 30), Find.CurrentMap);
             return toad;
         }
@@ -30,15 +31,16 @@ namespace NarutoMod.Tests
         public void J_BugAttackHediff_bites_6_cut_on_the_first_tick_and_every_120()
         {
             Game.NewGame();
-            Rand.Seed = 3;
             var pawn = Game.Colonist();
             pawn.health.AddHediff(WN_DefOf.WN_BugAttack);
             float Cut() => pawn.health.hediffSet.hediffs.OfType<Hediff_Injury>().Sum(h => h.Severity);
+            Rand.PushState(3); // parts hit apart, none lost
             GameHost.Tick(1);
             Assert.Equal(6f, Cut());
             GameHost.Tick(119);
             Assert.Equal(6f, Cut());
             GameHost.Tick(1);
+            Rand.PopState();
             Assert.Equal(12f, Cut());
         }
 
@@ -87,7 +89,7 @@ namespace NarutoMod.Tests
         public void J_CompSkills_sets_the_configured_levels()
         {
             Game.NewGame();
-            Assert.Equal(15, Toad().skills.GetSkill(SkillDefOf.Melee).Level);
+            Assert.Equal(15, Toad(melee: 3).skills.GetSkill(SkillDefOf.Melee).Level);
         }
 
         [Fact]
@@ -139,6 +141,17 @@ namespace NarutoMod.Tests
         }
 
         [Fact]
+        public void J_ReadScroll_a_scroll_being_read_is_reserved_for_its_reader()
+        {
+            Game.NewGame();
+            var scroll = Put("WN_GenjutsuScroll", Game.Colonist(0));
+            RightClick(scroll, Game.Colonist(0))[0].action();
+            RightClick(scroll, Game.Colonist(1))[0].action();
+            Assert.Null(Game.Colonist(1).CurJob);
+            Assert.NotNull(Game.Colonist(0).CurJob);
+        }
+
+        [Fact]
         public void J_ReadChakraPaper_carries_the_paper_and_unlocks_one_nature_tree()
         {
             Game.NewGame();
@@ -157,11 +170,10 @@ namespace NarutoMod.Tests
         [Fact]
         public void J_InstallSharingan_is_refused_with_a_tomoe_and_only_restores_a_gene_carriers_eye()
         {
-            var map = Game.NewGame();
-            var recipe = Def<RecipeDef>("WN_InstallFalseSharingan");
+            Game.NewGame();
             var prisoner = Game.Spawn(new IntVec3(20, 0, 20), hostile: true);
             prisoner.health.AddHediff(WN_DefOf.WN_FalseSharingan, Eye(prisoner));
-            Assert.Equal("Already has the Sharingan.", recipe.Worker.AvailableReport(prisoner).Reason);
+            Assert.Equal("Already has the Sharingan.", Def<RecipeDef>("WN_InstallFalseSharingan").Worker.AvailableReport(prisoner).Reason);
             prisoner.genes.AddGene(WN_DefOf.WN_Sharingan, false);
             Operate("WN_InstallFalseSharingan", prisoner);
             Assert.False(Has(prisoner, WN_DefOf.WN_FalseSharingan, Eye(prisoner)));

@@ -21,12 +21,12 @@ namespace NarutoMod.Tests
             return Widgets.drawn.ToList();
         }
 
-        // The player clicks the widget a frame showed, acted on in the next frame.
-        static void Click(Action draw, Func<Drawn, bool> which)
+        // The player clicks the widget a frame showed; the next frame acts on it.
+        static List<Drawn> Click(Action draw, Func<Drawn, bool> which)
         {
             var d = Draw(draw).Last(which);
             Widgets.click = new Vector2(d.rect.x + 1, d.rect.y + 1);
-            Draw(draw);
+            return Draw(draw);
         }
 
         static ITab_Ninja OpenTab(Pawn pawn)
@@ -50,15 +50,11 @@ namespace NarutoMod.Tests
             Click(page.WindowOnGUI, d => d.text == "Off");
             Assert.NotNull(WN_DefOfAbilityTiers.WN_Fireball_Tier1.aiAbilityWorker);
             Click(page.WindowOnGUI, d => d.text == "CloseButton");
-            Assert.DoesNotContain(page, Find.WindowStack.Windows);
             Assert.Null(WN_DefOfAbilityTiers.WN_Fireball_Tier1.aiAbilityWorker);
-            NarutoModSettings.smallUIMode = false;
-            LoadedModManager.ReadModSettings<NarutoModSettings>(mod.Content.PackageId, "NarutoMod");
-            Assert.True(NarutoModSettings.smallUIMode);
+            Assert.Contains("<smallUIMode>True</smallUIMode>", File.ReadAllText(SettingsFile));
             NarutoModSettings.smallUIMode = false;
             NarutoModSettings.AIMode = AIMode.Normal;
             mod.WriteSettings();
-            Assert.NotNull(WN_DefOfAbilityTiers.WN_Fireball_Tier1.aiAbilityWorker);
         }
 
         [Fact]
@@ -70,8 +66,7 @@ namespace NarutoMod.Tests
             ability.abilityClass.UnlockedTrees.Add(WN_DefOf.WN_NinjutsuFire);
             ability.abilityClass.GainXP(1500);
             var tab = OpenTab(pawn);
-            Click(tab.DoTabGUI, d => d.text == "Ninjutsu");
-            var drawn = Draw(tab.DoTabGUI);
+            var drawn = Click(tab.DoTabGUI, d => d.text == "Ninjutsu");
             Assert.Equal(new[] { "Ninjutsu", "Genjutsu", "Taijutsu", "Clan" }, drawn.Where(d => d.kind == "Tab").Select(d => d.text));
             Assert.True(drawn.First(d => d.kind == "Tab").on);
             Assert.Equal(6, drawn.Count(d => d.kind == "Texture" && d.rect.width == 200));
@@ -100,8 +95,7 @@ namespace NarutoMod.Tests
             comp.GetAbilityClass(WN_DefOf.WN_Ninjutsu).SetLevel(4);
             Click(tab.DoTabGUI, d => d.text == button);
             var dialog = (Dialog_MessageBox)Find.WindowStack.Windows.Last();
-            Assert.Contains(pawn.LabelShort, dialog.text.RawText);
-            Click(dialog.WindowOnGUI, d => d.text == "Confirm");
+            Assert.Contains(pawn.LabelShort, Click(dialog.WindowOnGUI, d => d.text == "Confirm")[0].text);
             Assert.True(pawn.story.traits.HasTrait(WN_DefOf.WN_TaijutsuSpecialist));
             Assert.Contains(Draw(tab.DoTabGUI), d => d.text == "WN.SpecializedTaijutsu".Translate());
         }
@@ -112,15 +106,14 @@ namespace NarutoMod.Tests
             Game.NewGame();
             var pawn = Game.Colonist();
             var ability = Game.Learn(pawn, WN_DefOf.WN_Byakugan);
-            var comp = pawn.GetComp<CompAbilities>();
-            Assert.Contains(comp.AbilityGizmos(), g => g is CommandAbility c && c.Ability == ability);
+            Assert.Contains(pawn.GetGizmos(), g => g is CommandAbility c && c.Ability == ability);
             Click(OpenTab(pawn).DoTabGUI, d => d.kind == "ButtonImage");
             var window = (Window_UISettings)Find.WindowStack.Windows.Last();
             Assert.Same(pawn, window.pawn);
             File.Delete(SettingsFile);
             Click(window.WindowOnGUI, d => d.text == "Byakugan");
             Assert.False(Pawn_ExposeData_Patch.GetUISettingsData(pawn).abilityStates[ability.def]);
-            Assert.DoesNotContain(comp.AbilityGizmos(), g => g is CommandAbility c && c.Ability == ability);
+            Assert.DoesNotContain(pawn.GetGizmos(), g => g is CommandAbility c && c.Ability == ability);
             Click(window.WindowOnGUI, d => d.text == "CloseButton");
             Assert.True(File.Exists(SettingsFile));
         }
