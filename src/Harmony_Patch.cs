@@ -134,13 +134,13 @@ namespace NarutoMod
     {
         /// <summary>
         /// When a Taijutsu class is initialised, it takes the pawn's current Melee level. A pawn
-        /// with no Melee record gets level 0.
+        /// with no skills or no Melee record gets level 0.
         /// </summary>
         public static void Postfix(AbilityClass __instance)
         {
             if (__instance.def == WN_DefOf.WN_Taijutsu)
             {
-                int level = __instance.pawn.skills.GetSkill(SkillDefOf.Melee)?.Level ?? 0;
+                int level = __instance.pawn.skills?.GetSkill(SkillDefOf.Melee)?.Level ?? 0;
                 if (__instance.level != level)
                     __instance.SetLevel(level);
             }

@@ -294,7 +294,7 @@ namespace NarutoMod
         }
 
         /// <summary>
-        /// Sets each listed tier's AI worker from the current difficulty. None clears both lists,
+        /// Sets each listed tier's AI worker from the current difficulty. Off clears both lists,
         /// Normal clears the hard tiers and restores the normal ones, Hard restores both. Because
         /// it restores from savedAIWorkers instead of relying on current values, it can be called
         /// again after a mode that cleared workers. Every restored tier must have had a worker at
@@ -864,7 +864,7 @@ namespace NarutoMod
         public static Dictionary<AbilityTierDef, Type> savedAIWorkers = new Dictionary<AbilityTierDef, Type>();
 
         /// <summary>
-        /// Tiers whose AI workers are kept in Normal and Hard modes and cleared in None.
+        /// Tiers whose AI workers are kept in Normal and Hard modes and cleared in Off.
         /// </summary>
         public static List<AbilityTierDef> normalMode = new List<AbilityTierDef>
         {

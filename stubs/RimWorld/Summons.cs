@@ -170,13 +170,8 @@ namespace RimWorld
 
     public partial class LordJob_AssistColony : LordJob
     {
-        public Faction faction;
         public IntVec3 fallbackLocation;
-        public LordJob_AssistColony(Faction faction, IntVec3 fallbackLocation)
-        {
-            this.faction = faction;
-            this.fallbackLocation = fallbackLocation;
-        }
+        public LordJob_AssistColony(Faction faction, IntVec3 fallbackLocation) { this.fallbackLocation = fallbackLocation; }
         public override StateGraph CreateGraph() => new StateGraph();
     }
 
@@ -214,7 +209,6 @@ namespace RimWorld.Planet
     public partial class WorldTargeter
     {
         public Func<GlobalTargetInfo, bool> action, canSelectTarget;
-        public bool IsTargeting => action != null;
 
         public void BeginTargeting(Func<GlobalTargetInfo, bool> action, bool canTargetTiles, Texture2D mouseAttachment = null, bool closeWorldTabWhenFinished = false, Action onUpdate = null, Func<GlobalTargetInfo, string> extraLabelGetter = null, Func<GlobalTargetInfo, bool> canSelectTarget = null)
         {

@@ -73,11 +73,11 @@ namespace NarutoMod.Tests
         }
 
         // The level thought's stage (null: none) at class levels 5, 6, 14 and 15, and at 15 with the class locked.
-        static int?[] LevelThought(AbilityClassDef def, string thought)
+        static int?[] LevelThought(string def, string thought)
         {
             Game.NewGame();
             var pawn = Game.Colonist();
-            var abilityClass = pawn.GetComp<CompAbilities>().GetAbilityClass(def);
+            var abilityClass = pawn.GetComp<CompAbilities>().GetAbilityClass(DefDatabase<AbilityClassDef>.GetNamed(def));
             abilityClass.Unlocked = true;
             int? Stage()
             {
@@ -93,15 +93,15 @@ namespace NarutoMod.Tests
 
         [Fact]
         public void J_ThoughtGenjutsu_stage_0_from_level_6_and_stage_1_from_15() =>
-            Assert.Equal(new int?[] { null, 0, 0, 1, null }, LevelThought(WN_DefOf.WN_Genjutsu, "WN_GenjutsuLevel"));
+            Assert.Equal(new int?[] { null, 0, 0, 1, null }, LevelThought("WN_Genjutsu", "WN_GenjutsuLevel"));
 
         [Fact]
         public void J_ThoughtNinjutsu_stage_0_from_level_6_and_stage_1_from_15() =>
-            Assert.Equal(new int?[] { null, 0, 0, 1, null }, LevelThought(WN_DefOf.WN_Ninjutsu, "WN_NinjutsuLevel"));
+            Assert.Equal(new int?[] { null, 0, 0, 1, null }, LevelThought("WN_Ninjutsu", "WN_NinjutsuLevel"));
 
         [Fact]
         public void J_ThoughtTaijutsu_stage_0_from_level_6_and_stage_1_from_15() =>
-            Assert.Equal(new int?[] { null, 0, 0, 1, null }, LevelThought(WN_DefOf.WN_Taijutsu, "WN_TaijutsuLevel"));
+            Assert.Equal(new int?[] { null, 0, 0, 1, null }, LevelThought("WN_Taijutsu", "WN_TaijutsuLevel"));
 
         // Ability_Kai is not in the build yet: the hostile casts the plain ability through the tier's worker.
         [Fact]
