@@ -38,6 +38,21 @@ namespace NarutoMod.Tests
             return wall;
         }
 
+        // Casts the genjutsu at the target with the resistance roll fixed: seed 1 draws under 0.6 and lands
+        // against the base resistance 0.3, seed 10 draws over 0.75 and is resisted.
+        static Ability Genjutsu(Pawn pawn, string name, LocalTargetInfo target, bool land = true, int level = 0)
+        {
+            var ability = pawn.GetAbility(Def(name)) ?? Game.Learn(pawn, Def(name), level);
+            Rand.Seed = land ? 1 : 10;
+            Game.Cast(pawn, ability.def, target);
+            return ability;
+        }
+
+        static Pawn Enemy(int x = 20, int z = 20) => Game.Spawn(new IntVec3(x, 0, z), true);
+        static bool Disturbed(Pawn pawn) => pawn.health.hediffSet.HasHediff(WN_DefOf.WN_ChakraNetworkDisturbed);
+        static void Prisoner(Pawn pawn, GuestStatus status = GuestStatus.Prisoner) => pawn.guest.guestStatusInt = status;
+        static string Said => Messages.sent.Last().text;
+
         [Fact]
         public void J_SwordOfKarasuOnHit_adds_18_burn_to_each_melee_hit()
         {
@@ -85,6 +100,156 @@ namespace NarutoMod.Tests
             Rand.Seed = 1;
             Hit(pawn, wall);
             Assert.Equal(WN_DefOf.WN_BlackFire, power.blackFires.Single().def);
+        }
+
+        [Fact]
+        public void J_GenjutsuBase_lands_or_is_resisted_and_refuses_a_disturbed_target()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var a = Enemy();
+            var b = Enemy(22);
+            Genjutsu(pawn, "WN_Hunger", a);
+            Assert.True(Disturbed(a));
+            GameHost.Tick(600);
+            Genjutsu(pawn, "WN_Hunger", b, false);
+            Assert.Equal("WN.ResistedGenjutsu".Translate(b.Named("PAWN")), Said);
+            Assert.False(Disturbed(b));
+            GameHost.Tick(600);
+            Genjutsu(pawn, "WN_Hunger", a);
+            Assert.Equal("WN.CannotCastOnChakraDisturbedNetwork".Translate(a.Named("PAWN")), Said);
+        }
+
+        [Fact]
+        public void J_GenjutsuBase_an_area_cast_rolls_for_everyone_round_the_cell_but_the_disturbed()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var near = Enemy(20, 20);
+            var marked = Enemy(21, 20);
+            var far = Enemy(30, 20);
+            marked.health.AddHediff(WN_DefOf.WN_ChakraNetworkDisturbed);
+            Genjutsu(pawn, "WN_Sleep", new IntVec3(20, 0, 21), true, 1);
+            Assert.Equal(0f, near.needs.rest.CurLevel);
+            Assert.NotEqual(0f, marked.needs.rest.CurLevel);
+            Assert.False(Disturbed(far));
+        }
+
+        [Fact]
+        public void J_Berserk_stops_the_targets_job_and_drives_it_berserk_for_2500_ticks()
+        {
+            Game.NewGame();
+            var enemy = Enemy();
+            enemy.jobs.StartJob(JobMaker.MakeJob(JobDefOf.Wait_Combat));
+            Genjutsu(Game.Colonist(), "WN_Berserk", enemy);
+            Assert.Null(enemy.CurJob);
+            Assert.Equal(MentalStateDefOf.Berserk, enemy.MentalStateDef);
+            Assert.Equal(2500, enemy.MentalState.forceRecoverAfterTicks);
+        }
+
+        [Fact]
+        public void J_Charm_takes_07_resistance_from_a_prisoner_and_leaves_a_memory_of_the_caster()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var enemy = Enemy();
+            Prisoner(enemy);
+            enemy.guest.resistance = 0.5f;
+            Genjutsu(pawn, "WN_Charm", enemy);
+            Assert.Equal(0f, enemy.guest.resistance);
+            Assert.Same(pawn, enemy.needs.mood.thoughts.memories.Memories.Single(m => m.def == WN_DefOf.WN_CharmedMe).otherPawn);
+        }
+
+        [Fact]
+        public void J_Daze_sets_the_target_wandering_until_180_ticks_at_L1()
+        {
+            Game.NewGame();
+            var enemy = Enemy();
+            Genjutsu(Game.Colonist(), "WN_Daze", enemy);
+            Assert.Equal(MentalStateDefOf.Wander_Psychotic, enemy.MentalStateDef);
+            GameHost.Tick(180);
+            Assert.False(enemy.InMentalState);
+        }
+
+        [Fact]
+        public void J_Fear_makes_the_target_flee_at_L1_and_panic_above()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var a = Enemy();
+            var b = Enemy(22);
+            Genjutsu(pawn, "WN_Fear", a);
+            Assert.Equal(WN_DefOf.WN_Flee, a.MentalStateDef);
+            pawn.GetAbility(Def("WN_Fear")).ChangeLevel(1);
+            GameHost.Tick(600);
+            Genjutsu(pawn, "WN_Fear", b);
+            Assert.Equal(MentalStateDefOf.PanicFlee, b.MentalStateDef);
+        }
+
+        [Fact]
+        public void J_Hunger_raises_malnutrition_by_02_at_L1()
+        {
+            Game.NewGame();
+            var enemy = Enemy();
+            Genjutsu(Game.Colonist(), "WN_Hunger", enemy);
+            Assert.Equal(0.2f, enemy.health.hediffSet.GetFirstHediffOfDef(HediffDefOf.Malnutrition).Severity);
+        }
+
+        [Fact]
+        public void J_Sleep_empties_rest_and_forces_the_target_to_lie_down()
+        {
+            Game.NewGame();
+            var enemy = Enemy();
+            Genjutsu(Game.Colonist(), "WN_Sleep", enemy);
+            Assert.Equal(0f, enemy.needs.rest.CurLevel);
+            Assert.Equal(JobDefOf.LayDown, enemy.CurJob.def);
+            Assert.True(enemy.CurJob.startInvoluntarySleep);
+            Assert.Equal(enemy.Position, enemy.CurJob.targetA.Cell);
+            Assert.Equal(TaleDefOf.Exhausted, Find.TaleManager.tales.Last());
+        }
+
+        [Fact]
+        public void J_Torture_breaks_a_prisoners_will_and_marks_it_tortured()
+        {
+            Game.NewGame();
+            var enemy = Enemy();
+            Prisoner(enemy);
+            enemy.guest.will = 0.05f;
+            Genjutsu(Game.Colonist(), "WN_Torture", enemy);
+            Assert.Equal(0f, enemy.guest.will);
+            Assert.Contains(enemy.needs.mood.thoughts.memories.Memories, m => m.def == WN_DefOf.WN_Tortured);
+        }
+
+        [Fact]
+        public void J_Kai_can_end_the_casters_own_mental_state_and_always_disturbs_it()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            Game.Learn(pawn, Def("WN_Kai"));
+            pawn.mindState.mentalStateHandler.TryStartMentalState(MentalStateDefOf.Berserk);
+            Rand.Seed = 1;
+            Game.Cast(pawn, Def("WN_Kai"));
+            Assert.False(pawn.InMentalState);
+            Assert.Equal("WN.KaiUse".Translate(pawn.Named("PAWN")), Said);
+            Assert.True(Disturbed(pawn));
+        }
+
+        [Fact]
+        public void J_SharinganGenjutsu_puts_hostiles_in_the_area_in_a_6_second_coma()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            pawn.genes.AddGene(WN_DefOf.WN_Sharingan, false);
+            On(pawn, "WN_SharinganTomoe");
+            var near = Enemy(20, 20);
+            var seer = Enemy(22, 20);
+            On(seer, "WN_SharinganTomoe");
+            var ally = Game.Spawn(new IntVec3(21, 0, 21));
+            Genjutsu(pawn, "WN_SharinganGenjutsu", new IntVec3(21, 0, 20), false);
+            Assert.False(Disturbed(near));
+            Assert.Equal("WN.ResistedGenjutsu".Translate(near.Named("PAWN")), Said);
+            Assert.Equal(360, seer.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Coma).TryGetComp<HediffComp_Disappears>().ticksToDisappear);
+            Assert.False(Disturbed(ally));
         }
     }
 }

@@ -11,12 +11,6 @@ namespace NarutoMod.Tests
 {
     public class PatchTests
     {
-        public PatchTests() // TEMP until the defs name the classes
-        {
-            Game.Start();
-            WN_DefOf.WN_ShadowClone.hediffClass = typeof(Hediff_ShadowClone);
-            WN_DefOf.WN_MeleeWeapon_ChakraBlade.modExtensions = new System.Collections.Generic.List<DefModExtension> { new ChakraRequirementExtension { requiresChakra = true } };
-        }
         static Pawn Col(int i = 0) => Game.Colonist(i);
         static Ability On(Pawn pawn, AbilityDef def, int level = 0)
         {
