@@ -161,12 +161,6 @@ namespace RimWorld
 
     public partial class TraderKindDef : Def { }
 
-    public partial struct ThingSetMakerParams
-    {
-        public Faction makingFaction;
-        public TraderKindDef traderDef;
-    }
-
     // The trader kind's own stock is not stood in for: the list starts empty.
     public partial class ThingSetMaker_TraderStock : ThingSetMaker
     {

@@ -20,6 +20,8 @@ namespace RimWorld
     {
         public IntRange? countRange;
         public ThingFilter filter;
+        public Faction makingFaction;
+        public TraderKindDef traderDef;
     }
 
     public partial class ThingFilter

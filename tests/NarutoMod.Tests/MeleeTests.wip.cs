@@ -53,6 +53,16 @@ namespace NarutoMod.Tests
         static void Prisoner(Pawn pawn, GuestStatus status = GuestStatus.Prisoner) => pawn.guest.guestStatusInt = status;
         static string Said => Messages.sent.Last().text;
 
+        static Pawn Foe(Pawn pawn) => Game.Spawn(pawn.Position + new IntVec3(1, 0, 0), true);
+        static bool Hurt(Pawn pawn) => pawn.Dead || pawn.health.hediffSet.hediffs.Any(h => h is Hediff_Injury || h is Hediff_MissingPart);
+
+        // Clicks the toggle of the nth gate (1-based) among those the gates offer.
+        static void Gate(Pawn pawn, Ability gates, int n)
+        {
+            pawn.drafter.Drafted = true;
+            pawn.GetGizmos().OfType<Command_ToggleAbility>().Where(c => c.Ability == gates).ElementAt(n - 1).ProcessInput(null);
+        }
+
         [Fact]
         public void J_SwordOfKarasuOnHit_adds_18_burn_to_each_melee_hit()
         {
@@ -243,13 +253,207 @@ namespace NarutoMod.Tests
             On(pawn, "WN_SharinganTomoe");
             var near = Enemy(20, 20);
             var seer = Enemy(22, 20);
-            On(seer, "WN_SharinganTomoe");
+            seer.genes.AddGene(WN_DefOf.WN_Sharingan, false);
+            Game.Learn(seer, WN_DefOf.WN_SharinganTomoe).DoCast(seer);
             var ally = Game.Spawn(new IntVec3(21, 0, 21));
             Genjutsu(pawn, "WN_SharinganGenjutsu", new IntVec3(21, 0, 20), false);
             Assert.False(Disturbed(near));
             Assert.Equal("WN.ResistedGenjutsu".Translate(near.Named("PAWN")), Said);
             Assert.Equal(360, seer.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Coma).TryGetComp<HediffComp_Disappears>().ticksToDisappear);
             Assert.False(Disturbed(ally));
+        }
+
+        [Fact]
+        public void J_EightGates_offers_a_toggle_per_unlocked_gate_and_the_third_tends_wounds()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var gates = Game.Learn(pawn, Def("WN_EightInnerGates"));
+            gates.abilityClass.level = 6;
+            pawn.TakeDamage(new DamageInfo(DamageDefOf.Cut, 5f, 0f, -1f, null, pawn.RaceProps.body.corePart));
+            pawn.drafter.Drafted = true;
+            var toggles = pawn.GetGizmos().OfType<Command_ToggleAbility>().Where(c => c.Ability == gates).ToList();
+            Assert.Equal(new[] { "gate of opening", "gate of healing", "gate of life" }, toggles.Select(t => (string)t.defaultLabel));
+            toggles[2].ProcessInput(null);
+            Assert.True(gates.Active);
+            Assert.Equal(3, gates.LevelHumanReadable);
+            var tend = pawn.health.hediffSet.GetFirstHediff<Hediff_Injury>().TryGetComp<HediffComp_TendDuration>();
+            Assert.Equal(0.75f, tend.totalTendQuality);
+            Assert.EndsWith("75%", MoteMaker.texts.Last());
+        }
+
+        [Fact]
+        public void J_GatesStrain_closing_gate_4_below_class_level_15_strains_a_day_gate_6_at_18_five_days()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var gates = Game.Learn(pawn, Def("WN_EightInnerGates"));
+            gates.abilityClass.level = 14;
+            Gate(pawn, gates, 4);
+            Game.Cast(pawn, gates.def);
+            Assert.False(gates.Active);
+            Assert.Equal(60000, pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_GatesStrain).TryGetComp<HediffComp_Disappears>().ticksToDisappear);
+            gates.abilityClass.level = 18;
+            GameHost.Tick(600);
+            Gate(pawn, gates, 6);
+            Game.Cast(pawn, gates.def);
+            Assert.Equal(300000, pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_ExtremeGatesStrain).TryGetComp<HediffComp_Disappears>().ticksToDisappear);
+        }
+
+        [Fact]
+        public void J_MorningPeacock_shows_only_with_gate_6_open_and_adds_7_burn_to_hits()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var gates = Game.Learn(pawn, Def("WN_EightInnerGates"));
+            var peacock = Game.Learn(pawn, Def("WN_MorningPeacock"));
+            Assert.Null(Game.Cast(pawn, peacock.def));
+            gates.abilityClass.level = 15;
+            Gate(pawn, gates, 6);
+            Game.Cast(pawn, peacock.def);
+            var wall = Wall(pawn.Position + new IntVec3(1, 0, 0));
+            Hit(pawn, wall);
+            Assert.Equal(100 - 1 - 7, wall.HitPoints);
+            Assert.Same(wall, Motes(WN_DefOf.WN_MorningPeacockAnimation).Single().attachedTo);
+        }
+
+        [Fact]
+        public void J_DynamicEntry_lands_on_the_cell_and_strikes_everything_around_for_20()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var wall = Wall(new IntVec3(21, 0, 20));
+            var far = Wall(new IntVec3(25, 0, 20));
+            Game.Cast(pawn, Game.Learn(pawn, Def("WN_DynamicEntry")).def, new IntVec3(20, 0, 20));
+            Assert.Equal(new IntVec3(20, 0, 20), pawn.Position);
+            Assert.Equal(80, wall.HitPoints);
+            Assert.Equal(100, far.HitPoints);
+            Assert.Same(wall, Motes(DefDatabase<AnimationDef>.GetNamed("WN_ImpactAnimation")).Single().attachedTo);
+        }
+
+        [Fact]
+        public void J_LeafWhirlwind_knocks_back_stuns_and_strikes_adjacent_pawns()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var enemy = Foe(pawn);
+            Game.Cast(pawn, Game.Learn(pawn, Def("WN_LeafWhirlwind")).def);
+            Assert.True(enemy.Position.DistanceTo(pawn.Position) >= 2f);
+            Assert.Equal(240, enemy.stances.stunner.StunTicksLeft);
+            Assert.True(Hurt(enemy));
+            Assert.Equal(pawn.Position + pawn.Rotation.FacingCell, Motes(DefDatabase<AnimationDef>.GetNamed("WN_RazorWind")).Single().Position);
+        }
+
+        [Fact]
+        public void J_ComboVerb_each_swing_of_the_combo_plays_the_next_impact_tier()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var enemy = Foe(pawn);
+            Game.Cast(pawn, Game.Learn(pawn, Def("WN_Combo")).def, enemy);
+            GameHost.Tick(1);
+            Assert.Same(enemy, Motes(WN_DefOf.WN_ImpactAnimation_TierI).Single().attachedTo);
+            GameHost.Tick(120);
+            Assert.Same(enemy, Motes(WN_DefOf.WN_ImpactAnimation_TierII).Single().attachedTo);
+            Assert.True(Hurt(enemy));
+        }
+
+        [Fact]
+        public void J_DisarmVerb_a_kick_makes_the_target_drop_its_weapon()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var enemy = Foe(pawn);
+            var weapon = (ThingWithComps)ThingMaker.MakeThing(WN_DefOf.WN_ExecutionerBlade);
+            enemy.equipment.AddEquipment(weapon);
+            Game.Cast(pawn, Game.Learn(pawn, Def("WN_Kick")).def, enemy);
+            GameHost.Tick(1);
+            Assert.Null(enemy.equipment.Primary);
+            Assert.Equal(enemy.Position, weapon.Position);
+            Assert.True(weapon.Spawned && Hurt(enemy));
+        }
+
+        [Fact]
+        public void J_ChakraBlade_lasts_while_the_blade_is_carried_openly()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var blade = Game.Learn(pawn, Def("WN_ChakraBladeAbility"));
+            Game.Cast(pawn, blade.def);
+            GameHost.Tick(1);
+            Assert.True(blade.Active);
+            pawn.drafter.Drafted = false;
+            GameHost.Tick(1);
+            Assert.False(blade.Active);
+        }
+
+        [Fact]
+        public void J_LightningBladeOnHit_cuts_and_burns_the_torso_stuns_both_and_ends()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var blade = On(pawn, "WN_LightningBlade");
+            var enemy = Foe(pawn);
+            Hit(pawn, enemy);
+            Assert.Equal(new[] { 19f, 14f }, Wounds(enemy, enemy.RaceProps.body.corePart).Where(w => w > 1f));
+            Assert.Equal(60, enemy.stances.stunner.StunTicksLeft);
+            Assert.Equal(180, pawn.stances.stunner.StunTicksLeft);
+            Assert.False(blade.Active);
+        }
+
+        [Fact]
+        public void J_RasenganOnHit_knocks_the_victim_6_back_with_54_blunt_and_ends()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var rasengan = On(pawn, "WN_Rasengan");
+            var enemy = Foe(pawn);
+            Hit(pawn, enemy);
+            Assert.True(enemy.Position.DistanceTo(pawn.Position) >= 6f);
+            Assert.True(Hurt(enemy));
+            Assert.False(rasengan.Active);
+        }
+
+        [Fact]
+        public void J_ChakraLeechOnHit_drains_5_to_15_chakra_from_the_victim_to_the_attacker()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var leech = On(pawn, "WN_ChakraLeech");
+            var enemy = Foe(pawn);
+            var chakra = Game.Learn(enemy, Def("WN_Kai")).abilityResource;
+            Hit(pawn, enemy);
+            Assert.InRange(chakra.energy, 85f, 95f);
+            Assert.Equal(80f + 100f - chakra.energy, leech.abilityResource.energy, 3);
+        }
+
+        [Fact]
+        public void J_KubikiribochoOnHit_mends_4_on_worn_apparel_and_the_executioner_blade()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            On(pawn, "WN_Kubikiribocho");
+            var parka = (Apparel)ThingMaker.MakeThing(ThingDefOf.Apparel_Parka);
+            var blade = (ThingWithComps)ThingMaker.MakeThing(WN_DefOf.WN_ExecutionerBlade);
+            pawn.apparel.Wear(parka);
+            pawn.equipment.AddEquipment(blade);
+            parka.HitPoints = blade.HitPoints = 90;
+            Hit(pawn, Foe(pawn));
+            Assert.Equal(94, parka.HitPoints);
+            Assert.Equal(94, blade.HitPoints);
+        }
+
+        [Fact]
+        public void J_GentleFist_a_hit_costs_4_to_8_chakra_and_plays_the_palm_on_the_victim()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var fist = On(pawn, "WN_GentleFist");
+            var enemy = Foe(pawn);
+            Game.Learn(enemy, Def("WN_Kai"));
+            Hit(pawn, enemy);
+            Assert.InRange(fist.abilityResource.energy, 72f, 76f);
+            Assert.Same(enemy, Motes(WN_DefOf.WN_GentleFistHit).Single().attachedTo);
         }
     }
 }

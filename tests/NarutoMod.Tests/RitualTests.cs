@@ -197,6 +197,24 @@ namespace NarutoMod.Tests
             Assert.True(parms.forced && parms.target == map && parms.faction.def == pirate && parms.points == 335f);
         }
 
+        [Fact]
+        public void J_LentColonistXP_returning_colonists_gain_the_quests_xp_in_unlocked_classes()
+        {
+            var map = Game.NewGame();
+            var pawn = Game.Colonist(1);
+            var comp = pawn.GetComp<CompAbilities>();
+            comp.GetAbilityClass(WN_DefOf.WN_Ninjutsu).Unlocked = true;
+            pawn.DeSpawn();
+            var quest = new Quest();
+            Find.QuestManager.Add(quest);
+            quest.AddPart(new QuestPart_GiveExperiences { xpNinjutsu = 300f, xpGenjutsu = 200f });
+            quest.AddPart(new QuestPart_LendColonistsToFaction { inSignalUnlend = "back", lentColonists = { pawn }, returnMap = map });
+            Find.SignalManager.SendSignal(new Signal("back"));
+            Assert.True(pawn.Spawned);
+            Assert.Equal(300f, comp.GetAbilityClass(WN_DefOf.WN_Ninjutsu).xpPoints);
+            Assert.Equal(0f, comp.GetAbilityClass(WN_DefOf.WN_Genjutsu).xpPoints);
+        }
+
         // A colonist holding the permit with 10 favor; a permit on cooldown costs its favor.
         static (Pawn, Faction) Permit(string permit, bool onCooldown = true)
         {
