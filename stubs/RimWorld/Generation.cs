@@ -18,10 +18,11 @@ namespace Verse
         public Gender gender;
         public void Notify_DisabledWorkTypesChanged() { }
 
+        // The comps set up first, then the trackers the pawn now needs.
         public override void SpawnSetup(Map map, bool respawningAfterLoad)
         {
-            PawnComponentsUtility.AddAndRemoveDynamicComponents(this);
             base.SpawnSetup(map, respawningAfterLoad);
+            PawnComponentsUtility.AddAndRemoveDynamicComponents(this);
         }
     }
 
@@ -48,7 +49,7 @@ namespace Verse
 
     public static partial class PawnGenerator
     {
-        // A pawn of the kind's race, named, of the faction, at the fixed age if any; humanlikes get their backstories.
+        // A pawn of the kind's race, named, of the faction, at the fixed age if any; humanlikes get a body, a head and backstories.
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Pawn GeneratePawn(PawnGenerationRequest request)
         {
@@ -58,7 +59,13 @@ namespace Verse
             pawn.Name = new NameTriple("Pawn", request.KindDef.label + " " + nextName++, "Test");
             if (request.FixedBiologicalAge is float age) pawn.ageTracker.ageBiologicalTicksInt = (long)(age * 3600000f);
             pawn.SetFaction(request.Faction);
-            if (pawn.RaceProps.Humanlike) PawnBioAndNameGenerator.GiveShuffledBioTo(pawn, request.Faction?.def, null);
+            if (pawn.RaceProps.Humanlike)
+            {
+                pawn.story.bodyType = DefDatabase<BodyTypeDef>.GetNamed(pawn.gender == Gender.Female ? "Female" : "Male");
+                pawn.story.headType = DefDatabase<HeadTypeDef>.AllDefs.First();
+                PawnBioAndNameGenerator.GiveShuffledBioTo(pawn, request.Faction?.def, null);
+            }
+            PawnComponentsUtility.AddAndRemoveDynamicComponents(pawn);
             return pawn;
         }
     }
@@ -81,6 +88,7 @@ namespace RimWorld
     public partial class BackstoryDef : Def
     {
         public BackstorySlot slot;
+        public bool shuffleable = true;
     }
 
     public enum BackstorySlot { Childhood, Adulthood }
@@ -94,12 +102,12 @@ namespace RimWorld
 
     public static partial class PawnBioAndNameGenerator
     {
-        // A random backstory of each slot; adulthood only for adults.
+        // A random shuffleable backstory of each slot; adulthood only for adults.
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void GiveShuffledBioTo(Pawn pawn, FactionDef factionType, string requiredLastName)
         {
-            pawn.story.Childhood = DefDatabase<BackstoryDef>.AllDefs.Where(b => b.slot == BackstorySlot.Childhood).RandomElement();
-            pawn.story.Adulthood = pawn.ageTracker.AgeBiologicalYearsFloat >= 20f ? DefDatabase<BackstoryDef>.AllDefs.Where(b => b.slot == BackstorySlot.Adulthood).RandomElement() : null;
+            pawn.story.Childhood = DefDatabase<BackstoryDef>.AllDefs.Where(b => b.shuffleable && b.slot == BackstorySlot.Childhood).RandomElement();
+            pawn.story.Adulthood = pawn.ageTracker.AgeBiologicalYearsFloat >= 20f ? DefDatabase<BackstoryDef>.AllDefs.Where(b => b.shuffleable && b.slot == BackstorySlot.Adulthood).RandomElement() : null;
         }
     }
 
@@ -113,6 +121,7 @@ namespace RimWorld
     public partial class FactionDef
     {
         public TechLevel techLevel;
+        public bool permanentEnemy;
         public List<TraderKindDef> baseTraderKinds = new List<TraderKindDef>();
         public FloatRange allowedArrivalTemperatureRange = new FloatRange(-1000f, 1000f);
     }

@@ -461,7 +461,7 @@ namespace RimWorld
         public Pawn_StyleTracker(Pawn pawn) { this.pawn = pawn; }
 
         public TattooDef FaceTattoo { get => faceTattoo; set => faceTattoo = value; }
-        public void Notify_StyleItemChanged() { }
+        public void Notify_StyleItemChanged() => pawn.Drawer.renderer.graphics.ResolveAllGraphics();
         public void ExposeData() => Scribe_Defs.Look(ref faceTattoo, "faceTattoo");
     }
 

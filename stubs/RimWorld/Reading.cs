@@ -169,11 +169,12 @@ namespace RimWorld
 
     public static partial class FloatMenuMakerMap
     {
-        // The pawn's orders, then the options of every thing on the clicked cell.
+        // The pawn's orders (work a drafted pawn may do, or the undrafted orders), then the options of every thing on the clicked cell.
         public static List<FloatMenuOption> ChoicesAtFor(Vector3 clickPos, Pawn pawn, bool suppressAutoTakeableGoto = false)
         {
             var opts = new List<FloatMenuOption>();
-            if (!pawn.Drafted) AddUndraftedOrders(clickPos, pawn, opts);
+            if (pawn.Drafted) AddJobGiverWorkOrders(clickPos, pawn, opts, true);
+            else AddUndraftedOrders(clickPos, pawn, opts);
             foreach (var thing in clickPos.ToIntVec3().GetThingList(pawn.Map).ToList()) opts.AddRange(thing.GetFloatMenuOptions(pawn));
             return opts;
         }

@@ -145,6 +145,7 @@ namespace Verse
         private Pawn_DrawTracker drawerInt;
         public Pawn_DrawTracker drawer { get => drawerInt ??= new Pawn_DrawTracker(this); set => drawerInt = value; }
         public Pawn_DrawTracker Drawer => drawer;
+        public override void Draw() => Drawer.renderer.RenderPawnAt(DrawPos);
     }
 
     public partial class Pawn_DrawTracker
@@ -193,7 +194,7 @@ namespace Verse
     {
         public static readonly Color RottingColorDefault = new Color(0.35f, 0.4f, 0.3f);
         public Pawn pawn;
-        public Graphic nakedGraphic, headGraphic, hairGraphic, beardGraphic;
+        public Graphic nakedGraphic, headGraphic, hairGraphic, beardGraphic, faceTattooGraphic;
         public List<GeneGraphicRecord> geneGraphics = new List<GeneGraphicRecord>();
 
         public PawnGraphicSet(Pawn pawn) { this.pawn = pawn; }
@@ -207,6 +208,9 @@ namespace Verse
             headGraphic = GraphicDatabase.Get<Graphic_Multi>("Head", shader, Vector2.one, skin);
             hairGraphic = GraphicDatabase.Get<Graphic_Multi>("Hair", ShaderDatabase.Cutout, Vector2.one, Color.white);
             beardGraphic = GraphicDatabase.Get<Graphic_Multi>("Beard", ShaderDatabase.Cutout, Vector2.one, Color.white);
+            var tattoo = pawn.style?.FaceTattoo;
+            faceTattooGraphic = tattoo?.texPath == null ? null : GraphicDatabase.Get<Graphic_Multi>(tattoo.texPath, ShaderDatabase.CutoutSkinOverlay, Vector2.one, skin, Color.white, null, pawn.story.headType?.graphicPath);
+            ResolveApparelGraphics();
             ResolveGeneGraphics();
         }
 
@@ -237,15 +241,41 @@ namespace Verse
             graphics.ResolveAllGraphics();
         }
 
+        // The 1.4 drawing of a pawn on the map or in a portrait: body and apparel, head, eyes, hair, beard and face tattoo,
+        // and the weapon while aiming or carried openly; then the 1.5 render tree. Nothing is drawn.
+        public void RenderPawnAt(Vector3 drawLoc, PawnRenderFlags flags = PawnRenderFlags.None)
+        {
+            bool portrait = flags.FlagSet(PawnRenderFlags.Portrait);
+            var facing = pawn.Rotation;
+            OverrideMaterialIfNeeded(DrawPawnBody(drawLoc, facing, flags), pawn, portrait);
+            OverrideMaterialIfNeeded(graphics.HeadMatAt(facing, portrait: portrait), pawn, portrait);
+            DrawHeadHair(drawLoc, facing, flags);
+            var eq = pawn.equipment?.Primary;
+            if (!portrait && eq != null && (pawn.stances.curStance is Stance_Busy { neverAimWeapon: false } busy && busy.focusTarg.IsValid || CarryWeaponOpenly()))
+            {
+                DrawEquipmentAiming(eq, drawLoc, 0f);
+                PawnRenderUtility.DrawEquipmentAiming(eq, drawLoc, 0f);
+            }
+            DrawRenderTree(new PawnDrawParms { pawn = pawn, Portrait = portrait });
+        }
+
+        // Gives back the body's material.
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Material DrawPawnBody(Vector3 rootLoc, Rot4 facing, PawnRenderFlags flags) => graphics.nakedGraphic.MatAt(facing, pawn);
+        public Material DrawPawnBody(Vector3 rootLoc, Rot4 facing, PawnRenderFlags flags)
+        {
+            foreach (var record in graphics.apparelGraphics) record.graphic.MatAt(facing, pawn);
+            return graphics.nakedGraphic.MatAt(facing, pawn);
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Material DrawHeadHair(Vector3 rootLoc, Rot4 headFacing, PawnRenderFlags flags)
+        public void DrawHeadHair(Vector3 rootLoc, Rot4 headFacing, PawnRenderFlags flags)
         {
+            bool portrait = flags.FlagSet(PawnRenderFlags.Portrait);
             eyes = new ExtraEyes { geneGraphics = graphics.geneGraphics };
             foreach (var record in graphics.geneGraphics) eyes.DrawExtraEyeGraphic(record.graphic, 1f, 0f, true, true);
-            return graphics.hairGraphic.MatAt(headFacing, pawn);
+            graphics.HairMatAt(headFacing, portrait);
+            graphics.BeardMatAt(headFacing, portrait);
+            graphics.faceTattooGraphic?.MatAt(headFacing, pawn);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -68,8 +68,25 @@ namespace Verse
 
     public partial class PawnRenderer
     {
+        private static readonly PawnRenderNodeWorker worker = new PawnRenderNodeWorker();
+        public List<PawnGraphicDrawRequest> drawRequests = new List<PawnGraphicDrawRequest>();
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DrawEquipmentAiming(Thing eq, Vector3 drawLoc, float aimAngle) { }
+
+        // The render tree made from the resolved graphics: the body, the head under it, the hair and face tattoo under
+        // the head. Each node's worker adds its draw requests, which are kept.
+        public void DrawRenderTree(PawnDrawParms parms)
+        {
+            var body = new PawnRenderNode_Body { graphic = graphics.nakedGraphic };
+            var head = new PawnRenderNode_Head { parent = body, graphic = graphics.headGraphic };
+            var tattoo = pawn.style?.FaceTattoo?.GraphicFor(pawn, pawn.story.SkinColor);
+            drawRequests = new List<PawnGraphicDrawRequest>();
+            foreach (var node in new[] { body, head, new PawnRenderNode { parent = head, graphic = graphics.hairGraphic }, new PawnRenderNode { parent = head, graphic = tattoo } })
+            {
+                if (node.graphic != null) worker.AppendDrawRequests(node, parms, drawRequests);
+            }
+        }
     }
 
     public partial class ApparelGraphicRecord

@@ -108,6 +108,9 @@ namespace Verse
             return node;
         }
 
+        // A saved def name goes through the back-compatibility renames first.
+        internal static Def DefFromName(Type type, string name) => name == "null" ? null : GenDefDatabase.GetDef(type, RimWorld.BackCompatibility.BackCompatibleDefName(type, name));
+
         internal static object Resolve(string id) => id != null && refs.TryGetValue(id, out var r) ? r : null;
 
         internal static object ReadItem(XElement node, Type type, LookMode look, object[] ctorArgs)
@@ -115,7 +118,7 @@ namespace Verse
             switch (look)
             {
                 case LookMode.Deep: return ReadDeep(node, type, ctorArgs);
-                case LookMode.Def: return node.Value == "null" ? null : GenDefDatabase.GetDef(type, node.Value);
+                case LookMode.Def: return DefFromName(type, node.Value);
                 case LookMode.Reference: return Resolve(node.Value);
                 default: return ParseHelper.FromString(node.Value, type);
             }
@@ -167,7 +170,7 @@ namespace Verse
             else if (Scribe.mode == LoadSaveMode.LoadingVars)
             {
                 var node = Scribe.Child(label);
-                value = node == null || node.Value == "null" ? null : (T)GenDefDatabase.GetDef(typeof(T), node.Value);
+                value = node == null ? null : (T)Scribe.DefFromName(typeof(T), node.Value);
             }
         }
     }

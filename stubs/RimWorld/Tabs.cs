@@ -70,7 +70,7 @@ namespace RimWorld
         public override bool IsVisible
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get => SelPawnForGear != null && (SelPawnForGear.RaceProps.Humanlike || SelPawnForGear.inventory.innerContainer.Count > 0);
+            get => SelPawnForGear != null && (SelPawnForGear.RaceProps.Humanlike || SelPawnForGear.equipment != null || SelPawnForGear.inventory.innerContainer.Count > 0);
         }
 
         public override void FillTab()
@@ -125,9 +125,8 @@ namespace RimWorld
 
     public static partial class FloatMenuMakerMap
     {
-        // The work orders of an undrafted pawn are not stood in for.
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void AddUndraftedOrders(Vector3 clickPos, Pawn pawn, List<FloatMenuOption> opts) { }
+        public static void AddUndraftedOrders(Vector3 clickPos, Pawn pawn, List<FloatMenuOption> opts) => AddJobGiverWorkOrders(clickPos, pawn, opts, false);
     }
 }
 

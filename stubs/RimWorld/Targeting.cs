@@ -48,7 +48,11 @@ namespace Verse
 
     public partial class Pawn
     {
-        public bool IsColonistPlayerControlled => Spawned && IsColonist && !InMentalState;
+        public bool IsColonistPlayerControlled
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get => Spawned && IsColonist && !InMentalState;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override IEnumerable<Gizmo> GetGizmos()

@@ -133,7 +133,9 @@ namespace RimWorld
         public static Faction OfPlayer => Find.FactionManager.OfPlayer;
         public bool IsPlayer => def != null && def.isPlayer;
 
-        public bool HostileTo(Faction other) => other != null && other != this && (IsPlayer ? other.hostileToPlayer : other.IsPlayer && hostileToPlayer);
+        // A permanent enemy is hostile to every other faction; the others only to or from the player.
+        public bool HostileTo(Faction other) => other != null && other != this &&
+            (def?.permanentEnemy == true || other.def?.permanentEnemy == true || (IsPlayer ? other.hostileToPlayer : other.IsPlayer && hostileToPlayer));
 
         public void ExposeData()
         {

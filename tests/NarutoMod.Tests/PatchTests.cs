@@ -57,6 +57,10 @@ namespace NarutoMod.Tests
             reflector.TakeDamage(Hit(10f, attacker, reflector));
             Assert.Equal(0f, Injuries(reflector));
             Assert.Equal(10f, Injuries(attacker));
+            attacker.health.AddHediff(WN_DefOf.WN_Reflect);
+            reflector.TakeDamage(Hit(10f, attacker, reflector));
+            Assert.Equal(0f, Injuries(reflector));
+            Assert.Equal(10f, Injuries(attacker));
         }
 
         [Fact]
@@ -75,9 +79,14 @@ namespace NarutoMod.Tests
             Assert.Contains(Find.CurrentMap.listerThings.AllThings, t => t.def == WN_DefOf.WN_SandNegation);
             var substitution = On(dodger, WN_DefOf.WN_SubstitutionJutsu);
             var from = dodger.Position;
+            var tomoe = On(attacker, WN_DefOf.WN_SharinganTomoe);
+            Rand.Seed = 14;
+            dodger.TakeDamage(Hit(1f, attacker, dodger));
+            Assert.True(substitution.Active);
+            tomoe.Active = false;
             Rand.Seed = 14;
             dodger.TakeDamage(Hit(10f, attacker, dodger));
-            Assert.Equal(0f, Injuries(dodger));
+            Assert.Equal(1f, Injuries(dodger));
             Assert.False(substitution.Active);
             Assert.True(dodger.Position.DistanceTo(from) >= 6f);
         }
@@ -92,12 +101,15 @@ namespace NarutoMod.Tests
             chakra.energy = 50f;
             host.TakeDamage(Hit(8f, attacker, host));
             Assert.Equal(55f, chakra.energy);
-            Assert.Equal(5f, Injuries(attacker));
+            chakra.energy = chakra.MaxEnergy - 2f;
+            host.TakeDamage(Hit(1f, attacker, host));
+            Assert.Equal(chakra.MaxEnergy, chakra.energy);
+            Assert.Equal(10f, Injuries(attacker));
             On(attacker, WN_DefOf.WN_Rotation);
             attacker.TakeDamage(Hit(8f, host, attacker, weapon: new ThingDef { defName = "Gun" }));
-            Assert.Equal(5f, Injuries(attacker));
+            Assert.Equal(10f, Injuries(attacker));
             attacker.TakeDamage(Hit(8f, host, attacker));
-            Assert.Equal(13f, Injuries(attacker));
+            Assert.Equal(18f, Injuries(attacker));
         }
 
         [Fact]
@@ -138,6 +150,7 @@ namespace NarutoMod.Tests
             var verb = pawn.meleeVerbs.TryGetMeleeVerb(null);
             Assert.Equal(0f, verb.verbProps.AdjustedArmorPenetration(verb, pawn));
             pawn.health.AddHediff(WN_DefOf.WN_EightInnerGates_Tier5);
+            pawn.health.AddHediff(WN_DefOf.WN_EightInnerGates_Tier3);
             Assert.Equal(0.4f, verb.verbProps.AdjustedArmorPenetration(verb, pawn), 3);
         }
 
@@ -373,6 +386,21 @@ namespace NarutoMod.Tests
             var custom = CustomFire.GetCustomFire(WN_DefOf.WN_BlackFire, new IntVec3(30, 0, 30), map, 0.5f);
             GameHost.Tick(426 - Find.TickManager.TicksGame % 426);
             Assert.Equal(1f + fire.fireSize + custom.fireSize, map.fireWatcher.fireDanger, 3);
+        }
+
+        [Fact]
+        public void H_AshChain_a_hot_blast_sets_off_the_ash_it_reaches()
+        {
+            var map = Game.NewGame();
+            var cell = new IntVec3(20, 0, 20);
+            map.gasGrid.AddGas(cell, map, GasType.RotStink, 255);
+            var ash = GenSpawn.Spawn(WN_DefOf.WN_AshBurning, cell, map);
+            GenExplosion.DoExplosion(cell + new IntVec3(2, 0, 0), map, 2.9f, DamageDefOf.Blunt, null, 1);
+            GameHost.Tick(5);
+            Assert.False(ash.Destroyed);
+            GenExplosion.DoExplosion(cell + new IntVec3(2, 0, 0), map, 2.9f, DamageDefOf.Flame, null, 1);
+            GameHost.Tick(5);
+            Assert.True(ash.Destroyed);
         }
 
         [Fact]

@@ -467,5 +467,18 @@ namespace NarutoMod.Tests
             var overlay = (Mote)Things(WN_DefOf.WN_DesummoningOverlay).Single();
             Assert.Equal((8f, new IntVec3(10, 0, 10)), (overlay.Scale, overlay.Position));
         }
+
+        [Fact]
+        public void J_SplitSlug_katsuyu_splits_into_8_tame_slugs_that_keep_its_scale_and_time()
+        {
+            var map = Game.NewGame();
+            var katsuyu = Summon(Game.Colonist(), "WN_SummonKatsuyu", 8f, 20000);
+            int left = Left(Get<Hediff>(katsuyu, WN_DefOf.WN_Summoned));
+            Game.Cast(katsuyu, Learn(katsuyu, "WN_SplitSlug").def);
+            Assert.True(katsuyu.Destroyed);
+            var splits = map.mapPawns.AllPawnsSpawned.Where(p => p.kindDef == WN_DefOf.WN_KatsuyuSplit).ToList();
+            Assert.Equal(8, splits.Count);
+            Assert.All(splits, p => Assert.Equal((katsuyu.Position, Faction.OfPlayer, 8f, left), (p.Position, p.Faction, Get<Hediff_Summoned>(p, WN_DefOf.WN_Summoned).overlayScale, Left(Get<Hediff>(p, WN_DefOf.WN_Summoned)))));
+        }
     }
 }

@@ -349,6 +349,7 @@ namespace NarutoMod.Tests
         {
             Game.NewGame();
             var pawn = Game.Colonist();
+            pawn.drafter.Drafted = true; // before the foe comes: a drafted pawn's wait job swings at an adjacent hostile
             var enemy = Foe(pawn);
             Game.Cast(pawn, Game.Learn(pawn, Def("WN_Combo")).def, enemy);
             GameHost.Tick(1);
@@ -363,6 +364,7 @@ namespace NarutoMod.Tests
         {
             Game.NewGame();
             var pawn = Game.Colonist();
+            pawn.drafter.Drafted = true;
             var enemy = Foe(pawn);
             var weapon = (ThingWithComps)ThingMaker.MakeThing(WN_DefOf.WN_ExecutionerBlade);
             enemy.equipment.AddEquipment(weapon);
@@ -454,6 +456,24 @@ namespace NarutoMod.Tests
             Hit(pawn, enemy);
             Assert.InRange(fist.abilityResource.energy, 72f, 76f);
             Assert.Same(enemy, Motes(WN_DefOf.WN_GentleFistHit).Single().attachedTo);
+        }
+
+        [Fact]
+        public void J_CartJumper_landing_crushes_everything_within_2_5_for_10_and_buildings_for_100()
+        {
+            var map = Game.NewGame();
+            var pawn = Game.Colonist();
+            var wall = Wall(new IntVec3(21, 0, 20));
+            var far = Wall(new IntVec3(24, 0, 20));
+            var enemy = Enemy(20, 22);
+            var flyer = PawnFlyer.MakeFlyer(WN_DefOf.WN_FoodCartDestroyerJumper, pawn, new IntVec3(20, 0, 20));
+            GenSpawn.Spawn(flyer, new IntVec3(20, 0, 20), map);
+            Assert.False(pawn.Spawned);
+            GameHost.Tick(flyer.ticksFlightTime);
+            Assert.Equal(new IntVec3(20, 0, 20), pawn.Position);
+            Assert.True(wall.Destroyed && Hurt(enemy));
+            Assert.Equal(100, far.HitPoints);
+            Assert.False(Hurt(pawn));
         }
     }
 }
