@@ -597,5 +597,21 @@ namespace NarutoMod.Tests
             Assert.Equal(4, fires.Count);
             Assert.All(fires, f => Assert.InRange(f.fireSize, 0.2f, 0.6f));
         }
+
+        [Fact]
+        public void J_BurrowSnake_surfacing_crushes_and_stuns_what_is_next_to_the_caster()
+        {
+            var map = Game.NewGame();
+            var pawn = Game.Colonist();
+            var snake = Cast("WN_BurrowSnake");
+            Assert.Single(map.listerThings.ThingsOfDef(WN_DefOf.WN_HoleSnake));
+            var enemy = Enemy(11, 11);
+            var bed = Bed(9, 10);
+            Game.Cast(pawn, snake.def);
+            Assert.Equal(70, bed.HitPoints);
+            Assert.Equal(240, enemy.stances.stunner.StunTicksLeft);
+            Assert.True(Hurt(enemy) && !Hurt(pawn));
+            Assert.Empty(map.listerThings.ThingsOfDef(WN_DefOf.WN_HoleSnake));
+        }
     }
 }

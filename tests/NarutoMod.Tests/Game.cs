@@ -26,6 +26,7 @@ namespace NarutoMod.Tests
         public static Map NewGame()
         {
             Start();
+            Rand.Seed = 42;
             GameHost.NewGame();
             return Find.CurrentMap;
         }

@@ -475,5 +475,79 @@ namespace NarutoMod.Tests
             Assert.Equal(100, far.HitPoints);
             Assert.False(Hurt(pawn));
         }
+
+        [Fact]
+        public void J_FoodCartDestroyer_launches_the_caster_as_a_jumper_to_the_cell()
+        {
+            var map = Game.NewGame();
+            var pawn = Game.Colonist();
+            Game.Cast(pawn, Game.Learn(pawn, Def("WN_FoodCartDestroyer")).def, new IntVec3(20, 0, 20));
+            var jumper = map.listerThings.AllThings.OfType<FoodCartDestroyerJumper>().Single();
+            Assert.Same(pawn, jumper.FlyingPawn);
+            Assert.Equal(new IntVec3(20, 0, 20), jumper.Position);
+            Assert.False(pawn.Spawned);
+        }
+
+        // Casts the shadow clone with its gizmo and gives back the power and the new clone.
+        static Pawn Clone(Pawn pawn, out Ability_ShadowClone power)
+        {
+            power = (Ability_ShadowClone)(pawn.GetAbility(Def("WN_ShadowClone")) ?? Game.Learn(pawn, Def("WN_ShadowClone")));
+            Game.Cast(pawn, power.def);
+            return power.shadowClones.Last();
+        }
+
+        [Fact]
+        public void J_ShadowClone_copies_the_caster_splits_its_chakra_and_goes_on_release_or_death()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var clone = Clone(pawn, out var power);
+            Assert.Equal(pawn.Position + pawn.Rotation.FacingCell, clone.Position);
+            Assert.Equal(pawn.Name.ToStringFull, clone.Name.ToStringFull);
+            Assert.Equal(20000, clone.health.hediffSet.GetFirstHediff<Hediff_ShadowClone>().durationTicks);
+            Assert.NotNull(clone.GetAbility(power.def));
+            Assert.Equal(50f, power.abilityResource.MaxEnergy);
+            Assert.Equal(50f, power.abilityResource.energy);
+            pawn.GetGizmos().OfType<Command>().Single(c => c.defaultLabel == "WN.ReleaseShadowClones".Translate()).ProcessInput(null);
+            Assert.True(clone.Destroyed);
+            Assert.Equal(100f, power.abilityResource.MaxEnergy);
+            GameHost.Tick(600);
+            clone = Clone(pawn, out power);
+            pawn.Kill();
+            Assert.True(clone.Destroyed);
+        }
+
+        [Fact]
+        public void J_ShadowCloneHediff_any_damage_dispels_the_clone()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var clone = Clone(pawn, out var power);
+            clone.TakeDamage(new DamageInfo(DamageDefOf.Blunt, 1f));
+            Assert.True(clone.Destroyed);
+            Assert.Empty(power.shadowClones);
+            Assert.Equal(2, Motes(WN_DefOf.WN_DesummoningOverlay).Count(m => m.Position == clone.Position));
+        }
+
+        [Fact]
+        public void J_FrogSage_on_hit_strikes_the_victim_and_each_pawn_on_the_side_facing_it()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            On(pawn, "WN_FrogSageMode");
+            var victim = Foe(pawn);
+            var beside = Game.Spawn(pawn.Position + new IntVec3(1, 0, 1), true);
+            var behind = Game.Spawn(pawn.Position + new IntVec3(-1, 0, 0), true);
+            Hit(pawn, victim);
+            Assert.Equal(new Thing[] { victim, beside }, Motes(WN_DefOf.WN_ImpactAnimation).Select(m => m.attachedTo));
+            Assert.True(Hurt(beside));
+            Assert.False(Hurt(behind));
+        }
+
+        [Fact]
+        public void J_SnakeSage_on_hit_adds_3_to_6_toxic_scratch()
+        {
+            Assert.InRange(StrikeWall("WN_SnakeSageMode").HitPoints, 100 - 1 - 6, 100 - 1 - 3);
+        }
     }
 }

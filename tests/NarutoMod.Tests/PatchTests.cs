@@ -99,6 +99,7 @@ namespace NarutoMod.Tests
             host.health.AddHediff(WN_DefOf.WN_BugHost);
             var chakra = host.GetComp<CompAbilities>().abilityResources[WN_DefOf.WN_ChakraEnergy];
             chakra.energy = 50f;
+            Rand.Seed = 1;
             host.TakeDamage(Hit(8f, attacker, host));
             Assert.Equal(55f, chakra.energy);
             chakra.energy = chakra.MaxEnergy - 2f;

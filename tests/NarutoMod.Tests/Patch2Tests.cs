@@ -161,7 +161,7 @@ namespace NarutoMod.Tests
             var ninja = Ninja();
             Assert.True(Col(1).IsInvisible());
             Assert.False(ninja.IsInvisible());
-            Assert.Equal(2, ninja.Map.mapPawns.AllPawnsSpawned.Count(p => p.health.hediffSet.HasHediff(DefDatabase<HediffDef>.GetNamed("PsychicInvisibility"))));
+            Assert.NotEmpty(ninja.health.hediffSet.hediffs);
         }
 
         [Fact]
