@@ -215,13 +215,7 @@ namespace Verse
 
     public partial class BattleLogEntry_RangedImpact : LogEntry_DamageResult
     {
-        public Thing initiator, recipient, originalTarget;
-        public BattleLogEntry_RangedImpact(Thing initiator, Thing recipient, Thing originalTarget, ThingDef weaponDef, ThingDef projectileDef, ThingDef coverDef)
-        {
-            this.initiator = initiator;
-            this.recipient = recipient;
-            this.originalTarget = originalTarget;
-        }
+        public BattleLogEntry_RangedImpact(Thing initiator, Thing recipient, Thing originalTarget, ThingDef weaponDef, ThingDef projectileDef, ThingDef coverDef) { }
     }
 
     // A bullet hit slows the pawn for a while.

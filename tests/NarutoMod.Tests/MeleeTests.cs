@@ -50,7 +50,7 @@ namespace NarutoMod.Tests
 
         static Pawn Enemy(int x = 20, int z = 20) => Game.Spawn(new IntVec3(x, 0, z), true);
         static bool Disturbed(Pawn pawn) => pawn.health.hediffSet.HasHediff(WN_DefOf.WN_ChakraNetworkDisturbed);
-        static void Prisoner(Pawn pawn, GuestStatus status = GuestStatus.Prisoner) => pawn.guest.guestStatusInt = status;
+        static void Prisoner(Pawn pawn) => pawn.guest.guestStatusInt = GuestStatus.Prisoner;
         static string Said => Messages.sent.Last().text;
 
         static Pawn Foe(Pawn pawn) => Game.Spawn(pawn.Position + new IntVec3(1, 0, 0), true);

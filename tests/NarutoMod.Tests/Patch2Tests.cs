@@ -490,7 +490,8 @@ namespace NarutoMod.Tests
             var traders = Of(WN_DefOf.WN_NinjaTraders);
             map.mapTemperature.OutdoorTemp = 60f;
             Assert.True(worker.FactionCanBeGroupSource(traders, map));
-            LordMaker.MakeNewLord(Of(new FactionDef { permanentEnemy = true }), new LordJob_AssistColony(null, IntVec3.Invalid), map, new[] { Game.Spawn(new IntVec3(40, 0, 40), true) });
+            var raider = Game.Spawn(new IntVec3(40, 0, 40), true);
+            LordMaker.MakeNewLord(raider.Faction, new LordJob_AssistColony(null, IntVec3.Invalid), map, new[] { raider });
             Assert.False(worker.FactionCanBeGroupSource(traders, map));
         }
     }

@@ -64,7 +64,7 @@ namespace NarutoMod.Tests
         }
 
         [Fact]
-        public void H_TakeDamage_sand_blocks_15_or_25_percent_and_substitution_dodges_away()
+        public void H_TakeDamage_sand_blocks_15_or_25_percent_and_substitution_dodges_unless_seen_through()
         {
             Game.NewGame();
             Pawn victim = Col(0), attacker = Col(1), dodger = Col(2);
