@@ -36,7 +36,7 @@ namespace NarutoMod
 				{
 					__result += 0.4f;
 				}
-				else if (attacker.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_EightInnerGates_Tier5) != null)
+				else if (attacker.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_EightInnerGates_Tier6) != null)
 				{
 					__result += 0.45f;
 				}

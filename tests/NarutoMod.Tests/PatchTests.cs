@@ -150,6 +150,8 @@ namespace NarutoMod.Tests
             var pawn = Col();
             var verb = pawn.meleeVerbs.TryGetMeleeVerb(null);
             Assert.Equal(0f, verb.verbProps.AdjustedArmorPenetration(verb, pawn));
+            pawn.health.AddHediff(WN_DefOf.WN_EightInnerGates_Tier6);
+            Assert.Equal(0.45f, verb.verbProps.AdjustedArmorPenetration(verb, pawn), 3);
             pawn.health.AddHediff(WN_DefOf.WN_EightInnerGates_Tier5);
             pawn.health.AddHediff(WN_DefOf.WN_EightInnerGates_Tier3);
             Assert.Equal(0.4f, verb.verbProps.AdjustedArmorPenetration(verb, pawn), 3);
