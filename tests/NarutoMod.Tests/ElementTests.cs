@@ -229,10 +229,11 @@ namespace NarutoMod.Tests
         public void J_RazorWindMote_cuts_everyone_in_its_square_caster_included()
         {
             Game.NewGame();
-            Cast("WN_RazorWind", Game.Colonist().Position);
+            Pawn a = Game.Colonist(0), b = Game.Colonist(1), c = Game.Colonist(2);
+            Cast("WN_RazorWind", a.Position);
             GameHost.Tick(180);
-            Assert.True(Hurt(Game.Colonist(0)) && Hurt(Game.Colonist(1)));
-            Assert.False(Hurt(Game.Colonist(2)));
+            Assert.True(Hurt(a) && Hurt(b));
+            Assert.False(Hurt(c));
             Assert.Empty(Find.CurrentMap.listerThings.AllThings.OfType<RazorWind>());
         }
 
