@@ -387,8 +387,10 @@ namespace NarutoMod.Tests
             var map = Game.NewGame();
             var fire = (Fire)GenSpawn.Spawn(ThingDefOf.Fire, new IntVec3(20, 0, 20), map);
             var custom = CustomFire.GetCustomFire(WN_DefOf.WN_BlackFire, new IntVec3(30, 0, 30), map, 0.5f);
-            GameHost.Tick(426 - Find.TickManager.TicksGame % 426);
-            Assert.Equal(1f + fire.fireSize + custom.fireSize, map.fireWatcher.fireDanger, 3);
+            GameHost.Tick(425 - Find.TickManager.TicksGame % 426);
+            float expected = 1f + fire.fireSize + custom.fireSize;
+            GameHost.Tick(1);
+            Assert.Equal(expected, map.fireWatcher.fireDanger, 3);
         }
 
         [Fact]
