@@ -179,7 +179,7 @@ namespace Verse
 
     public static partial class Rand
     {
-        private static System.Random random = new System.Random();
+        private static System.Random random = new System.Random(0);
         public static int Seed { set => random = new System.Random(value); }
         public static float Value => (float)random.NextDouble();
         public static bool Chance(float chance) => chance >= 1f || (chance > 0f && Value < chance);
