@@ -97,20 +97,7 @@ namespace Verse
 
         private static void LoadDefs(string modRoot)
         {
-            var nodes = new List<XElement>();
-            var own = typeof(GameHost).Assembly;
-            foreach (var res in own.GetManifestResourceNames().Where(r => r.EndsWith(".xml") && !r.Contains(".Keyed.")).OrderBy(r => r))
-            {
-                using (var s = own.GetManifestResourceStream(res)) nodes.AddRange(XElement.Load(s).Elements());
-            }
-            string defsDir = Path.Combine(modRoot, "Defs");
-            if (Directory.Exists(defsDir))
-            {
-                foreach (var file in Directory.GetFiles(defsDir, "*.xml", SearchOption.AllDirectories).OrderBy(p => p))
-                {
-                    nodes.AddRange(XElement.Load(file).Elements());
-                }
-            }
+            var nodes = XmlRoots(r => !r.Contains(".Keyed."), Path.Combine(modRoot, "Defs"), SearchOption.AllDirectories).SelectMany(x => x.Elements()).ToList();
             var named = nodes.Where(n => n.Attribute("Name") != null).ToDictionary(n => n.Attribute("Name").Value);
             var defs = new List<Def>();
             foreach (var node in nodes.Where(n => (string)n.Attribute("Abstract") != "True"))
@@ -151,16 +138,22 @@ namespace Verse
         // The stand-in's own strings (other mods' keys that src shows) first, then the mod's folder.
         private static void LoadKeyed(string folder)
         {
+            foreach (var e in XmlRoots(r => r.Contains(".Keyed."), folder, SearchOption.TopDirectoryOnly).SelectMany(x => x.Elements()))
+            {
+                LanguageDatabase.keyed[e.Name.LocalName] = e.Value;
+            }
+        }
+
+        // The root elements of the stand-in's own XML resources that pass the filter, then of the folder's files, each in name order.
+        private static IEnumerable<XElement> XmlRoots(Func<string, bool> resourceFilter, string folder, SearchOption search)
+        {
             var own = typeof(GameHost).Assembly;
-            foreach (var res in own.GetManifestResourceNames().Where(r => r.Contains(".Keyed.")))
+            foreach (var res in own.GetManifestResourceNames().Where(r => r.EndsWith(".xml") && resourceFilter(r)).OrderBy(r => r))
             {
-                using (var s = own.GetManifestResourceStream(res)) foreach (var e in XElement.Load(s).Elements()) LanguageDatabase.keyed[e.Name.LocalName] = e.Value;
+                using (var s = own.GetManifestResourceStream(res)) yield return XElement.Load(s);
             }
-            if (!Directory.Exists(folder)) return;
-            foreach (var file in Directory.GetFiles(folder, "*.xml"))
-            {
-                foreach (var e in XElement.Load(file).Elements()) LanguageDatabase.keyed[e.Name.LocalName] = e.Value;
-            }
+            if (!Directory.Exists(folder)) yield break;
+            foreach (var file in Directory.GetFiles(folder, "*.xml", search).OrderBy(p => p)) yield return XElement.Load(file);
         }
 
         private static void BindDefOfs()

@@ -128,7 +128,7 @@ namespace TaranMagicFramework
             }
         }
 
-        private IEnumerable<Ability> UsingAbilities => compAbilities.abilityClasses.Values.SelectMany(c => c.LearnedAbilities).Where(a => a.abilityResource == this);
+        private IEnumerable<Ability> UsingAbilities => compAbilities.AllLearnedAbilities.Where(a => a.abilityResource == this);
 
         internal void Tick()
         {

@@ -54,10 +54,13 @@ namespace TaranMagicFramework
             return r;
         }
 
+        // A snapshot, so abilities may be learned or removed while it is walked.
+        internal List<Ability> AllLearnedAbilities => abilityClasses.Values.SelectMany(c => c.LearnedAbilities).ToList();
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IEnumerable<Gizmo> AbilityGizmos()
         {
-            foreach (var ability in abilityClasses.Values.SelectMany(c => c.LearnedAbilities).ToList())
+            foreach (var ability in AllLearnedAbilities)
             {
                 if (!ability.ShouldShowGizmos || !(ability.def.showWhenNotDrafted || Pawn.Drafted)) continue;
                 foreach (var gizmo in ability.GetGizmos())
@@ -79,7 +82,7 @@ namespace TaranMagicFramework
             Ability best = null;
             TargetData bestTarget = null;
             float bestPriority = float.MinValue;
-            foreach (var ability in abilityClasses.Values.SelectMany(c => c.LearnedAbilities).ToList())
+            foreach (var ability in AllLearnedAbilities)
             {
                 var workerType = ability.AbilityTier.aiAbilityWorker;
                 if (workerType == null || !ability.ShouldShowGizmos) continue;
@@ -106,14 +109,14 @@ namespace TaranMagicFramework
             if (pawn.Spawned && !pawn.Dead && !pawn.Downed && !pawn.IsColonistPlayerControlled && Find.TickManager.TicksGame % 60 == 0) TryCastByAI();
             if (pawn.Downed && !wasDowned)
             {
-                foreach (var ability in abilityClasses.Values.SelectMany(c => c.LearnedAbilities).ToList()) ability.Notify_CasterDowned();
+                foreach (var ability in AllLearnedAbilities) ability.Notify_CasterDowned();
             }
             wasDowned = pawn.Downed;
         }
 
         public override void Notify_Killed(Map prevMap, DamageInfo? dinfo = null)
         {
-            foreach (var ability in abilityClasses.Values.SelectMany(c => c.LearnedAbilities).ToList()) ability.Notify_CasterKilled();
+            foreach (var ability in AllLearnedAbilities) ability.Notify_CasterKilled();
         }
 
         public override void PostExposeData()
