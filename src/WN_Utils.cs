@@ -378,7 +378,8 @@ namespace NarutoMod
                     // Snake sage mode adds 3 to 6 toxic scratch damage to the hit part.
                     victim.TakeDamage(new DamageInfo(WN_DefOf.ScratchToxic, Rand.Range(3f, 6f), 1f, -1f, null, part, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                 }
-                var ability_FrogSageMode = caster.GetAbility(WN_DefOf.WN_FrogSageMode) as Ability_FrogSageMode; bool flag7 = ability_FrogSageMode != null && ability_FrogSageMode.Active;
+                var ability_FrogSageMode = caster.GetAbility(WN_DefOf.WN_FrogSageMode) as Ability_FrogSageMode;
+                bool flag7 = ability_FrogSageMode != null && ability_FrogSageMode.Active;
                 if (flag7)
                 {
                     // The facing is taken from the angle between caster and victim, and the cells
@@ -414,7 +415,8 @@ namespace NarutoMod
                         }
                     }
                 }
-                var ability = caster.GetAbility(WN_DefOf.WN_MorningPeacock) as Ability; bool flag8 = ability != null && ability.Active;
+                var ability = caster.GetAbility(WN_DefOf.WN_MorningPeacock) as Ability;
+                bool flag8 = ability != null && ability.Active;
                 if (flag8)
                 {
                     Mote_Animation mote_Animation = ability.MakeAnimation(WN_DefOf.WN_MorningPeacockAnimation);
@@ -424,18 +426,21 @@ namespace NarutoMod
                     // damage with no armour penetration.
                     ability.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, 7f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                 }
-                var ability2 = caster.GetAbility(WN_DefOf.WN_SwordOfKarasuAbility) as Ability; bool flag10 = ability2 != null && ability2.Active;
+                var ability2 = caster.GetAbility(WN_DefOf.WN_SwordOfKarasuAbility) as Ability;
+                bool flag10 = ability2 != null && ability2.Active;
                 if (flag10)
                 {
                     // The Karasu sword adds a flat 18 burn damage with no armour penetration.
                     ability2.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, 18f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                 }
-                var ability_ChakraLeech = caster.GetAbility(WN_DefOf.WN_ChakraLeech) as Ability_ChakraLeech; bool flag11 = ability_ChakraLeech != null && ability_ChakraLeech.Active;
+                var ability_ChakraLeech = caster.GetAbility(WN_DefOf.WN_ChakraLeech) as Ability_ChakraLeech;
+                bool flag11 = ability_ChakraLeech != null && ability_ChakraLeech.Active;
                 if (flag11)
                 {
                     ability_ChakraLeech.DoChakraLeech(pawn);
                 }
-                var ability_Kubikiribocho = caster.GetAbility(WN_DefOf.WN_Kubikiribocho) as Ability_Kubikiribocho; bool flag12 = ability_Kubikiribocho != null && ability_Kubikiribocho.Active;
+                var ability_Kubikiribocho = caster.GetAbility(WN_DefOf.WN_Kubikiribocho) as Ability_Kubikiribocho;
+                bool flag12 = ability_Kubikiribocho != null && ability_Kubikiribocho.Active;
                 if (flag12)
                 {
                     // The heal runs only for a pawn victim. It runs either when the victim is not
@@ -447,12 +452,14 @@ namespace NarutoMod
                         ability_Kubikiribocho.DoDurabilityHeal(caster);
                     }
                 }
-                var ability3 = caster.GetAbility(WN_DefOf.WN_GentleFist) as Ability; bool flag14 = ability3 != null && ability3.Active;
+                var ability3 = caster.GetAbility(WN_DefOf.WN_GentleFist) as Ability;
+                bool flag14 = ability3 != null && ability3.Active;
                 if (flag14)
                 {
                     WN_Utils.DoGentleFist(caster, pawn, ability3);
                 }
-                var ability4 = caster.GetAbility(WN_DefOf.WN_Rasengan) as Ability; bool flag15 = ability4 != null && ability4.Active;
+                var ability4 = caster.GetAbility(WN_DefOf.WN_Rasengan) as Ability;
+                bool flag15 = ability4 != null && ability4.Active;
                 if (flag15)
                 {
                     // Rasengan knocks the pawn back from the ability owner's cell with a force
@@ -467,7 +474,8 @@ namespace NarutoMod
                     // the caster, with 50 damage and the caster as instigator.
                     GenExplosion.DoExplosion(caster.Position, caster.Map, 1.5f, DamageDefOf.EMP, caster, 50, -1f, null, null, null, null, null, 0f, 1, null, false, null, 0f, 1, 0f, false, null, null, null, true, 1f, 0f, true, null, 1f);
                 }
-                var ability5 = caster.GetAbility(WN_DefOf.WN_LightningBlade) as Ability; bool flag17 = ability5 != null && ability5.Active;
+                var ability5 = caster.GetAbility(WN_DefOf.WN_LightningBlade) as Ability;
+                bool flag17 = ability5 != null && ability5.Active;
                 if (flag17)
                 {
                     // Level 1 gives 14 burn and 19 cut, and higher levels give 16 burn and 21 cut.
@@ -530,7 +538,8 @@ namespace NarutoMod
                     }
                 }
             }
-            var ability6 = caster.GetAbility(WN_DefOf.WN_AddFire) as Ability; bool flag21 = ability6 != null && ability6.Active;
+            var ability6 = caster.GetAbility(WN_DefOf.WN_AddFire) as Ability;
+            bool flag21 = ability6 != null && ability6.Active;
             if (flag21)
             {
                 // Level 1 Add Fire adds burn only to melee hits, on the struck part. Higher levels
@@ -558,7 +567,8 @@ namespace NarutoMod
                     }
                 }
             }
-            var ability7 = caster.GetAbility(WN_DefOf.WN_AddWind) as Ability; bool flag25 = ability7 != null && ability7.Active;
+            var ability7 = caster.GetAbility(WN_DefOf.WN_AddWind) as Ability;
+            bool flag25 = ability7 != null && ability7.Active;
             if (flag25)
             {
                 // Add Wind follows the same pattern with cut damage: level 1 for melee only on the

@@ -86,7 +86,7 @@ namespace Verse
         [MethodImpl(MethodImplOptions.NoInlining)]
         private IEnumerable<DamageInfo> DamageInfosToApply(LocalTargetInfo target)
         {
-            yield return new DamageInfo(verbProps.meleeDamageDef ?? RimWorld.DamageDefOf.Blunt, tool?.power ?? 1f, 0f, -1f, caster);
+            yield return new DamageInfo(verbProps.meleeDamageDef ?? RimWorld.DamageDefOf.Blunt, tool?.power ?? 1f, verbProps.AdjustedArmorPenetration(this, CasterPawn), -1f, caster);
         }
 
         public override DamageWorker.DamageResult ApplyMeleeDamageToTarget(LocalTargetInfo target)

@@ -227,7 +227,7 @@ namespace Verse
         public float partEfficiencyOffset;
     }
 
-    public partial class Hediff_Injury : HediffWithComps { }
+    public partial class Hediff_Injury : HediffWithComps { public override bool TryMergeWith(Hediff other) => false; }
     public partial class Hediff_MissingPart : HediffWithComps { }
 
     public partial class HediffCompProperties_Disappears : HediffCompProperties

@@ -103,7 +103,15 @@ namespace Verse
         public virtual bool ShouldRemove => false;
 
         public virtual void PostMake() { }
-        public virtual bool TryMergeWith(Hediff other) => false;
+
+        // A hediff of the same def on the same part adds its severity to this one.
+        public virtual bool TryMergeWith(Hediff other)
+        {
+            if (other == null || other.def != def || other.Part != Part) return false;
+            Severity += other.Severity;
+            return true;
+        }
+
         public virtual void PostAdd(DamageInfo? dinfo) { }
         public virtual void PostRemoved() { }
         public virtual void Tick() => ageTicks++;

@@ -250,6 +250,13 @@ namespace RimWorld
 
         public T TryGetNeed<T>() where T : Need => needs.OfType<T>().FirstOrDefault();
 
+        // Slaves have a suppression need, others none.
+        public void AddOrRemoveNeedsAsAppropriate()
+        {
+            needs.RemoveAll(n => n is Need_Suppression && !pawn.IsSlave);
+            if (pawn.IsSlave && TryGetNeed<Need_Suppression>() == null) needs.Add(new Need_Suppression(pawn));
+        }
+
         public void ExposeData()
         {
             Scribe_Collections.Look(ref needs, "needs", LookMode.Deep, pawn);

@@ -181,6 +181,7 @@ namespace RimWorld
         {
             hostFactionInt = newHost;
             guestStatusInt = guestStatus;
+            pawn.needs?.AddOrRemoveNeedsAsAppropriate();
         }
     }
 

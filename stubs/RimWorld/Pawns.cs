@@ -99,7 +99,11 @@ namespace RimWorld
             traits = new TraitSet(pawn);
         }
 
-        public void ExposeData() => Scribe_Deep.Look(ref traits, "traits", pawn);
+        public void ExposeData()
+        {
+            Scribe_Deep.Look(ref traits, "traits", pawn);
+            Scribe_Values.Look(ref favoriteColor, "favoriteColor");
+        }
     }
 
     public partial class TraitSet : IExposable

@@ -204,12 +204,12 @@ namespace NarutoMod.Tests
             tornado.ticksLeftToDisappear = 60;
             GenSpawn.Spawn(tornado, new IntVec3(30, 0, 30), map);
             var enemy = Enemy(32, 30);
-            GameHost.Tick(15);
+            GameHost.Tick(45);
             Assert.Equal(tornado.Position, enemy.Position);
             Assert.True(Has(enemy, WN_DefOf.WN_Tornado_Tier1));
-            Assert.Equal(0.625f, tornado.GetComp<CompWindSource>().wind, 3);
+            Assert.Equal(1.875f, tornado.GetComp<CompWindSource>().wind, 3);
             enemy.Position = new IntVec3(40, 0, 40);
-            GameHost.Tick(45);
+            GameHost.Tick(15);
             Assert.False(Has(enemy, WN_DefOf.WN_Tornado_Tier1));
             Assert.Equal("MessageTornadoDissipated".Translate(), Messages.sent.Last().text);
             GameHost.Tick(120);
@@ -345,14 +345,14 @@ namespace NarutoMod.Tests
             Cast("WN_Quake", new IntVec3(30, 0, 30));
             var bed = Bed(31, 31);
             var enemy = Enemy(28, 28);
-            GameHost.Tick(50);
-            Assert.Equal(95, bed.HitPoints);
+            GameHost.Tick(100);
+            Assert.Equal(90, bed.HitPoints);
             Assert.True(Has(enemy, WN_DefOf.WN_Quake_Tier1));
             enemy.Position = new IntVec3(40, 0, 40);
             GameHost.Tick(50);
             Assert.False(Has(enemy, WN_DefOf.WN_Quake_Tier1));
             Assert.Contains(map.listerThings.AllThings, t => t is Filth && t.Position.x >= 26 && t.Position.x <= 33);
-            GameHost.Tick(2400);
+            GameHost.Tick(2350);
             Assert.Empty(map.listerThings.AllThings.OfType<Quake>());
         }
 

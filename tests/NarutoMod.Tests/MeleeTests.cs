@@ -231,6 +231,16 @@ namespace NarutoMod.Tests
         }
 
         [Fact]
+        public void J_Torture_raises_a_slaves_suppression_by_05()
+        {
+            Game.NewGame();
+            var enemy = Enemy();
+            enemy.guest.SetGuestStatus(Faction.OfPlayer, GuestStatus.Slave);
+            Genjutsu(Game.Colonist(), "WN_Torture", enemy);
+            Assert.Equal(1f, enemy.needs.TryGetNeed<Need_Suppression>().CurLevel);
+        }
+
+        [Fact]
         public void J_Kai_can_end_the_casters_own_mental_state_and_always_disturbs_it()
         {
             Game.NewGame();
@@ -501,7 +511,9 @@ namespace NarutoMod.Tests
         {
             Game.NewGame();
             var pawn = Game.Colonist();
+            pawn.apparel.Wear((Apparel)ThingMaker.MakeThing(ThingDefOf.Apparel_Parka));
             var clone = Clone(pawn, out var power);
+            Assert.Equal(ThingDefOf.Apparel_Parka, clone.apparel.WornApparel.Single().def);
             Assert.Equal(pawn.Position + pawn.Rotation.FacingCell, clone.Position);
             Assert.Equal(pawn.Name.ToStringFull, clone.Name.ToStringFull);
             Assert.Equal(20000, clone.health.hediffSet.GetFirstHediff<Hediff_ShadowClone>().durationTicks);

@@ -143,18 +143,26 @@ namespace NarutoMod.Tests
             Assert.Equal(20f, Injuries(pawn));
         }
 
+        // A target that absorbs each hit and keeps its damage info.
+        class Dummy : Thing
+        {
+            public DamageInfo hit;
+            public override void PreApplyDamage(ref DamageInfo dinfo, out bool absorbed) => (hit, absorbed) = (dinfo, true);
+        }
+
         [Fact]
         public void H_GatesArmorPen_open_gates_add_04_to_the_fists()
         {
             Game.NewGame();
             var pawn = Col();
-            var verb = pawn.meleeVerbs.TryGetMeleeVerb(null);
-            Assert.Equal(0f, verb.verbProps.AdjustedArmorPenetration(verb, pawn));
+            var dummy = (Dummy)GenSpawn.Spawn(new Dummy { def = ThingDefOf.Apparel_Parka }, pawn.Position + new IntVec3(1, 0, 0), pawn.Map);
+            float Pen() { pawn.meleeVerbs.TryGetMeleeVerb(dummy).TryStartCastOn(dummy); return dummy.hit.ArmorPenetrationInt; }
+            Assert.Equal(0f, Pen());
             pawn.health.AddHediff(WN_DefOf.WN_EightInnerGates_Tier6);
-            Assert.Equal(0.45f, verb.verbProps.AdjustedArmorPenetration(verb, pawn), 3);
+            Assert.Equal(0.45f, Pen(), 3);
             pawn.health.AddHediff(WN_DefOf.WN_EightInnerGates_Tier5);
             pawn.health.AddHediff(WN_DefOf.WN_EightInnerGates_Tier3);
-            Assert.Equal(0.4f, verb.verbProps.AdjustedArmorPenetration(verb, pawn), 3);
+            Assert.Equal(0.4f, Pen(), 3);
         }
 
         [Fact]

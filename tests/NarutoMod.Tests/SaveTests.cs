@@ -1,6 +1,7 @@
 using System.Linq;
 using RimWorld;
 using TaranMagicFramework;
+using UnityEngine;
 using Verse;
 using Xunit;
 
@@ -44,6 +45,18 @@ namespace NarutoMod.Tests
             Assert.False(loaded.GetUISettingsData().abilityStates[WN_DefOf.WN_FlameTrick]);
             Assert.True(loaded.GetTriggersData().witnessedDeathOfCloseOnes);
             Assert.Equal(7, loaded.GetComp<CompAbilities>().GetAbilityClass(WN_DefOf.WN_Taijutsu).level);
+        }
+
+        [Fact]
+        public void J_SusanoShield_keeps_the_favourite_colour_tint_after_loading()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            pawn.story.favoriteColor = Color.red;
+            pawn.health.AddHediff(DefDatabase<HediffDef>.GetNamed("WN_Susano"));
+            GameHost.SaveAndLoad();
+            var susano = Game.Colonist().health.hediffSet.GetFirstHediff<Hediff_Susano>();
+            Assert.Equal(Color.red, susano.TryGetComp<HediffComp_Drawable>().moteAnimation.instanceColor);
         }
     }
 }
