@@ -23,6 +23,7 @@ namespace TaranMagicFramework
         public List<Mote_Animation> animations = new List<Mote_Animation>();
         public int loadID = -1;
         private bool active;
+        private int castTicksLeft;
         private static int nextLoadID;
 
         public int LevelHumanReadable => level + 1;
@@ -31,7 +32,7 @@ namespace TaranMagicFramework
         public virtual bool IsInstantAction => true;
         public virtual bool ShouldShowGizmos => abilityClass.Unlocked && !pawn.Dead;
         public virtual bool CanUseWhileInMentalState => false;
-        public virtual bool HasCharge => Find.TickManager.TicksGame >= lastActivatedTick + AbilityTier.cooldownTicks;
+        public virtual bool HasCharge => Find.TickManager.TicksGame >= lastActivatedTick + AbilityTier.cooldownTicks * AbilityResourceDef.Factor(pawn, abilityResource?.def.cooldownStat);
         public virtual float EnergyCost => AbilityTier.EnergyCostFor(pawn, abilityResource?.def);
         public virtual float? ResourceRegenRate => AbilityTier.resourceRegenRate;
         public virtual float MaxEnergyOffset => 0f;
@@ -85,7 +86,11 @@ namespace TaranMagicFramework
             if (pawn.stances?.curStance is Stance_Ability stance && stance.ability == this) stance.Expire();
         }
 
-        public virtual void Tick() => animations.RemoveAll(m => m == null || m.Destroyed);
+        public virtual void Tick()
+        {
+            if (castTicksLeft > 0 && --castTicksLeft == 0) Start();
+            animations.RemoveAll(m => m == null || m.Destroyed);
+        }
 
         public void ConsumeEnergy(float amount)
         {
@@ -111,10 +116,12 @@ namespace TaranMagicFramework
 
         public void DoCast(Thing target) => DoCast(target != null ? new LocalTargetInfo(target) : new LocalTargetInfo(pawn));
 
+        // Starts after the tier's cast time, scaled by the resource's cast time stat.
         public void DoCast(LocalTargetInfo target)
         {
             curTarget = target;
-            Start();
+            castTicksLeft = (int)Math.Round(AbilityTier.castTimeTicks * AbilityResourceDef.Factor(pawn, abilityResource?.def.castTimeStat));
+            if (castTicksLeft <= 0) Start();
         }
 
         public virtual void ChangeLevel(int newLevel) => level = newLevel;

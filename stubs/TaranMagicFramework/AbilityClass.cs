@@ -19,7 +19,7 @@ namespace TaranMagicFramework
         public List<Ability> LearnedAbilities = new List<Ability>();
         private bool unlocked;
 
-        public bool Unlocked { get => unlocked; set => unlocked = value; }
+        public bool Unlocked { get => unlocked || def.requiredTrait != null && pawn.story?.traits.HasTrait(def.requiredTrait) == true; set => unlocked = value; }
         public float GainedXPSinceLastLevel => xpPoints - xpSinceLastLevel;
         public float RequiredXPForNewLevel => def.xpPerLevel * (level + 1);
 
@@ -50,7 +50,7 @@ namespace TaranMagicFramework
         [MethodImpl(MethodImplOptions.NoInlining)]
         public float AdjustDamage(float amount)
         {
-            return amount;
+            return amount * AbilityResourceDef.Factor(pawn, abilityResource?.def.damageStat);
         }
 
         public Ability LearnAbility(AbilityDef def, bool spendPoints = false, int level = 0)
@@ -90,7 +90,6 @@ namespace TaranMagicFramework
 
         internal void Tick()
         {
-            if (!unlocked && def.requiredTrait != null && Find.TickManager.TicksGame % 60 == 0 && pawn.story?.traits.HasTrait(def.requiredTrait) == true) unlocked = true;
             foreach (var ability in LearnedAbilities.ToList()) ability.Tick();
         }
 

@@ -16,6 +16,18 @@ namespace TaranMagicFramework
 
         public Pawn Pawn => parent as Pawn;
 
+        // The abilities the pawn's kind is made with, each learned in the class that holds its tree, unlocked.
+        public override void Initialize(CompProperties props)
+        {
+            base.Initialize(props);
+            foreach (var def in (props as CompProperties_Abilities)?.abilities ?? new List<AbilityDef>())
+            {
+                var abilityClass = GetAbilityClass(DefDatabase<AbilityClassDef>.AllDefs.First(c => c.abilityTrees.Any(def.abilityTrees.Contains)));
+                abilityClass.Unlocked = true;
+                abilityClass.LearnAbility(def);
+            }
+        }
+
         public override void PostSpawnSetup(bool respawningAfterLoad)
         {
             base.PostSpawnSetup(respawningAfterLoad);
@@ -137,6 +149,12 @@ namespace TaranMagicFramework
                 foreach (var ability in c.LearnedAbilities) c.Bind(ability);
             }
         }
+    }
+
+    public partial class CompProperties_Abilities : CompProperties
+    {
+        public List<AbilityDef> abilities = new List<AbilityDef>();
+        public CompProperties_Abilities() { compClass = typeof(CompAbilities); }
     }
 
     [StaticConstructorOnStartup]

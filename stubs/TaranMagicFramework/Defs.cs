@@ -10,9 +10,12 @@ namespace TaranMagicFramework
 {
     public partial class AbilityResourceDef : Def
     {
-        public StatDef maxEnergyStat;
+        public StatDef maxEnergyStat, energyCostStat, cooldownStat, castTimeStat, damageStat;
         public float maxEnergy = 100f;
         public float regenPerSecond = 1f;
+
+        // The pawn's value of a stat that scales a cost, cooldown, cast time or damage; 1 without the stat.
+        internal static float Factor(Pawn pawn, StatDef stat) => stat != null ? pawn.GetStatValue(stat) : 1f;
     }
 
     public partial class AbilityDef : Def
@@ -24,6 +27,12 @@ namespace TaranMagicFramework
         public bool showWhenNotDrafted;
         public Vector2 uiPosition;
         public Texture2D icon;
+        public string iconPath;
+
+        public override void PostLoad()
+        {
+            if (iconPath != null) icon = ContentFinder<Texture2D>.Get(iconPath);
+        }
     }
 
     public partial class AnimationDef : ThingDef
@@ -61,7 +70,7 @@ namespace TaranMagicFramework
         public OverlayProps overlayProps;
         public float effectRadius, AOERadius, energyCost;
         public bool requireLineOfSight;
-        public int cooldownTicks;
+        public int cooldownTicks, castTimeTicks;
         public float? resourceRegenRate;
         public AcquireRequirement acquireRequirement = new AcquireRequirement();
         public List<HediffDef> cannotBeActiveWithHediffs;
@@ -70,7 +79,7 @@ namespace TaranMagicFramework
         public VerbProperties verbProperties;
         public int meleeAttacks = 1;
 
-        public virtual float EnergyCostFor(Pawn pawn, AbilityResourceDef abilityResourceDef, bool doMasteryCheck = true) => energyCost;
+        public virtual float EnergyCostFor(Pawn pawn, AbilityResourceDef abilityResourceDef, bool doMasteryCheck = true) => energyCost * AbilityResourceDef.Factor(pawn, abilityResourceDef?.energyCostStat);
 
         public virtual void Start(Ability ability) { }
 

@@ -54,6 +54,9 @@ namespace NarutoMod.Tests
             Game.NewGame();
             Assert.Equal((1f, 1f), Stat(WN_DefOf.WN_ChakraUsageMultiplier, WN_DefOf.WN_NinjutsuWater, "Clear"));
             Assert.Equal(0.8f, Stat(WN_DefOf.WN_ChakraUsageMultiplier, WN_DefOf.WN_NinjutsuWater, "Rain").Item2, 3);
+            var bullet = Game.Learn(Game.Colonist(), Def("WN_WaterBullet"));
+            Game.Cast(Game.Colonist(), bullet.def, new IntVec3(20, 0, 20));
+            Assert.Equal(100f - 16f, bullet.abilityResource.energy, 3);
         }
 
         [Fact]
@@ -62,6 +65,12 @@ namespace NarutoMod.Tests
             Game.NewGame();
             Assert.Equal((1f, 1f), Stat(WN_DefOf.WN_ChakraCastTimeMultiplier, WN_DefOf.WN_NinjutsuWind, "Rain"));
             Assert.Equal(0.9f, Stat(WN_DefOf.WN_ChakraCastTimeMultiplier, WN_DefOf.WN_NinjutsuWind, "Clear").Item2, 3);
+            var slash = Game.Learn(Game.Colonist(), Def("WN_WindSlash"));
+            Game.Cast(Game.Colonist(), slash.def);
+            GameHost.Tick(26);
+            Assert.Equal(-99999, slash.lastActivatedTick);
+            GameHost.Tick(1);
+            Assert.Equal(Find.TickManager.TicksGame, slash.lastActivatedTick);
         }
 
         [Fact]
@@ -70,6 +79,12 @@ namespace NarutoMod.Tests
             Game.NewGame();
             Assert.Equal((1f, 1f), Stat(WN_DefOf.WN_ChakraSkillCooldown, WN_DefOf.WN_NinjutsuLightning, "Rain"));
             Assert.Equal(0.75f, Stat(WN_DefOf.WN_ChakraSkillCooldown, WN_DefOf.WN_NinjutsuLightning, "RainyThunderstorm").Item2, 3);
+            var chidori = Game.Learn(Game.Colonist(), Def("WN_ChidoriCurrent"));
+            Game.Cast(Game.Colonist(), chidori.def);
+            GameHost.Tick(449);
+            Assert.False(chidori.HasCharge);
+            GameHost.Tick(1);
+            Assert.True(chidori.HasCharge);
         }
 
         // The level thought's stage (null: none) at class levels 5, 6, 14 and 15, and at 15 with the class locked.

@@ -454,6 +454,7 @@ namespace NarutoMod.Tests
             Assert.Equal(19.48f, anbu.ageTracker.AgeBiologicalYearsFloat, 2);
             Assert.False(anbu.guest.Recruitable);
             Assert.True(anbu.story.traits.HasTrait(WN_DefOf.WN_Chakra));
+            Assert.Equal(new[] { true, true, true, false }, new[] { WN_DefOf.WN_Ninjutsu, WN_DefOf.WN_Genjutsu, WN_DefOf.WN_Taijutsu, WN_DefOf.WN_Clan }.Select(d => Class(anbu, d).Unlocked));
         }
 
         [Fact]

@@ -194,15 +194,16 @@ namespace NarutoMod.Tests
         }
 
         [Fact]
-        public void H_FireAdjustDamage_a_fire_ninja_puts_out_one_near_fire_but_not_black_fire()
+        public void H_FireAdjustDamage_a_fire_ninja_hits_for_x12_near_fire_and_puts_out_one_but_not_black_fire()
         {
             var map = Game.NewGame();
             var pawn = Col();
             var black = CustomFire.GetCustomFire(WN_DefOf.WN_BlackFire, pawn.Position + new IntVec3(0, 0, 1), map, 0.5f);
             var fire = GenSpawn.Spawn(ThingDefOf.Fire, pawn.Position + new IntVec3(0, 0, -1), map);
             var ninjutsu = pawn.GetComp<CompAbilities>().GetAbilityClass(WN_DefOf.WN_Ninjutsu);
+            ninjutsu.Unlocked = true;
             ninjutsu.UnlockedTrees.Add(WN_DefOf.WN_NinjutsuFire);
-            Assert.Equal(10f, ninjutsu.AdjustDamage(10f));
+            Assert.Equal(12f, ninjutsu.AdjustDamage(10f), 3);
             Assert.True(fire.Destroyed);
             Assert.False(black.Destroyed);
         }

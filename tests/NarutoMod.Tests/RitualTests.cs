@@ -92,6 +92,15 @@ namespace NarutoMod.Tests
         }
 
         [Fact]
+        public void J_NinjutsuOutcome_a_locked_attendee_who_gains_the_chakra_trait_has_ninjutsu_unlocked()
+        {
+            Outcome("Ninjutsu", WN_DefOf.WN_Ninjutsu, 2500);
+            var gained = new[] { Game.Colonist(0), Game.Colonist(2) }.Where(p => p.story.traits.HasTrait(WN_DefOf.WN_Chakra)).ToList();
+            Assert.NotEmpty(gained);
+            Assert.All(gained, p => Assert.True(Class(p, WN_DefOf.WN_Ninjutsu).Unlocked));
+        }
+
+        [Fact]
         public void Ritual_repeated_within_20_days_gives_xp_times_one_plus_the_penalty()
         {
             var job = Outcome("Ninjutsu", WN_DefOf.WN_Ninjutsu, 2500);

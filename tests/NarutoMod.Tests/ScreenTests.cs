@@ -63,6 +63,7 @@ namespace NarutoMod.Tests
             Game.NewGame();
             var pawn = Game.Colonist();
             var ability = Game.Learn(pawn, WN_DefOf.WN_FlameTrick);
+            Game.Learn(pawn, DefDatabase<AbilityDef>.GetNamed("WN_Fireball"));
             ability.abilityClass.UnlockedTrees.Add(WN_DefOf.WN_NinjutsuFire);
             ability.abilityClass.GainXP(1500);
             var tab = OpenTab(pawn);
@@ -71,7 +72,10 @@ namespace NarutoMod.Tests
             Assert.True(drawn.First(d => d.kind == "Tab").on);
             Assert.Equal(6, drawn.Count(d => d.kind == "Texture" && d.rect.width == 200));
             var tip = drawn.Single(d => d.kind == "Tip" && d.text == ability.GetAbilityInfo(true));
-            Assert.Equal(new Rect(230, 60, 50, 50), tip.rect);
+            Assert.NotNull(ability.def.icon);
+            var icons = drawn.Where(d => d.texture == ability.def.icon).Select(d => d.rect).ToList();
+            Assert.Equal((2, 255.5f), (icons.Distinct().Count(), icons[0].x));
+            Assert.Equal(icons[0], tip.rect);
             Assert.Contains(drawn, d => d.texture == ContentFinder<Texture2D>.Get("UI/Icons/Passives/FireNinjutsuDamageBoost"));
             Assert.Contains(drawn, d => d.text == "Level 1");
             Assert.Contains(drawn, d => d.text == "XP: 500 / 2000");

@@ -474,7 +474,7 @@ namespace NarutoMod.Tests
             var map = Game.NewGame();
             var katsuyu = Summon(Game.Colonist(), "WN_SummonKatsuyu", 8f, 20000);
             int left = Left(Get<Hediff>(katsuyu, WN_DefOf.WN_Summoned));
-            Game.Cast(katsuyu, Learn(katsuyu, "WN_SplitSlug").def);
+            Game.Cast(katsuyu, DefDatabase<AbilityDef>.GetNamed("WN_SplitSlug"));
             Assert.True(katsuyu.Destroyed);
             var splits = map.mapPawns.AllPawnsSpawned.Where(p => p.kindDef == WN_DefOf.WN_KatsuyuSplit).ToList();
             Assert.Equal(8, splits.Count);
