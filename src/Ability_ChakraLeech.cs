@@ -17,8 +17,8 @@ namespace NarutoMod
     {
         public void DoChakraLeech(Pawn pawn)
         {
-            // Pawns without the abilities comp or without a chakra resource are left untouched.
-            var comp = pawn.GetComp<CompAbilities>();
+            // Non-pawns, pawns without the abilities comp or without a chakra resource are left untouched.
+            var comp = pawn?.GetComp<CompAbilities>();
             if (comp != null)
             {
                 var abilityResource = comp.abilityResources.TryGetValue(WN_DefOf.WN_ChakraEnergy);

@@ -13,7 +13,7 @@ namespace NarutoMod
         public override TattooDef FaceTattoo => WN_DefOf.WN_FrogSageModeTattoo;
         public override HediffDef SageEyes => WN_DefOf.WN_FrogSageEyes;
 
-        public void DamagePawn(Pawn victim, BodyPartRecord bodyPartRecord)
+        public void DamagePawn(Thing victim, BodyPartRecord bodyPartRecord)
         {
             var animation = MakeAnimation(WN_DefOf.WN_ImpactAnimation);
             animation.Attach(victim);

@@ -30,10 +30,8 @@ namespace NarutoMod
         {
             get
             {
-                // Active is read without a null check. Because of the short-circuit, it is only
-                // reached when base.ShouldShowGizmos is true, and the pawn must then have learned
-                // Mangekyou.
-                return base.ShouldShowGizmos && this.abilityClass.GetLearnedAbility(WN_DefOf.WN_Mangekyou).Active;
+                // A pawn without a learned Mangekyou gets no gizmos.
+                return base.ShouldShowGizmos && this.abilityClass.GetLearnedAbility(WN_DefOf.WN_Mangekyou)?.Active == true;
             }
         }
 

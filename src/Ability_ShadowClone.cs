@@ -48,12 +48,12 @@ namespace NarutoMod
             // Spawned on the cell the caster faces.
             GenSpawn.Spawn(cloned, pawn.Position + pawn.Rotation.FacingCell, pawn.Map);
 
-            MakeShadowClone(pawn, cloned);
             shadowClones.Add(cloned);
 
             // The new clone shrinks the cap through MaxEnergyOffset, so any energy above the new
             // cap is cut down to it.
             abilityResource.energy = Mathf.Min(abilityResource.MaxEnergy, abilityResource.energy); // Clamp current energy to avoid exceeding new max
+            MakeShadowClone(pawn, cloned);
 
             WN_Utils.SpawnAnimation(cloned, WN_DefOf.WN_DesummoningOverlay, false);
         }

@@ -580,25 +580,24 @@ namespace NarutoMod
     internal static class IncidentWorker_TraderCaravanArrival_FactionCanBeGroupSource_Patch
     {
         /// <summary>
-        /// Only WN_NinjaTraders is changed. If not desperate, an outdoor or seasonal temperature
-        /// outside the def's range makes it false. The second check runs after that and sets
-        /// __result outright, so when it applies, its answer about blocking hostile lords replaces
-        /// the temperature result.
+        /// Only WN_NinjaTraders is changed. The first check sets __result outright from whether a
+        /// hostile lord blocks the traders; after it, if not desperate, an outdoor or seasonal
+        /// temperature outside the def's range makes it false.
         /// </summary>
         private static void Postfix(Faction f, Map map, bool desperate, ref bool __result)
         {
             if (f.def == WN_DefOf.WN_NinjaTraders)
             {
+                if (!f.HostileTo(Faction.OfPlayer) && f.def.pawnGroupMakers != null && f.def.pawnGroupMakers.Any((PawnGroupMaker x) => x.kindDef == PawnGroupKindDefOf.Trader))
+                {
+                    __result = !NeutralGroupIncidentUtility.AnyBlockingHostileLord(map, f);
+                }
                 if (!desperate)
                 {
                     if (!f.def.allowedArrivalTemperatureRange.Includes(map.mapTemperature.OutdoorTemp) || !f.def.allowedArrivalTemperatureRange.Includes(map.mapTemperature.SeasonalTemp))
                     {
                         __result = false;
                     }
-                }
-                if (!f.HostileTo(Faction.OfPlayer) && f.def.pawnGroupMakers != null && f.def.pawnGroupMakers.Any((PawnGroupMaker x) => x.kindDef == PawnGroupKindDefOf.Trader))
-                {
-                    __result = !NeutralGroupIncidentUtility.AnyBlockingHostileLord(map, f);
                 }
             }
         }

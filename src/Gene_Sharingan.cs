@@ -1,6 +1,6 @@
 /*
- * The Sharingan gene. A mental break lets its carrier learn the Sharingan Tomoe ability of the clan
- * class, and each later break raises the tomoe by one tier until the last.
+ * The Sharingan gene. A mental break unlocks the clan class for its carrier and lets it learn the
+ * Sharingan Tomoe ability there, and each later break raises the tomoe by one tier until the last.
  */
 using TaranMagicFramework;
 using Verse;
@@ -15,6 +15,7 @@ namespace NarutoMod
             Ability tomoe = clan.GetLearnedAbility(WN_DefOf.WN_SharinganTomoe);
             if (tomoe == null)
             {
+                clan.Unlocked = true;
                 clan.LearnAbility(WN_DefOf.WN_SharinganTomoe);
             }
             else if (tomoe.level < tomoe.def.abilityTiers.Count - 1)

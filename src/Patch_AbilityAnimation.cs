@@ -37,7 +37,7 @@ namespace NarutoMod
         {
             if (__result && ___pawn.ageTracker.AgeBiologicalYearsFloat >= 7 && ___pawn.GetComp<CompAbilities>() != null)
             {
-                var sharingan = ___pawn.genes.GetGene(WN_DefOf.WN_Sharingan) as Gene_Sharingan;
+                var sharingan = ___pawn.genes?.GetGene(WN_DefOf.WN_Sharingan) as Gene_Sharingan;
                 if (sharingan != null)
                 {
                     sharingan.TryLearnTomoe();

@@ -333,7 +333,8 @@ namespace NarutoMod
         /// Adds extra damage to one landed hit from every active ability of the caster. Kagutsuchi,
         /// Add Fire and Add Wind apply to both melee and ranged hits, with some tiers limited to
         /// melee, while the block guarded by rangedAttack applies only to melee. The pawn variable
-        /// is null when the victim is not a pawn, and the effects that target it receive that null.
+        /// is null when the victim is not a pawn; an effect given that null does nothing to the
+        /// victim, while the frog sage strikes the victim thing itself.
         /// </summary>
         public static void TryGiveAdditionalDamages(Pawn caster, Thing victim, bool rangedAttack, BodyPartRecord part)
         {
@@ -391,7 +392,7 @@ namespace NarutoMod
                     List<IntVec3> edgeCells = rect.GetEdgeCells(rot).ToList<IntVec3>();
                     // The main victim is damaged on the struck part, and other pawns on the facing
                     // edge are damaged with no part.
-                    ability_FrogSageMode.DamagePawn(pawn, part);
+                    ability_FrogSageMode.DamagePawn(victim, part);
                     foreach (IntVec3 c in edgeCells)
                     {
                         // Each cell's pawns are copied into a new list and walked from the end, so

@@ -66,6 +66,7 @@ namespace Verse
         public partial class DamageResult
         {
             public float totalDamageDealt;
+            public BodyPartRecord LastHitPart;
             public LogEntry_DamageResult log;
             public void AssociateWithLog(LogEntry_DamageResult log) => this.log = log;
         }
@@ -87,6 +88,7 @@ namespace Verse
                 injury.Severity = dinfo.Amount;
                 pawn.health.AddHediff(injury, part, dinfo, result);
                 result.totalDamageDealt = dinfo.Amount;
+                result.LastHitPart = part;
                 var onPart = set.hediffs.OfType<Hediff_Injury>().Where(h => h.Part == part).ToList();
                 if (onPart.Sum(h => h.Severity) < (part != null ? part.def.hitPoints : pawn.MaxHitPoints)) return result;
                 if (part == null || part.parent == null) pawn.Kill(dinfo, injury);

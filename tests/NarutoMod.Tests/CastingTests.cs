@@ -103,6 +103,16 @@ namespace NarutoMod.Tests
         }
 
         [Fact]
+        public void J_MangekyouRules_a_toggle_power_without_the_mangekyou_shows_no_gizmo()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            var k = Def("WN_Kagutsuchi");
+            var power = Game.Learn(pawn, new AbilityDef { abilityClass = typeof(Ability_Mangekyou_ToggleBase), abilityTiers = k.abilityTiers, abilityTrees = k.abilityTrees });
+            Assert.Null(Game.Cast(pawn, power.def));
+        }
+
+        [Fact]
         public void J_EyeStrainOnCast_each_cast_lowers_eye_efficiency_and_the_tooltip_says_so()
         {
             Game.NewGame();

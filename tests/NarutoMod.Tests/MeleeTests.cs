@@ -80,6 +80,32 @@ namespace NarutoMod.Tests
         }
 
         [Fact]
+        public void J_AddFireOnHit_L1_burns_the_part_the_fist_struck()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            On(pawn, "WN_AddFire");
+            var enemy = Foe(pawn);
+            Hit(pawn, enemy);
+            var parts = enemy.health.hediffSet.hediffs.OfType<Hediff_Injury>().Select(h => h.Part).ToArray();
+            Assert.Equal(2, parts.Length);
+            Assert.Same(parts[0], parts[1]);
+        }
+
+        [Fact]
+        public void J_AddFireOnHit_L2_adds_1_to_2_burn_to_a_revolver_hit()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            On(pawn, "WN_AddFire", 1);
+            pawn.equipment.AddEquipment((ThingWithComps)ThingMaker.MakeThing(DefDatabase<ThingDef>.GetNamed("Gun_Revolver")));
+            var wall = Wall(pawn.Position + new IntVec3(3, 0, 0));
+            pawn.TryGetAttackVerb(wall).TryStartCastOn(wall);
+            GameHost.Tick(5);
+            Assert.InRange(wall.HitPoints, 100 - 12 - 2, 100 - 12 - 1);
+        }
+
+        [Fact]
         public void J_AddWindOnHit_L1_adds_1_cut_L2_2_to_3()
         {
             Assert.Equal(100 - 1 - 1, StrikeWall("WN_AddWind").HitPoints);
@@ -508,6 +534,7 @@ namespace NarutoMod.Tests
             Assert.NotNull(clone.GetAbility(power.def));
             Assert.Equal(50f, power.abilityResource.MaxEnergy);
             Assert.Equal(50f, power.abilityResource.energy);
+            Assert.Equal(50f, clone.GetAbility(power.def).abilityResource.energy);
             pawn.GetGizmos().OfType<Command>().Single(c => c.defaultLabel == "WN.ReleaseShadowClones".Translate()).ProcessInput(null);
             Assert.True(clone.Destroyed);
             Assert.Equal(100f, power.abilityResource.MaxEnergy);
@@ -542,6 +569,13 @@ namespace NarutoMod.Tests
             Assert.Equal(new Thing[] { victim, beside }, Motes(WN_DefOf.WN_ImpactAnimation).Select(m => m.attachedTo));
             Assert.True(Hurt(beside));
             Assert.False(Hurt(behind));
+        }
+
+        [Fact]
+        public void J_FrogSage_J_ChakraLeechOnHit_a_struck_wall_takes_the_frog_strike_and_no_leech()
+        {
+            Assert.Equal(100 - 1 - 10, StrikeWall("WN_FrogSageMode").HitPoints);
+            Assert.Equal(100 - 1, StrikeWall("WN_ChakraLeech").HitPoints);
         }
 
         [Fact]

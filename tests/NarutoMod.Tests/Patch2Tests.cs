@@ -483,13 +483,15 @@ namespace NarutoMod.Tests
         }
 
         [Fact]
-        public void H_NinjaTraderArrival_blocking_hostile_lords_decide_even_in_the_heat()
+        public void H_NinjaTraderArrival_refused_in_the_heat_or_by_blocking_hostile_lords()
         {
             var map = Game.NewGame();
             var worker = new IncidentWorker_TraderCaravanArrival();
             var traders = Of(WN_DefOf.WN_NinjaTraders);
-            map.mapTemperature.OutdoorTemp = 60f;
             Assert.True(worker.FactionCanBeGroupSource(traders, map));
+            map.mapTemperature.OutdoorTemp = 60f;
+            Assert.False(worker.FactionCanBeGroupSource(traders, map));
+            map.mapTemperature.OutdoorTemp = 21f;
             var raider = Game.Spawn(new IntVec3(40, 0, 40), true);
             LordMaker.MakeNewLord(raider.Faction, new LordJob_AssistColony(null, IntVec3.Invalid), map, new[] { raider });
             Assert.False(worker.FactionCanBeGroupSource(traders, map));

@@ -314,7 +314,7 @@ namespace NarutoMod.Tests
             var pawn = Col();
             pawn.genes.AddGene(WN_DefOf.WN_Sharingan, false);
             pawn.mindState.mentalStateHandler.TryStartMentalState(MentalStateDefOf.PanicFlee);
-            Assert.NotNull(pawn.GetAbility(WN_DefOf.WN_SharinganTomoe));
+            Assert.NotNull(Game.Cast(pawn, WN_DefOf.WN_SharinganTomoe));
         }
 
         [Fact]

@@ -201,6 +201,14 @@ namespace NarutoMod.Tests
         }
 
         [Fact]
+        public void H_MentalBreakTomoe_a_summoned_katsuyu_without_genes_goes_berserk()
+        {
+            Game.NewGame();
+            var katsuyu = Summon(Game.Colonist(), "WN_SummonKatsuyu", 8f, 20000);
+            Assert.True(katsuyu.mindState.mentalStateHandler.TryStartMentalState(MentalStateDefOf.Berserk));
+        }
+
+        [Fact]
         public void J_SummonManda_brings_manda_for_20000_ticks()
         {
             Game.NewGame();
