@@ -233,6 +233,8 @@ namespace NarutoMod
             // query into an attached custom fire. The cast gives null for a plain vanilla fire,
             // and then the postfix does nothing.
             __state = __instance.GetAttachment(ThingDefOf.Fire) as CustomFire;
+            // Even an immune fire goes with the body, so the postfix finds the cell free for its move.
+            if (__state != null) __state.canDestroy = true;
             isBeingKilled = __instance;
         }
 

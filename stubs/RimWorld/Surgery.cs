@@ -1,4 +1,4 @@
-// Stand-in for the game's recipes, bills, surgery and ingredient values: not the real game.
+// Stand-in for the game's recipes and their products, bills, surgery, ingestion and ingredient values: not the real game.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +12,7 @@ namespace Verse
         public Type ingredientValueGetterClass;
         public HediffDef addsHediff;
         public List<IngredientCount> ingredients = new List<IngredientCount>();
+        public List<ThingDefCountClass> products = new List<ThingDefCountClass>();
         public float surgerySuccessChanceFactor = 1f;
         private RecipeWorker workerInt;
         private IngredientValueGetter ingredientValueGetterInt;
@@ -53,6 +54,30 @@ namespace Verse
     public partial class HediffDef
     {
         public ThingDef spawnThingOnRemoved;
+    }
+
+    // One unit eaten: its outcomes act on the eater.
+    public partial class Thing
+    {
+        public float Ingested(Pawn ingester, float nutritionWanted)
+        {
+            foreach (var doer in def.ingestible.outcomeDoers) doer.DoIngestionOutcome(ingester, this, 1);
+            if (--stackCount <= 0) Destroy();
+            return 0f;
+        }
+    }
+
+    public static partial class GenRecipe
+    {
+        public static IEnumerable<Thing> MakeRecipeProducts(RecipeDef recipeDef, Pawn worker, List<Thing> ingredients, Thing dominantIngredient, IBillGiver billGiver)
+        {
+            foreach (var product in recipeDef.products)
+            {
+                var thing = ThingMaker.MakeThing(product.thingDef);
+                thing.stackCount = product.count;
+                yield return thing;
+            }
+        }
     }
 
     public static partial class GenString
@@ -111,7 +136,23 @@ namespace RimWorld
 {
     using Verse;
 
-    public partial class IngestibleProperties { }
+    public partial class IngestibleProperties
+    {
+        public List<IngestionOutcomeDoer> outcomeDoers = new List<IngestionOutcomeDoer>();
+    }
+
+    public abstract partial class IngestionOutcomeDoer
+    {
+        public abstract void DoIngestionOutcome(Pawn pawn, Thing ingested, int ingestedCount);
+    }
+
+    public partial class IngestionOutcomeDoer_GiveHediff : IngestionOutcomeDoer
+    {
+        public HediffDef hediffDef;
+        public override void DoIngestionOutcome(Pawn pawn, Thing ingested, int ingestedCount) => pawn.health.AddHediff(hediffDef);
+    }
+
+    public partial interface IBillGiver { }
 
     public partial class ThingFilter
     {

@@ -129,6 +129,13 @@ namespace Verse
             {
                 var list = (IList)Activator.CreateInstance(type);
                 Type itemType = type.GetGenericArguments()[0];
+                // A count of a thing def may be written <DefName>count</DefName>.
+                foreach (var e in node.Elements().Where(e => itemType == typeof(RimWorld.ThingDefCountClass) && e.Name != "li"))
+                {
+                    var entry = new RimWorld.ThingDefCountClass { count = ParseHelper.FromString<int>(e.Value) };
+                    pendingRefs.Add(() => entry.thingDef = (ThingDef)GenDefDatabase.GetDef(typeof(ThingDef), e.Name.LocalName));
+                    list.Add(entry);
+                }
                 foreach (var li in node.Elements("li"))
                 {
                     if (typeof(Def).IsAssignableFrom(itemType) && li.Attribute("Class") == null && !li.HasElements)

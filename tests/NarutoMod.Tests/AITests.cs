@@ -180,6 +180,20 @@ namespace NarutoMod.Tests
         }
 
         [Fact]
+        public void J_AIDifficulty_with_the_ai_off_a_raider_casts_nothing()
+        {
+            Game.NewGame();
+            NarutoModSettings.AIMode = AIMode.Off;
+            WN_Utils.ApplySettings();
+            var enemy = Game.Spawn(new IntVec3(12, 0, 14), true);
+            var trick = Game.Learn(enemy, Def("WN_FlameTrick"));
+            var palms = Game.Learn(enemy, Def("WN_SixtyFourPalms"), 1);
+            GameHost.Tick(120);
+            Assert.Equal(-99999, trick.lastActivatedTick);
+            Assert.False(palms.Active);
+        }
+
+        [Fact]
         public void J_FightAuto_the_assault_duty_sends_a_gunman_to_a_spot_in_range_of_the_nearest_colonist()
         {
             Game.NewGame();

@@ -14,15 +14,6 @@ namespace NarutoMod.Tests
         static BodyPartRecord[] On(Pawn pawn, HediffDef def) => pawn.health.hediffSet.hediffs.Where(h => h.def == def).Select(h => h.Part).ToArray();
         static Command Button(Pawn pawn, string key) => pawn.GetGizmos().OfType<Command>().Single(c => c.defaultLabel == key.Translate());
 
-        // A Sharingan-gene colonist with the Mangekyou learned and switched on, who has learned the given power.
-        static Ability Mangekyou(Pawn pawn, string power)
-        {
-            pawn.genes.AddGene(WN_DefOf.WN_Sharingan, false);
-            Game.Learn(pawn, WN_DefOf.WN_Mangekyou);
-            Game.Cast(pawn, WN_DefOf.WN_Mangekyou);
-            return Game.Learn(pawn, Def(power));
-        }
-
         [Fact]
         public void J_SharinganEyes_toggle_swaps_eye_parts_and_is_refused_without_eyes()
         {
@@ -107,7 +98,7 @@ namespace NarutoMod.Tests
         {
             Game.NewGame();
             var pawn = Game.Colonist();
-            var power = Mangekyou(pawn, "WN_Distortion");
+            var power = Game.Mangekyou(pawn, "WN_Distortion");
             Game.Cast(pawn, power.def);
             GameHost.Tick(600);
             Game.Cast(pawn, power.def);
@@ -122,7 +113,7 @@ namespace NarutoMod.Tests
         {
             Game.NewGame();
             var pawn = Game.Colonist();
-            var power = (Ability_Amaterasu)Mangekyou(pawn, "WN_Amaterasu");
+            var power = (Ability_Amaterasu)Game.Mangekyou(pawn, "WN_Amaterasu");
             var enemy = Game.Spawn(new IntVec3(20, 0, 20), true);
             Game.Cast(pawn, power.def, enemy);
             Assert.Equal(16, power.blackFiresProjectiles.Count);
@@ -134,6 +125,22 @@ namespace NarutoMod.Tests
             Button(pawn, "WN.CancelAmaterasu").ProcessInput(null);
             Assert.All(power.blackFires, f => Assert.True(f.Destroyed));
             Assert.False(power.Active);
+        }
+
+        [Fact]
+        public void J_BlackFire_no_swat_puts_it_out_and_the_amaterasu_cancel_leaves_none_burning()
+        {
+            var map = Game.NewGame();
+            var pawn = Game.Colonist();
+            var power = (Ability_Amaterasu)Game.Mangekyou(pawn, "WN_Amaterasu");
+            Game.Cast(pawn, power.def, new IntVec3(30, 0, 30));
+            GameHost.Tick(600);
+            var fire = power.blackFires[0];
+            float size = fire.fireSize;
+            new Verb_BeatFire { caster = pawn }.TryStartCastOn(fire);
+            Assert.Equal(size, fire.fireSize);
+            Button(pawn, "WN.CancelAmaterasu").ProcessInput(null);
+            Assert.Empty(map.listerThings.ThingsOfDef(WN_DefOf.WN_BlackFire));
         }
 
         [Fact]
@@ -161,7 +168,7 @@ namespace NarutoMod.Tests
         {
             var map = Game.NewGame();
             var pawn = Game.Colonist();
-            var power = (Ability_Kagutsuchi)Mangekyou(pawn, "WN_Kagutsuchi");
+            var power = (Ability_Kagutsuchi)Game.Mangekyou(pawn, "WN_Kagutsuchi");
             Game.Cast(pawn, power.def);
             var hediff = (HediffAbility)pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Kagutsuchi);
             Assert.Same(power, hediff.ability);
@@ -180,7 +187,7 @@ namespace NarutoMod.Tests
         {
             Game.NewGame();
             var pawn = Game.Colonist();
-            var power = Mangekyou(pawn, "WN_Distortion");
+            var power = Game.Mangekyou(pawn, "WN_Distortion");
             var enemy = Game.Spawn(new IntVec3(45, 0, 45), true);
             power.abilityResource.energy = 5f;
             Assert.Equal("TMF.NotEnoughEnergy".Translate(), Game.Cast(pawn, power.def).disabledReason);
@@ -192,23 +199,11 @@ namespace NarutoMod.Tests
         }
 
         [Fact]
-        public void J_Distortion_a_hostile_AI_switches_its_mangekyou_on_then_stuns_the_colony()
-        {
-            Game.NewGame();
-            var enemy = Game.Spawn(new IntVec3(30, 0, 30), true);
-            Mangekyou(enemy, "WN_Distortion");
-            GameHost.Tick(60);
-            Assert.True(enemy.HasActiveAbility(WN_DefOf.WN_Mangekyou));
-            GameHost.Tick(60);
-            Assert.True(Game.Colonist().stances.stunner.Stunned);
-        }
-
-        [Fact]
         public void J_KamuiTeleport_moves_the_caster_to_the_picked_cell()
         {
             Game.NewGame();
             var pawn = Game.Colonist();
-            Game.Cast(pawn, Mangekyou(pawn, "WN_KamuiTeleportation").def, new IntVec3(30, 0, 35));
+            Game.Cast(pawn, Game.Mangekyou(pawn, "WN_KamuiTeleportation").def, new IntVec3(30, 0, 35));
             Assert.Equal(new IntVec3(30, 0, 35), pawn.Position);
         }
 
@@ -218,7 +213,7 @@ namespace NarutoMod.Tests
             Game.NewGame();
             var pawn = Game.Colonist();
             var enemy = Game.Spawn(new IntVec3(20, 0, 20), true);
-            Game.Cast(pawn, Mangekyou(pawn, "WN_KamuiTarget").def, enemy);
+            Game.Cast(pawn, Game.Mangekyou(pawn, "WN_KamuiTarget").def, enemy);
             Assert.True(enemy.Dead || enemy.health.hediffSet.hediffs.OfType<Hediff_MissingPart>().Any());
         }
 
@@ -227,7 +222,7 @@ namespace NarutoMod.Tests
         {
             Game.NewGame();
             var pawn = Game.Colonist();
-            var power = Mangekyou(pawn, "WN_KotoamatsukamiEnslave");
+            var power = Game.Mangekyou(pawn, "WN_KotoamatsukamiEnslave");
             var enemy = Game.Spawn(new IntVec3(20, 0, 20), true);
             Game.Cast(pawn, power.def, Game.Colonist(1));
             Assert.Equal("WN.MustTargetNonColonists".Translate(), Messages.sent.Last().text);
@@ -245,7 +240,7 @@ namespace NarutoMod.Tests
             var pawn = Game.Colonist();
             var enemy = Game.Spawn(new IntVec3(20, 0, 20), true);
             var pirates = enemy.Faction;
-            Game.Cast(pawn, Mangekyou(pawn, "WN_KotoamatsukamiRecruit").def, enemy);
+            Game.Cast(pawn, Game.Mangekyou(pawn, "WN_KotoamatsukamiRecruit").def, enemy);
             Assert.Same(pawn.Faction, enemy.Faction);
             Assert.Equal(0, pirates.GoodwillWith(pawn.Faction));
         }
@@ -255,7 +250,7 @@ namespace NarutoMod.Tests
         {
             Game.NewGame();
             var pawn = Game.Colonist();
-            var power = Mangekyou(pawn, "WN_Reflect");
+            var power = Game.Mangekyou(pawn, "WN_Reflect");
             Assert.Equal("TMF.OnCooldown".Translate(), Game.Cast(pawn, power.def).disabledReason);
             pawn.health.AddHediff(WN_DefOf.WN_EternalMangekyou, Parts(pawn, "Eye")[0]);
             Game.Cast(pawn, power.def);
@@ -268,7 +263,7 @@ namespace NarutoMod.Tests
             Game.NewGame();
             var pawn = Game.Colonist();
             var enemy = Game.Spawn(new IntVec3(20, 0, 20), true);
-            Game.Cast(pawn, Mangekyou(pawn, "WN_Timelapse").def, enemy);
+            Game.Cast(pawn, Game.Mangekyou(pawn, "WN_Timelapse").def, enemy);
             Assert.Equal(360000000L, enemy.ageTracker.AgeBiologicalTicks);
             Assert.Equal(Parts(enemy, "Spine"), On(enemy, HediffDefOf.Frail));
             Assert.Equal(Parts(enemy, "Torso"), On(enemy, HediffDefOf.BadBack));
@@ -287,7 +282,7 @@ namespace NarutoMod.Tests
             pawn.TakeDamage(new DamageInfo(DamageDefOf.Cut, 5f, 0f, -1f, null, torso));
             var lostEar = pawn.health.AddHediff(HediffDefOf.MissingBodyPart, ear);
             enemy.health.AddHediff(HediffDefOf.MissingBodyPart, ear);
-            Game.Cast(pawn, Mangekyou(pawn, "WN_Transfer").def, enemy);
+            Game.Cast(pawn, Game.Mangekyou(pawn, "WN_Transfer").def, enemy);
             Assert.DoesNotContain(pawn.health.hediffSet.hediffs, h => h is Hediff_Injury || h is Hediff_MissingPart);
             Assert.Equal(new[] { torso }, enemy.health.hediffSet.hediffs.OfType<Hediff_Injury>().Select(h => h.Part));
             Assert.DoesNotContain(lostEar, enemy.health.hediffSet.hediffs);
@@ -301,7 +296,7 @@ namespace NarutoMod.Tests
             var near = Game.Spawn(new IntVec3(30, 0, 30), true);
             var far = Game.Spawn(new IntVec3(40, 0, 40), true);
             var ally = Game.Spawn(new IntVec3(31, 0, 31));
-            Game.Cast(pawn, Mangekyou(pawn, "WN_WickedAmaterasu").def, new IntVec3(32, 0, 30));
+            Game.Cast(pawn, Game.Mangekyou(pawn, "WN_WickedAmaterasu").def, new IntVec3(32, 0, 30));
             Assert.Equal(0.99f, near.health.hediffSet.GetFirstHediffOfDef(HediffDefOf.Hypothermia).Severity);
             Assert.False(far.health.hediffSet.HasHediff(HediffDefOf.Hypothermia));
             Assert.False(ally.health.hediffSet.HasHediff(HediffDefOf.Hypothermia));
@@ -315,7 +310,7 @@ namespace NarutoMod.Tests
             var near = Game.Spawn(new IntVec3(30, 0, 30), true);
             var far = Game.Spawn(new IntVec3(40, 0, 40), true);
             near.jobs.StartJob(JobMaker.MakeJob(JobDefOf.Wait_Combat));
-            Game.Cast(pawn, Mangekyou(pawn, "WN_WickedEyes").def, new IntVec3(32, 0, 30));
+            Game.Cast(pawn, Game.Mangekyou(pawn, "WN_WickedEyes").def, new IntVec3(32, 0, 30));
             Assert.Null(near.CurJob);
             Assert.Equal(MentalStateDefOf.PanicFlee, near.MentalState.def);
             Assert.False(far.InMentalState);
@@ -327,7 +322,7 @@ namespace NarutoMod.Tests
             Game.NewGame();
             var pawn = Game.Colonist();
             var enemy = Game.Spawn(new IntVec3(20, 0, 20), true);
-            Game.Cast(pawn, Mangekyou(pawn, "WN_Tsukuyomi").def, enemy);
+            Game.Cast(pawn, Game.Mangekyou(pawn, "WN_Tsukuyomi").def, enemy);
             var catatonia = enemy.health.hediffSet.GetFirstHediffOfDef(HediffDefOf.CatatonicBreakdown);
             Assert.Equal(180000, catatonia.TryGetComp<HediffComp_Disappears>().ticksToDisappear);
             Assert.Equal(0f, enemy.needs.rest.CurLevel);

@@ -120,6 +120,8 @@ namespace NarutoMod.Tests
             Assert.True(enemy.Position.DistanceTo(new IntVec3(31, 0, 30)) >= 4f);
             Assert.True(Has(enemy, WN_DefOf.WN_CrashingWaveBreathingDifficulties) && Hurt(enemy));
             Assert.Equal(85, bed.HitPoints);
+            GameHost.Tick(600);
+            Assert.False(Has(enemy, WN_DefOf.WN_CrashingWaveBreathingDifficulties));
         }
 
         [Fact]
@@ -134,6 +136,8 @@ namespace NarutoMod.Tests
             Assert.Equal(80, bed.HitPoints);
             Assert.True(Has(enemy, WN_DefOf.WN_WaterDragonBreathingDifficulties) && Hurt(enemy));
             Assert.False(Hurt(Game.Colonist()));
+            GameHost.Tick(600);
+            Assert.False(Has(enemy, WN_DefOf.WN_WaterDragonBreathingDifficulties));
         }
 
         [Fact]
@@ -258,6 +262,7 @@ namespace NarutoMod.Tests
             var enemy = Enemy(20, 20);
             var power = Cast("WN_ChidoriSpear", enemy);
             var spear = One<ChidoriSpear>();
+            spear.Draw();
             Assert.Same(power, spear.ability);
             Assert.IsType<Stance_Ability>(pawn.stances.curStance);
             Assert.Equal(2f, spear.overlay.Scale);
@@ -495,8 +500,8 @@ namespace NarutoMod.Tests
         {
             var map = Game.NewGame();
             var enemy = Enemy(31, 30);
-            Shoot("WN_ToadOilBullet", new IntVec3(30, 0, 30));
-            GameHost.Tick(40);
+            Cast("WN_ToadOil", new IntVec3(30, 0, 30));
+            GameHost.Tick(50);
             Assert.NotNull(new IntVec3(30, 0, 32).GetFirstThing(map, WN_DefOf.WN_ToadOilFilth));
             Assert.InRange(enemy.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_ToadOil).TryGetComp<HediffComp_Disappears>().ticksToDisappear, 4960, 5000);
         }
@@ -550,13 +555,15 @@ namespace NarutoMod.Tests
         public void J_CustomFire_grows_every_150_ticks_up_to_its_cap_and_spreads()
         {
             var map = Game.NewGame();
-            var black = CustomFire.GetCustomFire(WN_DefOf.WN_BlackFire, new IntVec3(20, 0, 20), map, 0.1f);
+            // A custom fire with no extension: black fire never spreads.
+            var def = new ThingDef { defName = "PlainCustomFire", thingClass = typeof(CustomFire), graphicData = WN_DefOf.WN_BlackFire.graphicData };
+            var fire = CustomFire.GetCustomFire(def, new IntVec3(20, 0, 20), map, 0.1f);
             GameHost.Tick(150);
-            Assert.Equal(0.1825f, black.fireSize, 3);
-            black.fireSize = 1.75f;
+            Assert.Equal(0.1825f, fire.fireSize, 3);
+            fire.fireSize = 1.75f;
             GameHost.Tick(300);
-            Assert.Equal(1.75f, black.fireSize);
-            Assert.True(map.listerThings.ThingsOfDef(WN_DefOf.WN_BlackFire).Count > 1);
+            Assert.Equal(1.75f, fire.fireSize);
+            Assert.True(map.listerThings.ThingsOfDef(def).Count > 1);
         }
 
         [Fact]

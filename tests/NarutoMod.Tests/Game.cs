@@ -47,6 +47,15 @@ namespace NarutoMod.Tests
             return abilityClass.LearnAbility(def, false, level);
         }
 
+        // A Sharingan-gene pawn with the Mangekyou learned and switched on, who has learned the given power.
+        public static Ability Mangekyou(Pawn pawn, string power)
+        {
+            pawn.genes.AddGene(WN_DefOf.WN_Sharingan, false);
+            Learn(pawn, WN_DefOf.WN_Mangekyou);
+            Cast(pawn, WN_DefOf.WN_Mangekyou);
+            return Learn(pawn, DefDatabase<AbilityDef>.GetNamed(power));
+        }
+
         public static Pawn Colonist(int i = 0) => Find.CurrentMap.listerThings.AllThings.OfType<Pawn>().Where(p => p.IsColonist).ElementAt(i);
 
         // Casts as the player does: finds the ability's gizmo among the pawn's gizmos (drafting the pawn if it

@@ -49,12 +49,13 @@ namespace NarutoMod.Tests
         {
             Game.NewGame();
             var pawn = Game.Colonist();
+            Thing Pill() => GenRecipe.MakeRecipeProducts(Def<RecipeDef>("WN_MakeChakraPill"), Game.Colonist(1), new List<Thing>(), null, null).Single();
             var chakra = pawn.GetComp<CompAbilities>().abilityResources[WN_DefOf.WN_ChakraEnergy];
             chakra.energy = 30f;
-            pawn.health.AddHediff(Def<HediffDef>("WN_ChakraPill"));
+            Pill().Ingested(pawn, 0f);
             Assert.Equal(chakra.MaxEnergy, chakra.energy);
             pawn.health.AddHediff(WN_DefOf.WN_ChakraStrain);
-            pawn.health.AddHediff(Def<HediffDef>("WN_ChakraPill"));
+            Pill().Ingested(pawn, 0f);
             Assert.Null(pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Coma));
             GameHost.Tick(1);
             Assert.Equal(300000, pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Coma).TryGetComp<HediffComp_Disappears>().ticksToDisappear);
@@ -67,7 +68,8 @@ namespace NarutoMod.Tests
             Game.NewGame();
             var pawn = Game.Colonist();
             pawn.story.favoriteColor = Color.red;
-            var susano = (Hediff_Susano)pawn.health.AddHediff(Def<HediffDef>("WN_Susano"));
+            Game.Cast(pawn, Game.Mangekyou(pawn, "WN_Susano").def);
+            var susano = pawn.health.hediffSet.hediffs.OfType<Hediff_Susano>().Single();
             Assert.Equal(180f, susano.shieldPoints);
             Assert.Equal(Color.red, susano.TryGetComp<HediffComp_Drawable>().moteAnimation.instanceColor);
             susano.Break();

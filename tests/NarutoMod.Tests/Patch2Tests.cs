@@ -46,7 +46,7 @@ namespace NarutoMod.Tests
         static Ability On(Pawn pawn, AbilityDef def)
         {
             var ability = Game.Learn(pawn, def);
-            ability.Active = true;
+            Game.Cast(pawn, def);
             return ability;
         }
         static Pawn LeftEyeSharingan()
@@ -480,6 +480,14 @@ namespace NarutoMod.Tests
             var parms = new PawnGroupMakerParms { groupKind = WN_DefOf.WN_NarutoFaction.pawnGroupMakers[0].kindDef, faction = Of(WN_DefOf.WN_NarutoFaction), points = 500f };
             Assert.Equal(8, PawnGroupMakerUtility.GeneratePawns(parms).Count());
             Assert.Equal(800f, parms.points);
+        }
+
+        [Fact]
+        public void H_GroupRetry_rogue_ninja_raids_and_settlements_find_their_groups()
+        {
+            Game.NewGame();
+            foreach (var kind in new[] { "Combat", "Settlement" })
+                Assert.NotEmpty(PawnGroupMakerUtility.GeneratePawns(new PawnGroupMakerParms { groupKind = DefDatabase<PawnGroupKindDef>.GetNamed(kind), faction = Of(WN_DefOf.WN_RogueNinja), points = 300f }));
         }
 
         [Fact]

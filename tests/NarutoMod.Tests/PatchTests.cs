@@ -34,6 +34,12 @@ namespace NarutoMod.Tests
             pawn.equipment.AddEquipment(blade);
             return blade;
         }
+        static Ability Cast(Pawn pawn, string def, int level = 0)
+        {
+            var ability = Game.Learn(pawn, DefDatabase<AbilityDef>.GetNamed(def), level);
+            Game.Cast(pawn, ability.def);
+            return ability;
+        }
         static CustomFire Burning(Pawn pawn, float size = 0.5f) => CustomFire.TryAttachFire(pawn, WN_DefOf.WN_BlackFire, size);
         static bool Stunned(Pawn pawn) => pawn.stances.stunner.Stunned;
         static void Draw(ITab tab, Pawn pawn)
@@ -77,7 +83,7 @@ namespace NarutoMod.Tests
             victim.TakeDamage(Hit(10f, attacker, victim));
             Assert.Equal(10f, Injuries(victim));
             Assert.Contains(Find.CurrentMap.listerThings.AllThings, t => t.def == WN_DefOf.WN_SandNegation);
-            var substitution = On(dodger, WN_DefOf.WN_SubstitutionJutsu);
+            var substitution = Cast(dodger, "WN_SubstitutionJutsu");
             var from = dodger.Position;
             var tomoe = On(attacker, WN_DefOf.WN_SharinganTomoe);
             Rand.Seed = 14;
@@ -92,11 +98,24 @@ namespace NarutoMod.Tests
         }
 
         [Fact]
+        public void H_TakeDamage_substitution_at_tier_2_dodges_one_hit_in_ten_by_9_cells()
+        {
+            Game.NewGame();
+            Pawn dodger = Col(0), attacker = Col(1);
+            Cast(dodger, "WN_SubstitutionJutsu", 1);
+            var from = dodger.Position;
+            Rand.Seed = 16; // a roll that tier 1 (5%) misses
+            dodger.TakeDamage(Hit(10f, attacker, dodger));
+            Assert.Equal(0f, Injuries(dodger));
+            Assert.True(dodger.Position.DistanceTo(from) >= 9f);
+        }
+
+        [Fact]
         public void H_TakeDamage_a_bug_host_bites_back_and_rotation_stops_ranged_hits()
         {
             Game.NewGame();
             Pawn host = Col(0), attacker = Col(1);
-            host.health.AddHediff(WN_DefOf.WN_BugHost);
+            Cast(host, "WN_BugHost");
             var chakra = host.GetComp<CompAbilities>().abilityResources[WN_DefOf.WN_ChakraEnergy];
             chakra.energy = 50f;
             Rand.Seed = 1;
@@ -134,7 +153,8 @@ namespace NarutoMod.Tests
         {
             Game.NewGame();
             var pawn = Col();
-            var susano = (Hediff_Susano)pawn.health.AddHediff(new HediffDef { defName = "Susano", hediffClass = typeof(Hediff_Susano) });
+            Game.Cast(pawn, Game.Mangekyou(pawn, "WN_Susano").def);
+            var susano = pawn.health.hediffSet.hediffs.OfType<Hediff_Susano>().Single();
             pawn.TakeDamage(Hit(50f, null, pawn));
             Assert.Equal(130f, susano.shieldPoints);
             Assert.Equal(0f, Injuries(pawn));
@@ -212,7 +232,7 @@ namespace NarutoMod.Tests
         {
             Game.NewGame();
             var bug = Game.Spawn(new IntVec3(20, 0, 20), true, "Megascarab");
-            Col(0).health.AddHediff(WN_DefOf.WN_BugHost);
+            Cast(Col(0), "WN_BugHost");
             Assert.False(bug.HostileTo(Col(0)));
             Assert.True(bug.HostileTo(Col(1)));
         }
@@ -225,7 +245,7 @@ namespace NarutoMod.Tests
             var bug = Game.Spawn(new IntVec3(20, 0, 20), false, "Megascarab");
             var obedience = DefDatabase<TrainableDef>.GetNamed("Obedience");
             bug.training.SetWantedRecursive(obedience, true);
-            host.health.AddHediff(WN_DefOf.WN_BugHost);
+            Cast(host, "WN_BugHost");
             Rand.Seed = 2;
             host.jobs.StartJob(JobMaker.MakeJob(DefDatabase<JobDef>.GetNamed("Train"), bug));
             Assert.Contains(obedience, bug.training.learned);
@@ -241,7 +261,7 @@ namespace NarutoMod.Tests
             Rand.Seed = 2;
             new InteractionWorker_RecruitAttempt().Interacted(host, bug, null, out _, out _, out _, out _);
             Assert.Null(bug.Faction);
-            host.health.AddHediff(WN_DefOf.WN_BugHost);
+            Cast(host, "WN_BugHost");
             Rand.Seed = 2;
             new InteractionWorker_RecruitAttempt().Interacted(host, bug, null, out _, out _, out _, out _);
             Assert.Equal(host.Faction, bug.Faction);
