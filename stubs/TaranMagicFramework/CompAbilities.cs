@@ -16,16 +16,19 @@ namespace TaranMagicFramework
 
         public Pawn Pawn => parent as Pawn;
 
-        // The abilities the pawn's kind is made with, each learned in the class that holds its tree, unlocked.
+        // The abilities the pawn's kind is made with.
         public override void Initialize(CompProperties props)
         {
             base.Initialize(props);
-            foreach (var def in (props as CompProperties_Abilities)?.abilities ?? new List<AbilityDef>())
-            {
-                var abilityClass = GetAbilityClass(DefDatabase<AbilityClassDef>.AllDefs.First(c => c.abilityTrees.Any(def.abilityTrees.Contains)));
-                abilityClass.Unlocked = true;
-                abilityClass.LearnAbility(def);
-            }
+            foreach (var def in (props as CompProperties_Abilities)?.abilities ?? new List<AbilityDef>()) LearnInItsClass(def);
+        }
+
+        // Learns the ability at the given tier in the class whose trees hold it, unlocking that class.
+        public Ability LearnInItsClass(AbilityDef def, int level = 0)
+        {
+            var abilityClass = GetAbilityClass(DefDatabase<AbilityClassDef>.AllDefs.First(c => c.abilityTrees.Any(def.abilityTrees.Contains)));
+            abilityClass.Unlocked = true;
+            return abilityClass.LearnAbility(def, false, level);
         }
 
         public override void PostSpawnSetup(bool respawningAfterLoad)

@@ -9,12 +9,7 @@ namespace NarutoMod.Tests
     public class ElementTests
     {
         static Ability Learn(Pawn pawn, string def, int level = 0) => Game.Learn(pawn, DefDatabase<AbilityDef>.GetNamed(def), level);
-        static Ability Cast(string def, LocalTargetInfo? target = null, int level = 0, Pawn pawn = null)
-        {
-            var ability = Learn(pawn ??= Game.Colonist(), def, level);
-            Game.Cast(pawn, ability.def, target);
-            return ability;
-        }
+        static Ability Cast(string def, LocalTargetInfo? target = null, int level = 0, Pawn pawn = null) => Game.LearnAndCast(pawn ?? Game.Colonist(), DefDatabase<AbilityDef>.GetNamed(def), level, target);
         static T Make<T>(string def, IntVec3 c) where T : Thing => (T)GenSpawn.Spawn(DefDatabase<ThingDef>.GetNamed(def), c, Find.CurrentMap);
         static Thing Bed(int x, int z) => Make<Thing>("Bed", new IntVec3(x, 0, z));
         static Pawn Enemy(int x, int z, string kind = "Colonist") => Game.Spawn(new IntVec3(x, 0, z), true, kind);

@@ -39,12 +39,14 @@ namespace NarutoMod.Tests
         }
 
         // Unlocks the class whose trees hold the ability and learns it at the given tier index.
-        public static Ability Learn(Pawn pawn, AbilityDef def, int level = 0)
+        public static Ability Learn(Pawn pawn, AbilityDef def, int level = 0) => pawn.GetComp<CompAbilities>().LearnInItsClass(def, level);
+
+        // Learns the ability at the given tier index and casts it as the player does.
+        public static Ability LearnAndCast(Pawn pawn, AbilityDef def, int level = 0, LocalTargetInfo? target = null)
         {
-            var comp = pawn.GetComp<CompAbilities>();
-            var abilityClass = DefDatabase<AbilityClassDef>.AllDefs.Select(comp.GetAbilityClass).First(c => c.def.abilityTrees.Any(def.abilityTrees.Contains));
-            abilityClass.Unlocked = true;
-            return abilityClass.LearnAbility(def, false, level);
+            var ability = Learn(pawn, def, level);
+            Cast(pawn, def, target);
+            return ability;
         }
 
         // A Sharingan-gene pawn with the Mangekyou learned and switched on, who has learned the given power.

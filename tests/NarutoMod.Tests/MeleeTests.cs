@@ -12,12 +12,7 @@ namespace NarutoMod.Tests
         static AbilityDef Def(string name) => DefDatabase<AbilityDef>.GetNamed(name);
 
         // Learns the ability at the tier index and switches it on with its gizmo.
-        static Ability On(Pawn pawn, string name, int level = 0)
-        {
-            var ability = Game.Learn(pawn, Def(name), level);
-            Game.Cast(pawn, ability.def);
-            return ability;
-        }
+        static Ability On(Pawn pawn, string name, int level = 0) => Game.LearnAndCast(pawn, Def(name), level);
 
         // One swing of the pawn's own melee verb at the target, as the game's melee attack makes it.
         static void Hit(Pawn pawn, Thing target) => pawn.meleeVerbs.TryGetMeleeVerb(target).TryStartCastOn(target);

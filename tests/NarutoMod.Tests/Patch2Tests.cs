@@ -43,12 +43,7 @@ namespace NarutoMod.Tests
         }
         static Ability Invisibility(Pawn pawn) => pawn.GetAbility(WN_DefOf.WN_Invisibility);
         static PawnRenderer R(Pawn pawn) => pawn.Drawer.renderer;
-        static Ability On(Pawn pawn, AbilityDef def)
-        {
-            var ability = Game.Learn(pawn, def);
-            Game.Cast(pawn, def);
-            return ability;
-        }
+        static Ability On(Pawn pawn, AbilityDef def) => Game.LearnAndCast(pawn, def);
         static Pawn LeftEyeSharingan()
         {
             Game.NewGame();

@@ -34,12 +34,7 @@ namespace NarutoMod.Tests
             pawn.equipment.AddEquipment(blade);
             return blade;
         }
-        static Ability Cast(Pawn pawn, string def, int level = 0)
-        {
-            var ability = Game.Learn(pawn, DefDatabase<AbilityDef>.GetNamed(def), level);
-            Game.Cast(pawn, ability.def);
-            return ability;
-        }
+        static Ability Cast(Pawn pawn, string def, int level = 0) => Game.LearnAndCast(pawn, DefDatabase<AbilityDef>.GetNamed(def), level);
         static CustomFire Burning(Pawn pawn, float size = 0.5f) => CustomFire.TryAttachFire(pawn, WN_DefOf.WN_BlackFire, size);
         static bool Stunned(Pawn pawn) => pawn.stances.stunner.Stunned;
         static void Draw(ITab tab, Pawn pawn)
