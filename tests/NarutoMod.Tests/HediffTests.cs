@@ -45,7 +45,7 @@ namespace NarutoMod.Tests
         }
 
         [Fact]
-        public void J_ChakraPill_refills_to_max_and_a_dose_under_strain_brings_a_coma()
+        public void J_ChakraPill_refills_to_max_a_dose_under_strain_brings_a_coma_and_a_worn_off_pill_refills_again()
         {
             Game.NewGame();
             var pawn = Game.Colonist();
@@ -60,6 +60,11 @@ namespace NarutoMod.Tests
             GameHost.Tick(1);
             Assert.Equal(300000, pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Coma).TryGetComp<HediffComp_Disappears>().ticksToDisappear);
             Assert.Single(pawn.health.hediffSet.hediffs, h => h.def.defName == "WN_ChakraPill");
+            GameHost.Tick(60000);
+            Assert.DoesNotContain(pawn.health.hediffSet.hediffs, h => h.def.defName == "WN_ChakraPill");
+            chakra.energy = 30f;
+            Pill().Ingested(pawn, 0f);
+            Assert.Equal(chakra.MaxEnergy, chakra.energy);
         }
 
         [Fact]
