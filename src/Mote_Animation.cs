@@ -130,7 +130,6 @@ namespace NarutoMod
     {
         public override void Tick()
         {
-            base.Tick();
             // IsHashIntervalTick fires every 60 ticks, offset by the thing's hash, so a 180-tick
             // mote pulses about three times at 20 cut damage each.
             if (this.IsHashIntervalTick(60))
@@ -146,6 +145,7 @@ namespace NarutoMod
                     }
                 }
             }
+            base.Tick();
         }
     }
     public class Ability_Kirin : Ability

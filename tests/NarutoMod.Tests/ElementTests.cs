@@ -229,9 +229,16 @@ namespace NarutoMod.Tests
         {
             Game.NewGame();
             Pawn a = Game.Colonist(0), b = Game.Colonist(1), c = Game.Colonist(2);
-            Cast("WN_RazorWind", a.Position);
-            GameHost.Tick(180);
-            Assert.True(Hurt(a) && Hurt(b));
+            Learn(a, "WN_RazorWind");
+            // The probe stands for the mote made next; waiting for its pulse tick makes the mote pulse on its last, 180th tick.
+            var probe = ThingMaker.MakeThing(WN_DefOf.WN_RazorWind_TierI);
+            probe.thingIDNumber++;
+            while (!probe.IsHashIntervalTick(60)) GameHost.Tick(1);
+            Game.Cast(a, DefDatabase<AbilityDef>.GetNamed("WN_RazorWind"), a.Position);
+            GameHost.Tick(179);
+            int before = b.health.hediffSet.hediffs.Count;
+            GameHost.Tick(1);
+            Assert.True(Hurt(a) && b.health.hediffSet.hediffs.Count > before);
             Assert.False(Hurt(c));
             Assert.Empty(Find.CurrentMap.listerThings.AllThings.OfType<RazorWind>());
         }
