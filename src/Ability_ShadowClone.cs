@@ -45,8 +45,10 @@ namespace NarutoMod
                 fixedGender:pawn.gender
             ));
 
-            // Spawned on the cell the caster faces.
-            GenSpawn.Spawn(cloned, pawn.Position + pawn.Rotation.FacingCell, pawn.Map);
+            // Spawned on the cell the caster faces, or on the caster's own cell when that one is
+            // off the map or impassable.
+            IntVec3 cell = pawn.Position + pawn.Rotation.FacingCell;
+            GenSpawn.Spawn(cloned, cell.Walkable(pawn.Map) ? cell : pawn.Position, pawn.Map);
 
             shadowClones.Add(cloned);
 
@@ -224,7 +226,7 @@ namespace NarutoMod
 
             if(source.timetable?.times != null)
             {
-                dest.timetable.times = source.timetable?.times;
+                dest.timetable.times = source.timetable?.times.ToList();
             }
 
             // Set faction to match if different
@@ -250,7 +252,7 @@ namespace NarutoMod
             {
                 foreach (var trait in traits)
                 {
-                    dest.story.traits.GainTrait(trait, suppressConflicts: false);
+                    dest.story.traits.GainTrait(new Trait(trait.def, trait.Degree, trait.ScenForced), suppressConflicts: false);
                 }
             }
 

@@ -36,7 +36,7 @@ namespace NarutoMod
         public override bool IsInstantAction => false;
         public override void Start(bool consumeEnergy = true)
         {
-            base.Start(true);
+            base.Start(consumeEnergy);
             var mote = GenSpawn.Spawn(LevelHumanReadable == 1 ? WN_DefOf.WN_SixtyFourPalms : WN_DefOf.WN_HundredTwentyEightPalms, pawn.Position, pawn.Map);
             pawnsToAttack = GenRadial.RadialDistinctThingsAround(pawn.PositionHeld, pawn.MapHeld, AbilityTier.AOERadius, true).OfType<Pawn>().Where((x) => x.HostileTo(pawn) && x != pawn).ToList();
             this.pawn.stances.SetStance(new Stance_Mobile());
@@ -71,11 +71,14 @@ namespace NarutoMod
 
         /// <summary>
         /// Final cell of a path that ends touching the target, so the caster lands within striking
-        /// range.
+        /// range. A target no path reaches (walled off) is landed on in its own cell.
         /// </summary>
         public IntVec3 GetTeleportPosition(Pawn target)
         {
-            return pawn.Map.pathFinder.FindPath(pawn.Position, target, pawn, PathEndMode.Touch).LastNode;
+            var path = pawn.Map.pathFinder.FindPath(pawn.Position, target, pawn, PathEndMode.Touch);
+            var cell = path.Found ? path.LastNode : target.Position;
+            path.ReleaseToPool();
+            return cell;
         }
 
         public override void Tick()

@@ -119,9 +119,9 @@ namespace NarutoMod
         private void ClearGas()
         {
             var index = CellIndicesUtility.CellToIndex(this.Position, Map.Size.x);
-            // Sets rot stink density to 0 and writes back the cell's current blind smoke and toxic
-            // gas, so only rot stink is cleared, then redraws the cell's gas.
-            Map.gasGrid.SetDirect(index, 0, Map.gasGrid.DensityAt(index, GasType.BlindSmoke), Map.gasGrid.DensityAt(index, GasType.ToxGas));
+            // Writes back the cell's current blind smoke and toxic gas and sets rot stink density
+            // to 0, so only rot stink is cleared, then redraws the cell's gas.
+            Map.gasGrid.SetDirect(index, Map.gasGrid.DensityAt(index, GasType.BlindSmoke), Map.gasGrid.DensityAt(index, GasType.ToxGas), 0);
             Map.mapDrawer.MapMeshDirty(this.Position, MapMeshFlag.Gas);
         }
 

@@ -90,7 +90,7 @@ namespace NarutoMod
 			if (prevTick != Find.TickManager.TicksGame && Find.TickManager.TicksGame % 5 == 0)
 			{
 				curInd++;
-				if (curInd >= Graphic_Animation.subGraphics.Length - 1)
+				if (curInd >= Graphic_Animation.subGraphics.Length)
                 {
 					curInd = 0;
                 }

@@ -144,7 +144,7 @@ namespace Verse
     {
         public Dictionary<int, byte[]> density = new Dictionary<int, byte[]>();
         public byte DensityAt(int index, GasType gasType) => density.TryGetValue(index, out var d) ? d[(int)gasType] : (byte)0;
-        public void SetDirect(int index, byte rotStink, byte smoke, byte toxic) => density[index] = new[] { rotStink, smoke, toxic };
+        public void SetDirect(int index, byte smoke, byte toxic, byte rotStink) => density[index] = new[] { rotStink, smoke, toxic };
         public void AddGas(IntVec3 c, Map map, GasType gasType, int amount)
         {
             int index = CellIndicesUtility.CellToIndex(c, map.Size.x);

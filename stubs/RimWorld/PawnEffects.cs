@@ -15,10 +15,15 @@ namespace Verse
         public List<Pawn> AllPawnsSpawned => map.listerThings.AllThings.OfType<Pawn>().Where(p => p.Spawned).ToList();
     }
 
-    // The shortest route here is straight; its last node is the free cell touching the target nearest to the start.
+    // The shortest route here is straight; its last node is the walkable cell touching the target nearest to the start
+    // (free of pawns first). A target with no walkable cell around it has no path: NotFound, with no nodes.
     public partial class PawnPath
     {
-        public IntVec3 LastNode;
+        public static readonly PawnPath NotFound = new PawnPath();
+        public List<IntVec3> nodes = new List<IntVec3>();
+        public bool Found => nodes.Count > 0;
+        public IntVec3 LastNode => nodes[0];
+        public void ReleaseToPool() { if (this != NotFound) nodes.Clear(); }
     }
 
     public partial class PathFinder
@@ -28,9 +33,9 @@ namespace Verse
 
         public PawnPath FindPath(IntVec3 start, LocalTargetInfo dest, Pawn pawn, PathEndMode peMode = PathEndMode.OnCell)
         {
-            if (peMode == PathEndMode.OnCell || ReachabilityImmediate.CanReachImmediate(start, dest, map, peMode, pawn)) return new PawnPath { LastNode = peMode == PathEndMode.OnCell ? dest.Cell : start };
-            var ends = GenRadial.RadialCellsAround(dest.Cell, 1.5f, false).Where(c => c.Walkable(map) && !c.GetThingList(map).Any(t => t is Pawn)).OrderBy(c => c.DistanceTo(start)).ToList();
-            return new PawnPath { LastNode = ends.Count > 0 ? ends[0] : dest.Cell };
+            if (peMode == PathEndMode.OnCell || ReachabilityImmediate.CanReachImmediate(start, dest, map, peMode, pawn)) return new PawnPath { nodes = { peMode == PathEndMode.OnCell ? dest.Cell : start } };
+            var ends = GenRadial.RadialCellsAround(dest.Cell, 1.5f, false).Where(c => c.Walkable(map)).OrderBy(c => c.GetThingList(map).Any(t => t is Pawn)).ThenBy(c => c.DistanceTo(start)).ToList();
+            return ends.Count > 0 ? new PawnPath { nodes = { ends[0] } } : PawnPath.NotFound;
         }
     }
 

@@ -353,5 +353,7 @@ namespace RimWorld
         public int degree;
         public bool forced;
         public Trait(TraitDef def, int degree = 0, bool forced = false) { this.def = def; this.degree = degree; this.forced = forced; }
+        public int Degree => degree;
+        public bool ScenForced => forced;
     }
 }

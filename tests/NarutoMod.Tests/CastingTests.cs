@@ -444,7 +444,8 @@ namespace NarutoMod.Tests
             var map = Game.NewGame();
             var pawn = Game.Colonist();
             var palms = Game.Learn(pawn, Def("WN_SixtyFourPalms"));
-            var enemies = new[] { Game.Spawn(new IntVec3(13, 0, 13), true), Game.Spawn(new IntVec3(7, 0, 12), true) };
+            var enemies = new[] { Game.Spawn(new IntVec3(13, 0, 13), true), Game.Spawn(new IntVec3(7, 0, 12), true), Game.Spawn(new IntVec3(10, 0, 14), true) };
+            foreach (var c in GenRadial.RadialCellsAround(enemies[2].Position, 1.5f, false)) GenSpawn.Spawn(ThingDefOf.Wall, c, map);
             Game.Cast(pawn, palms.def);
             Assert.Single(map.listerThings.AllThings.OfType<SixtyFourPalms>());
             Assert.All(enemies, e => Assert.True(e.stances.stunner.Stunned));

@@ -55,10 +55,12 @@ namespace NarutoMod.Tests
             GameHost.Tick(120);
             Assert.True(noGas.Destroyed);
             Assert.Equal(6f, Injury(enemy));
+            map.gasGrid.AddGas(new IntVec3(31, 0, 30), map, GasType.BlindSmoke, 100);
             Fire(32, 30);
             GameHost.Tick(3);
             Assert.Single(map.listerThings.ThingsOfDef(WN_DefOf.WN_AshBurning));
             Assert.False(new IntVec3(31, 0, 30).AnyGas(map, GasType.RotStink));
+            Assert.True(new IntVec3(31, 0, 30).AnyGas(map, GasType.BlindSmoke));
             Assert.True(enemy.Dead || enemy.health.hediffSet.hediffs.OfType<Hediff_MissingPart>().Any());
             GameHost.Tick(1080);
             Assert.True(lone.Destroyed);

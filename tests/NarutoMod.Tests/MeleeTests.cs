@@ -546,7 +546,9 @@ namespace NarutoMod.Tests
             Assert.True(clone.Destroyed);
             Assert.Equal(100f, power.abilityResource.MaxEnergy);
             GameHost.Tick(600);
+            Wall(pawn.Position + pawn.Rotation.FacingCell);
             clone = Clone(pawn, out power);
+            Assert.True(clone.Position.Walkable(Find.CurrentMap));
             pawn.Kill();
             Assert.True(clone.Destroyed);
         }
