@@ -369,10 +369,10 @@ namespace NarutoMod
     {
         /// <summary>
         /// The out parameter shares the name of PreApplyDamage's own absorbed flag, so Harmony
-        /// binds them and true marks the hit absorbed. The prefix returns void, so the original
-        /// still runs with the lowered damage.
+        /// binds them and true marks the hit absorbed. An absorbed hit skips the original, which
+        /// would reset the flag; otherwise the original still runs with the lowered damage.
         /// </summary>
-        static void Prefix(Pawn __instance, ref DamageInfo dinfo, out bool absorbed)
+        static bool Prefix(Pawn __instance, ref DamageInfo dinfo, out bool absorbed)
         {
             absorbed = false;
             var susanoHediff = __instance.health.hediffSet.hediffs.OfType<Hediff_Susano>().FirstOrDefault();
@@ -384,6 +384,7 @@ namespace NarutoMod
                     absorbed = true;
                 }
             }
+            return !absorbed;
         }
 
         /// <summary>

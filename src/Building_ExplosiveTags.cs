@@ -34,12 +34,12 @@ namespace NarutoMod
 				}
 
 				// Pawns that despawn or leave the area are dropped, so re-entering rolls again.
-				for (int i = 0; i < touchingPawns.Count; i++)
+				for (int i = touchingPawns.Count - 1; i >= 0; i--)
 				{
 					var pawn = touchingPawns[i];
 					if (pawn is null || !pawn.Spawned || !cells.Contains(pawn.Position))
 					{
-						touchingPawns.Remove(pawn);
+						touchingPawns.RemoveAt(i);
 					}
 				}
 			}

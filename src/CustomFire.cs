@@ -19,7 +19,8 @@ namespace NarutoMod
     {
         /// <summary>
         /// Lets Destroy go through even when the extension makes the fire immune to extinguishing;
-        /// it is set only when the fire runs out of fuel.
+        /// it is set when the fire runs out of fuel or its pawn is dead, and by the code that
+        /// ends it.
         /// </summary>
         public bool canDestroy;
         /// <summary>
@@ -273,9 +274,10 @@ namespace NarutoMod
             // is in the cell now.
             flammableList.Clear();
             flammabilityMax = 0f;
-            // A fire on a dead pawn is removed before any fuel or damage work.
+            // A fire on a dead pawn is removed before any fuel or damage work, even an immune one.
             if (parent is Pawn pawn && pawn.Dead)
             {
+                this.canDestroy = true;
                 this.Destroy();
                 return;
             }
@@ -374,9 +376,9 @@ namespace NarutoMod
                 }
                 if (this.Map.weatherManager.RainRate > 0.01f && base.VulnerableToRain() && Rand.Value < 6f)
                 {
-                    // Rain damage is scaled by the extinguish multiplier, so immune fires take
-                    // none.
-                    base.TakeDamage(new DamageInfo(DamageDefOf.Extinguish, 10 * ExtinguishDamageMultiplier, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null));
+                    // PreApplyDamage scales rain damage by the extinguish multiplier, so immune
+                    // fires take none.
+                    base.TakeDamage(new DamageInfo(DamageDefOf.Extinguish, 10, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null));
                 }
             }
         }

@@ -37,8 +37,9 @@ namespace NarutoMod
             resolveParams.edgeDefenseTurretsCount = Rand.RangeInclusive(0, 1);
             resolveParams.edgeDefenseMortarsCount = 0;
             resolveParams.settlementDontGeneratePawns = settlementDontGeneratePawns;
-            // An expected enemy count of -1 leaves bedCount null instead of a fixed number.
-            resolveParams.bedCount = ((parms.sitePart.expectedEnemyCount != -1) ? new int?(parms.sitePart.expectedEnemyCount) : ((int?)null));
+            // No site part, or an expected enemy count of -1, leaves bedCount null instead of a
+            // fixed number.
+            resolveParams.bedCount = ((parms.sitePart != null && parms.sitePart.expectedEnemyCount != -1) ? new int?(parms.sitePart.expectedEnemyCount) : ((int?)null));
             resolveParams.sitePart = parms.sitePart;
             resolveParams.attackWhenPlayerBecameEnemy = attackWhenPlayerBecameEnemy;
             resolveParams.pawnGroupKindDef = pawnGroupKindDef;

@@ -569,6 +569,18 @@ namespace NarutoMod.Tests
         }
 
         [Fact]
+        public void J_CustomFire_an_immune_fire_goes_out_on_a_pawn_that_died_burning()
+        {
+            Game.NewGame();
+            var pawn = Game.Colonist();
+            pawn.TryAttachFire(0.5f);
+            var black = CustomFire.TryAttachFire(pawn, WN_DefOf.WN_BlackFire, 0.5f);
+            pawn.Kill(null);
+            GameHost.Tick(150);
+            Assert.True(black.Destroyed);
+        }
+
+        [Fact]
         public void J_ExplosiveTags_springs_on_strangers_nearby_not_on_its_own()
         {
             var map = Game.NewGame();

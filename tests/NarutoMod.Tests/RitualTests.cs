@@ -318,7 +318,10 @@ namespace NarutoMod.Tests
             Game.NewGame();
             var site = new SitePart { expectedEnemyCount = 3 };
             site.parms.threatPoints = 300f;
-            var map = MapGenerator.GenerateMap(new IntVec3(40, 1, 40), null, new MapGeneratorDef { genSteps = { DefDatabase<GenStepDef>.GetNamed("WN_BanditCamp") } }, site);
+            var camp = new MapGeneratorDef { genSteps = { DefDatabase<GenStepDef>.GetNamed("WN_BanditCamp") } };
+            // Without a site part the camp takes its points from the default range.
+            Assert.Contains(MapGenerator.GenerateMap(new IntVec3(40, 1, 40), null, camp).listerThings.AllThings, t => t is Pawn);
+            var map = MapGenerator.GenerateMap(new IntVec3(40, 1, 40), null, camp, site);
             Assert.True(MapGenerator.TryGetVar("UsedRects", out List<CellRect> used));
             var rect = Assert.Single(used);
             var pirates = Find.FactionManager.FirstFactionOfDef(DefDatabase<FactionDef>.GetNamed("Pirate"));
