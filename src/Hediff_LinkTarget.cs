@@ -65,13 +65,13 @@ namespace NarutoMod
             }
             // The overseer relation is cleared for the mechanoid's current overseer, whoever that
             // is.
-            if (pawn.RaceProps.IsMechanoid && caster.IsMechanitor() && pawn.TryGetComp<CompOverseerSubject>() != null)
+            if (pawn.RaceProps.IsMechanoid && caster != null && caster.IsMechanitor() && pawn.TryGetComp<CompOverseerSubject>() != null)
             {
                 pawn.GetOverseer()?.relations.RemoveDirectRelation(PawnRelationDefOf.Overseer, pawn);
             }
             // The pawn rejoins its old lord only if that lord still exists and the pawn is not
             // already in it.
-            if (prevLord != null && prevLord != pawn.GetLord())
+            if (prevLord != null && pawn.MapHeld?.lordManager.lords.Contains(prevLord) == true && prevLord != pawn.GetLord())
             {
                 prevLord.AddPawn(pawn);
             }

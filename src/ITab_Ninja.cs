@@ -171,7 +171,7 @@ namespace NarutoMod
                     }
                 }
 
-                if (abilityClass.def.usesLevelSystem)
+                if (abilityClass != null && abilityClass.def.usesLevelSystem)
                 {
                     var labelWidth = NarutoModSettings.smallUIMode ? 145f : 200f;
                     // Anchored to the group's top-right corner, 15 pixels in from the right edge
@@ -197,7 +197,9 @@ namespace NarutoMod
 
                     if (abilityClass.def == WN_DefOf.WN_Taijutsu)
                     {
-                        var specialize = new Rect(labelRect.x, labelRect.yMax, labelWidth, 24f);
+                        // Below the XP label, progress label and 20 pixel bar when they are shown.
+                        var specialize = new Rect(labelRect.x,
+                            labelRect.yMax + (abilityClass.def.usesXPSystem ? 68f : 0f), labelWidth, 24f);
                         if (pawn.story.traits.HasTrait(WN_DefOf.WN_TaijutsuSpecialist))
                         {
                             Widgets.Label(specialize,
@@ -209,11 +211,11 @@ namespace NarutoMod
                                 "WN.SpecializeTaijutsuTooltip".Translate());
                             // Enabled only when taijutsu is at level 5 or more while ninjutsu and
                             // genjutsu are both below 5. Taijutsu 6, ninjutsu 4, genjutsu 2
-                            // enables it; ninjutsu 5 disables it. The pawn must have both other
-                            // classes, because their results are dereferenced directly.
+                            // enables it; ninjutsu 5 disables it. A class the pawn lacks counts
+                            // as level 0.
                             var active = abilityClass.level >= 5
-                                         && comp.GetAbilityClass(WN_DefOf.WN_Ninjutsu).level < 5
-                                         && comp.GetAbilityClass(WN_DefOf.WN_Genjutsu).level < 5;
+                                         && (comp.GetAbilityClass(WN_DefOf.WN_Ninjutsu)?.level ?? 0) < 5
+                                         && (comp.GetAbilityClass(WN_DefOf.WN_Genjutsu)?.level ?? 0) < 5;
 
                             if (!active)
                             {

@@ -1,8 +1,8 @@
 /*
- * Makes a flee job whenever any living, non-downed pawn within 50 cells has line of sight to this
- * pawn. Non-player pawns first try to flee to a map exit and leave the map on arrival. Otherwise
- * the pawn flees to a cell away from all the pawns found, and the nearest one is recorded as the
- * danger.
+ * Makes a flee job whenever any other living, non-downed pawn within 50 cells has line of sight to
+ * this pawn. Non-player pawns first try to flee to a map exit and leave the map on arrival.
+ * Otherwise the pawn flees to a cell away from all the pawns found, and the nearest one is recorded
+ * as the danger.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -18,7 +18,7 @@ namespace NarutoMod
         {
             // Sorted nearest first, so First() is always the closest pawn found.
             var killers =
-                pawn.Map.mapPawns.AllPawnsSpawned.Where(x => !x.Dead && !x.Downed && x.Position.DistanceTo(pawn.Position) < 50 && GenSight.LineOfSight(x.Position, pawn.Position, pawn.Map)).OrderBy(x => x.Position.DistanceTo(pawn.Position)).ToList();
+                pawn.Map.mapPawns.AllPawnsSpawned.Where(x => x != pawn && !x.Dead && !x.Downed && x.Position.DistanceTo(pawn.Position) < 50 && GenSight.LineOfSight(x.Position, pawn.Position, pawn.Map)).OrderBy(x => x.Position.DistanceTo(pawn.Position)).ToList();
             IntVec3 fleeDestination;
             if (killers.Any())
             {

@@ -53,6 +53,9 @@ namespace NarutoMod
     [HarmonyPatch(typeof(Thing), nameof(Thing.TakeDamage))]
     public static class Thing_TakeDamage_Patch
     {
+        // Set while a bug host's bite is dealt.
+        private static bool biting;
+
         /// <summary>
         /// Each defense below sets allow to false on its own and none of them stops early, so
         /// several defenses can fire on one hit (sand block and substitution can both roll). Any
@@ -129,11 +132,17 @@ namespace NarutoMod
                         {
                             // The victim gains 5 chakra, capped at the maximum, so 98 of 100
                             // becomes 100. The attacker then takes 5 cut damage from the victim;
-                            // that hit comes back through this prefix with the roles swapped.
+                            // that hit comes back through this prefix with the roles swapped, and
+                            // a bitten bug host does not bite back, else two would bite forever.
                             var gene = victim.GetComp<CompAbilities>().abilityResources[WN_DefOf.WN_ChakraEnergy];
                             gene.energy = Mathf.Min(gene.MaxEnergy, gene.energy + 5f);
-                            instigator.TakeDamage(new DamageInfo(DamageDefOf.Cut, 5, 1f, -1f, victim));
-                            WN_Utils.SpawnAnimation(instigator, WN_DefOf.WN_BugHostOverlay);
+                            if (!biting)
+                            {
+                                biting = true;
+                                instigator.TakeDamage(new DamageInfo(DamageDefOf.Cut, 5, 1f, -1f, victim));
+                                biting = false;
+                                WN_Utils.SpawnAnimation(instigator, WN_DefOf.WN_BugHostOverlay);
+                            }
                         }
                         // Stun damage itself never rolls for these stuns.
                         if (dinfo.Def != DamageDefOf.Stun)

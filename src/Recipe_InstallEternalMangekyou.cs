@@ -2,7 +2,7 @@
  * Surgery that upgrades a Mangekyou user to the Eternal Mangekyou by reusing the Sharingan install
  * recipe and setting its canImplant field around base calls. After install, blindness on the
  * operated part is removed when that part now holds the eternal hediff, and a positive letter is
- * sent.
+ * sent when it does.
  */
 using RimWorld;
 using System.Collections.Generic;
@@ -49,7 +49,12 @@ namespace NarutoMod
             {
                 pawn.health.RemoveHediff(hediff);
             }
-            Find.LetterStack.ReceiveLetter("WN.EternalMangekyou".Translate(), "WN.EternalMangekyouDesc".Translate(pawn.Named("PAWN")), LetterDefOf.PositiveEvent, pawn, null, null, null);
+            // The letter announces the upgrade only when the part now holds the eternal hediff, so
+            // a failed surgery sends none.
+            if (hediff2 != null)
+            {
+                Find.LetterStack.ReceiveLetter("WN.EternalMangekyou".Translate(), "WN.EternalMangekyouDesc".Translate(pawn.Named("PAWN")), LetterDefOf.PositiveEvent, pawn, null, null, null);
+            }
         }
     }
 }

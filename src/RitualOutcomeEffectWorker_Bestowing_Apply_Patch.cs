@@ -61,7 +61,7 @@ namespace NarutoMod
             if (jobRitual.Ritual != null)
             {
                 ((RitualOutcomeEffectWorker_FromQuality)__instance)
-                    .ApplyAttachableOutcome(totalPresence, jobRitual, outcome, ref extraText, ref lookTargets);
+                    .ApplyAttachableOutcome(totalPresence, jobRitual, outcome, out extraText, ref lookTargets);
             }
 
             // Title change.

@@ -40,7 +40,7 @@ namespace NarutoMod
 			string letterExtra = null;
 			if (jobRitual.Ritual != null)
 			{
-				base.ApplyAttachableOutcome(totalPresence, jobRitual, outcome, ref letterExtra, ref lookTargets);
+				base.ApplyAttachableOutcome(totalPresence, jobRitual, outcome, out letterExtra, ref lookTargets);
 			}
 			foreach (KeyValuePair<Pawn, int> keyValuePair in totalPresence)
 			{

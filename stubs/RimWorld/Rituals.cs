@@ -242,7 +242,7 @@ namespace RimWorld
             return ordered[Math.Min(ordered.Count - 1, (int)(quality * ordered.Count))];
         }
 
-        public void ApplyAttachableOutcome(Dictionary<Pawn, int> totalPresence, LordJob_Ritual jobRitual, OutcomeChance outcome, ref string extraLetterText, ref LookTargets letterLookTargets) { }
+        public void ApplyAttachableOutcome(Dictionary<Pawn, int> totalPresence, LordJob_Ritual jobRitual, OutcomeChance outcome, out string extraLetterText, ref LookTargets letterLookTargets) => extraLetterText = null;
 
         public Thought_Memory MakeMemory(Pawn p, LordJob_Ritual ritual, ThoughtDef overrideDef = null) => new Thought_Memory { def = overrideDef };
 

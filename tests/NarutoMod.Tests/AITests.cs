@@ -235,6 +235,7 @@ namespace NarutoMod.Tests
             job = root.TryIssueJobPackage(pawn, default).Job;
             Assert.Equal((JobDefOf.Flee, false), (job.def, job.exitMapOnArrival));
             Assert.NotEqual(pawn.Position, job.targetA.Cell);
+            Assert.NotSame(pawn, job.targetB.Thing);
         }
 
         [Fact]

@@ -125,6 +125,9 @@ namespace NarutoMod.Tests
             Assert.Equal(10f, Injuries(attacker));
             attacker.TakeDamage(Hit(8f, host, attacker));
             Assert.Equal(18f, Injuries(attacker));
+            Cast(attacker, "WN_BugHost");
+            host.TakeDamage(Hit(1f, attacker, host));
+            Assert.Equal(23f, Injuries(attacker));
         }
 
         [Fact]
