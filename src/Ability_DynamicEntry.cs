@@ -29,7 +29,7 @@ public class Ability_DynamicEntry : Ability
             DoDamage(item, new DamageInfo(DamageDefOf.Blunt, 20f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null));
             var mote = MakeAnimation(WN_DefOf.WN_ImpactAnimation);
             mote.Attach(item);
-            GenSpawn.Spawn(mote, item.Position, item.Map);
+            GenSpawn.Spawn(mote, item.Position, pawn.Map);
         }
     }
 }

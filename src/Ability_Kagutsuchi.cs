@@ -31,9 +31,10 @@ namespace NarutoMod
         public override void End()
         {
             base.End();
-            // ToList makes a new list, so the Clear at the end of DestroyThings empties that copy,
-            // not blackFires itself.
+            // ToList makes a new list, so the Clear at the end of DestroyThings empties that copy;
+            // blackFires itself is cleared here, so it keeps no destroyed fires.
             DestroyThings(blackFires.Cast<Thing>().ToList());
+            blackFires.Clear();
         }
 
         private void DestroyThings(List<Thing> things)

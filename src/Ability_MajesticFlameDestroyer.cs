@@ -2,6 +2,7 @@
  * Breathes a 26-degree cone of flame from the caster toward the target cell, with a long fire
  * effecter kept alive for 30 ticks alongside it.
  */
+using System.Collections.Generic;
 using RimWorld;
 using TaranMagicFramework;
 using UnityEngine;
@@ -24,9 +25,10 @@ public class Ability_MajesticFlameDestroyer : Ability
         var angle = Mathf.Atan2(-(curTarget.Cell.z - initalPos.z), curTarget.Cell.x - initalPos.x) * (180f / Mathf.PI);
         // The explosion is centred on the caster with the tier's effect radius. It deals 58 flame
         // damage at level 1 and 68 otherwise, limited to the aim angle plus or minus 13 degrees.
-        GenExplosion.DoExplosion(initalPos, pawn.MapHeld, AbilityTier.effectRadius, DamageDefOf.Flame, null,
+        // The caster is its instigator and is spared.
+        GenExplosion.DoExplosion(initalPos, pawn.MapHeld, AbilityTier.effectRadius, DamageDefOf.Flame, pawn,
             LevelHumanReadable == 1 ? 58 : 68, -1, null, null, null, null,
             null, 1f, 1, null, false, null, 0f, 1, 1, false,
-            null, null, new FloatRange(angle - 13, angle + 13), false, 0.6f);
+            null, new List<Thing> { pawn }, new FloatRange(angle - 13, angle + 13), false, 0.6f);
     }
 }

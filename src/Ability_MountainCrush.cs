@@ -4,6 +4,7 @@
  * take 60 crush damage. Collapsed rocks are placed only near the centre.
  */
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using RimWorld;
 using TaranMagicFramework;
@@ -16,12 +17,14 @@ namespace NarutoMod
         public override void Start(bool consumeEnergy = true)
         {
             base.Start(consumeEnergy);
-            foreach (IntVec3 cell in GenRadial.RadialCellsAround(curTarget.Cell, AbilityTier.AOERadius, true))
+            // Each pawn is struck once, though knockback can move it onto a cell still to come.
+            var struck = new HashSet<Pawn>();
+            foreach (IntVec3 cell in GenRadial.RadialCellsAround(curTarget.Cell, AbilityTier.AOERadius, true).Where(c => c.InBounds(pawn.Map)))
             {
                 FleckMaker.ThrowDustPuff(cell.ToVector3Shifted() + Gen.RandomHorizontalVector(0.6f), pawn.Map, 2f);
                 // ToList copies the pawns first, because knockback and damage can change the
                 // cell's thing list during the loop.
-                foreach (Pawn t in cell.GetThingList(pawn.Map).OfType<Pawn>().ToList())
+                foreach (Pawn t in cell.GetThingList(pawn.Map).OfType<Pawn>().Where(struck.Add).ToList())
                 {
                     Ability_CrashingWave.TryToKnockBack(curTarget.Cell, t, 2f);
                     // No instigator is given, so the damage is credited to no pawn.

@@ -46,8 +46,11 @@ public class Quake : ThingWithComps
     public override void SpawnSetup(Map map, bool respawningAfterLoad)
     {
         base.SpawnSetup(map, respawningAfterLoad);
-        // Start of the lifetime that Tick compares against.
-        activatedTick = Find.TickManager.TicksGame;
+        // Start of the lifetime that Tick compares against. A reload keeps the saved one.
+        if (!respawningAfterLoad)
+        {
+            activatedTick = Find.TickManager.TicksGame;
+        }
     }
 
     public override void Tick()

@@ -33,9 +33,9 @@ namespace NarutoMod
                     if (pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_ChakraNetworkDisturbed, false) == null)
                     {
                         // The loop's pawn is the target, not the caster. It is affected with
-                        // chance 1 minus its ChakraGenResistance (0.3 gives 70%), or always when
-                        // HasSharinganOrByakuganActive returns true for it.
-                        if (Thing_TakeDamage_Patch.HasSharinganOrByakuganActive(pawn) || Rand.Chance(1f - pawn.GetStatValue(WN_DefOf.WN_ChakraGenResistance)))
+                        // chance 1 minus its ChakraGenResistance (0.3 gives 70%), and never when
+                        // its own Sharingan or Byakugan is active: the eye sees through it.
+                        if (!Thing_TakeDamage_Patch.HasSharinganOrByakuganActive(pawn) && Rand.Chance(1f - pawn.GetStatValue(WN_DefOf.WN_ChakraGenResistance)))
                         {
                             DoAction(pawn);
                         }

@@ -198,13 +198,14 @@ namespace NarutoMod
                 return;
             }
             // The sustainer can still be null because CreateSustainer defers creation until long
-            // events finish. In that case creation is requested again.
+            // events finish, or the sound could not start. In that case creation is requested
+            // again and this tick plays no sound.
             if (sustainer == null)
             {
                 Log.Error("Tornado sustainer is null.");
                 CreateSustainer();
             }
-            sustainer.Maintain();
+            sustainer?.Maintain();
             UpdateSustainerVolume();
             // The wind source blows at 5 at full strength and scales down with the fade, for
             // example 2.5 at half fade.
@@ -332,7 +333,7 @@ namespace NarutoMod
 
         private void UpdateSustainerVolume()
         {
-            this.sustainer.info.volumeFactor = FadeInOutFactor;
+            if (this.sustainer != null) this.sustainer.info.volumeFactor = FadeInOutFactor;
         }
 
         private void CreateSustainer()

@@ -161,7 +161,8 @@ namespace NarutoMod.Tests
             var pawn = Game.Colonist();
             var power = (Ability_Amaterasu)Game.Learn(pawn, Def("WN_Amaterasu"));
             var enemy = Game.Spawn(new IntVec3(10, 0, 16), true);
-            foreach (var target in new LocalTargetInfo[] { enemy, new IntVec3(16, 0, 10) })
+            var bed = GenSpawn.Spawn(DefDatabase<ThingDef>.GetNamed("Bed"), new IntVec3(16, 0, 10), map);
+            foreach (var target in new LocalTargetInfo[] { enemy, bed })
             {
                 var projectile = (AmaterasuProjectile)GenSpawn.Spawn(WN_DefOf.WN_AmaterasuProjectile, pawn.Position, map);
                 projectile.ability = power;
@@ -172,6 +173,7 @@ namespace NarutoMod.Tests
             Assert.Same(enemy, power.blackFires[0].parent);
             Assert.Null(power.blackFires[1].parent);
             Assert.Equal(new IntVec3(16, 0, 10), power.blackFires[1].Position);
+            Assert.Equal(90, bed.HitPoints);
         }
 
         [Fact]

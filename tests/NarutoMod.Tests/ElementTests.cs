@@ -87,6 +87,7 @@ namespace NarutoMod.Tests
             GameHost.Tick(14);
             Assert.Equal(42, inCone.HitPoints);
             Assert.Equal(100, aside.HitPoints);
+            Assert.False(Hurt(Game.Colonist()));
             Assert.NotNull(new IntVec3(10, 0, 14).GetFirstThing<Fire>(map));
         }
 
@@ -329,10 +330,18 @@ namespace NarutoMod.Tests
             var enemy = Enemy(31, 30);
             map.roofGrid.SetRoof(new IntVec3(30, 0, 32), DefDatabase<RoofDef>.GetNamed("RoofConstructed"));
             Cast("WN_MountainCrush", new IntVec3(30, 0, 30));
-            Assert.True(Hurt(enemy));
+            Assert.Single(enemy.health.hediffSet.hediffs);
             Assert.Null(new IntVec3(30, 0, 32).GetRoof(map));
             Assert.Equal(9, map.listerThings.ThingsOfDef(ThingDefOf.CollapsedRocks).Count);
             Assert.NotNull(new IntVec3(33, 0, 30).GetFirstThing(map, ThingDefOf.Filth_RubbleRock));
+        }
+
+        [Fact]
+        public void J_MountainCrush_at_the_map_edge_keeps_to_the_map()
+        {
+            var map = Game.NewGame();
+            Cast("WN_MountainCrush", new IntVec3(0, 0, 10));
+            Assert.Equal(6, map.listerThings.ThingsOfDef(ThingDefOf.CollapsedRocks).Count);
         }
 
         [Fact]

@@ -287,10 +287,10 @@ namespace NarutoMod.Tests
             seer.genes.AddGene(WN_DefOf.WN_Sharingan, false);
             Game.Learn(seer, WN_DefOf.WN_SharinganTomoe).DoCast(seer);
             var ally = Game.Spawn(new IntVec3(21, 0, 21));
-            Genjutsu(pawn, "WN_SharinganGenjutsu", new IntVec3(21, 0, 20), false);
-            Assert.False(Disturbed(near));
-            Assert.Equal("WN.ResistedGenjutsu".Translate(near.Named("PAWN")), Said);
-            Assert.Equal(360, seer.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Coma).TryGetComp<HediffComp_Disappears>().ticksToDisappear);
+            Genjutsu(pawn, "WN_SharinganGenjutsu", new IntVec3(21, 0, 20));
+            Assert.Equal(360, near.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Coma).TryGetComp<HediffComp_Disappears>().ticksToDisappear);
+            Assert.False(Disturbed(seer));
+            Assert.Equal("WN.ResistedGenjutsu".Translate(seer.Named("PAWN")), Said);
             Assert.False(Disturbed(ally));
         }
 
