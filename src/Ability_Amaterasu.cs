@@ -65,6 +65,8 @@ namespace NarutoMod
             base.End();
             DestroyThings(blackFires.Cast<Thing>().ToList());
             DestroyThings(blackFiresProjectiles.Cast<Thing>().ToList());
+            blackFires.Clear();
+            blackFiresProjectiles.Clear();
         }
 
         private void DestroyThings(List<Thing> things)
