@@ -287,6 +287,9 @@ namespace NarutoMod.Tests
             seer.genes.AddGene(WN_DefOf.WN_Sharingan, false);
             Game.Learn(seer, WN_DefOf.WN_SharinganTomoe).DoCast(seer);
             var ally = Game.Spawn(new IntVec3(21, 0, 21));
+            Genjutsu(pawn, "WN_SharinganGenjutsu", new IntVec3(21, 0, 20), false);
+            Assert.False(Disturbed(near));
+            GameHost.Tick(600);
             Genjutsu(pawn, "WN_SharinganGenjutsu", new IntVec3(21, 0, 20));
             Assert.Equal(360, near.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Coma).TryGetComp<HediffComp_Disappears>().ticksToDisappear);
             Assert.False(Disturbed(seer));
