@@ -143,6 +143,7 @@ namespace Verse
 
     public static partial class GenTicks
     {
+        public const int TicksPerRealSecond = 60;
         public static float TicksToSeconds(this int numTicks) => numTicks / 60f;
     }
 }

@@ -123,6 +123,12 @@ namespace RimWorld
 {
     using Verse;
 
+    public static class GenDate
+    {
+        public const int TicksPerHour = 2500;
+        public const int TicksPerDay = 60000;
+    }
+
     public partial class Faction : IExposable, ILoadReferenceable
     {
         public FactionDef def;
