@@ -32,9 +32,9 @@ namespace NarutoMod
                 WN_Utils.SpawnAnimation(pawn, WN_DefOf.WN_DesummoningOverlay, false);
                 pawn.Destroy();
             }
-            if (this.ability is Ability_ShadowClone ability_Toggleable)
+            if (this.ability is Ability_ShadowClone shadowCloneAbility)
             {
-                ability_Toggleable.shadowClones.Remove(pawn);
+                shadowCloneAbility.shadowClones.Remove(pawn);
             }
         }
 
