@@ -14,7 +14,7 @@ namespace NarutoMod
         public override void PostRemoved()
         {
             base.PostRemoved();
-            Thing thing = (pawn.Corpse != null) ? ((Thing)pawn.Corpse) : ((Thing)pawn);
+            Thing thing = (pawn.Corpse != null) ? pawn.Corpse : pawn;
             WN_Utils.SpawnAnimation(thing, WN_DefOf.WN_DesummoningOverlay).Scale = overlayScale;
             thing.Destroy();
         }
