@@ -70,17 +70,17 @@ namespace NarutoMod
             }
             if (this.ShouldShowGizmos && this.Active)
             {
-                Command_Action command_Action = new Command_Action();
-                command_Action.defaultLabel = "WN.CancelTornado".Translate();
-                command_Action.defaultDesc = "WN.CancelTornadoDesc".Translate();
-                command_Action.icon = ContentFinder<Texture2D>.Get("UI/Icons/NatureWind/CancelTornado", true);
-                command_Action.action = delegate ()
+                Command_Action cancelCommand = new Command_Action();
+                cancelCommand.defaultLabel = "WN.CancelTornado".Translate();
+                cancelCommand.defaultDesc = "WN.CancelTornadoDesc".Translate();
+                cancelCommand.icon = ContentFinder<Texture2D>.Get("UI/Icons/NatureWind/CancelTornado", true);
+                cancelCommand.action = delegate ()
                 {
                     End();
                     return;
                 };
-                command_Action.Order = order;
-                yield return command_Action;
+                cancelCommand.Order = order;
+                yield return cancelCommand;
             }
         }
         /// <summary>
