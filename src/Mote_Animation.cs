@@ -121,7 +121,7 @@ namespace NarutoMod
             var mote = MakeAnimation(animation) as Mote_Animation;
             mote.Scale = LevelHumanReadable == 1 ? 6 : 8;
             // Lasts 180 ticks, and the mote's damage pulses only happen during that time.
-            mote.expireInTick = 60 * 3;
+            mote.expireInTick = GenTicks.TicksPerRealSecond * 3;
             mote.exactPosition = position.ToVector3Shifted();
             GenSpawn.Spawn(mote, position, pawn.Map);
         }
@@ -132,7 +132,7 @@ namespace NarutoMod
         {
             // IsHashIntervalTick fires every 60 ticks, offset by the thing's hash, so a 180-tick
             // mote pulses about three times at 20 cut damage each.
-            if (this.IsHashIntervalTick(60))
+            if (this.IsHashIntervalTick(GenTicks.TicksPerRealSecond))
             {
                 int scale = this.def == WN_DefOf.WN_RazorWind_TierI ? 6 : 8;
                 foreach (var cell in GenAdj.OccupiedRect(this.Position, this.Rotation, new IntVec2(scale, scale)))
@@ -201,7 +201,7 @@ namespace NarutoMod
         {
             base.Tick();
             // Uses equality rather than >=, so this strike happens on a single tick only.
-            if (Find.TickManager.TicksGame - activatedTick == (60 * 3))
+            if (Find.TickManager.TicksGame - activatedTick == (GenTicks.TicksPerRealSecond * 3))
             {
                 var rect = GenAdj.OccupiedRect(this.Position, this.Rotation, new IntVec2(8, 8));
                 int damage = sourceAbility.LevelHumanReadable == 1 ? 18 : 22;
@@ -260,7 +260,7 @@ namespace NarutoMod
                         // Pawns are pushed 4 cells away from the impact cell and get 600 ticks of
                         // breathing difficulty before taking 20 (level 1) or 24 blunt damage.
                         Ability_CrashingWave.TryToKnockBack(position, targetPawn, distance);
-                        AddHediff(new HediffProps() { hediff = WN_DefOf.WN_WaterDragonBreathingDifficulties, durationTicks = 60 * 10 }, targetPawn);
+                        AddHediff(new HediffProps() { hediff = WN_DefOf.WN_WaterDragonBreathingDifficulties, durationTicks = GenTicks.TicksPerRealSecond * 10 }, targetPawn);
                     }
                     DoDamage(thing, new DamageInfo(DamageDefOf.Blunt, damage));
                 }
@@ -277,7 +277,7 @@ namespace NarutoMod
             // Puts the single targeted pawn into a catatonic breakdown, and empties its rest and
             // food needs where they exist.
             var hediff = HediffMaker.MakeHediff(HediffDefOf.CatatonicBreakdown, target);
-            hediff.TryGetComp<HediffComp_Disappears>().ticksToDisappear = 60 * 3000; // 3 days
+            hediff.TryGetComp<HediffComp_Disappears>().ticksToDisappear = GenDate.TicksPerDay * 3;
             target.health.AddHediff(hediff);
             if (target.needs.rest != null)
             {
