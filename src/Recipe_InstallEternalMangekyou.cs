@@ -41,17 +41,17 @@ namespace NarutoMod
             canImplant = true;
             base.ApplyOnPawn(pawn, part, billDoer, ingredients, bill);
             canImplant = false;
-            var hediff = pawn.health.hediffSet.hediffs.FirstOrDefault(x => x.Part == part && x.def == WN_DefOf.WN_MangekyouBlindness);
-            var hediff2 = pawn.health.hediffSet.hediffs.FirstOrDefault(x => x.Part == part && x.def == WN_DefOf.WN_EternalMangekyou);
+            var blindness = pawn.health.hediffSet.hediffs.FirstOrDefault(x => x.Part == part && x.def == WN_DefOf.WN_MangekyouBlindness);
+            var eternalMangekyou = pawn.health.hediffSet.hediffs.FirstOrDefault(x => x.Part == part && x.def == WN_DefOf.WN_EternalMangekyou);
             // Blindness is cleared only when both hediffs sit on the operated part; a part without
             // the eternal hediff keeps it.
-            if (hediff != null && hediff2 != null)
+            if (blindness != null && eternalMangekyou != null)
             {
-                pawn.health.RemoveHediff(hediff);
+                pawn.health.RemoveHediff(blindness);
             }
             // The letter announces the upgrade only when the part now holds the eternal hediff, so
             // a failed surgery sends none.
-            if (hediff2 != null)
+            if (eternalMangekyou != null)
             {
                 Find.LetterStack.ReceiveLetter("WN.EternalMangekyou".Translate(), "WN.EternalMangekyouDesc".Translate(pawn.Named("PAWN")), LetterDefOf.PositiveEvent, pawn, null, null, null);
             }
