@@ -22,16 +22,16 @@ namespace NarutoMod
                 // instead.
                 if (damageThing != hitThing)
                 {
-                    BattleLogEntry_RangedImpact battleLogEntry_RangedImpact = new BattleLogEntry_RangedImpact(this.launcher, damageThing, this.intendedTarget.Thing, this.equipmentDef, this.def, this.targetCoverDef);
+                    BattleLogEntry_RangedImpact logEntry = new BattleLogEntry_RangedImpact(this.launcher, damageThing, this.intendedTarget.Thing, this.equipmentDef, this.def, this.targetCoverDef);
                     // Uses the projectile's damage def, damage amount and armor penetration at the
                     // flight angle. The instigator counts as guilty unless the launcher is a
                     // drafted pawn, so a non-pawn launcher always counts.
-                    DamageInfo dinfo = new DamageInfo(this.def.projectile.damageDef, (float)this.DamageAmount, this.ArmorPenetration, this.ExactRotation.eulerAngles.y, this.launcher, null, this.equipmentDef, DamageInfo.SourceCategory.ThingOrUnknown, this.intendedTarget.Thing, ((this.launcher as Pawn) != null) ? (!((Pawn)this.launcher).Drafted) : true, true);
-                    damageThing.TakeDamage(dinfo).AssociateWithLog(battleLogEntry_RangedImpact);
-                    Pawn pawn3 = damageThing as Pawn;
-                    if (pawn3 != null && pawn3.stances != null)
+                    DamageInfo dinfo = new DamageInfo(this.def.projectile.damageDef, this.DamageAmount, this.ArmorPenetration, this.ExactRotation.eulerAngles.y, this.launcher, null, this.equipmentDef, DamageInfo.SourceCategory.ThingOrUnknown, this.intendedTarget.Thing, ((this.launcher as Pawn) != null) ? (!((Pawn)this.launcher).Drafted) : true, true);
+                    damageThing.TakeDamage(dinfo).AssociateWithLog(logEntry);
+                    Pawn pawn = damageThing as Pawn;
+                    if (pawn != null && pawn.stances != null)
                     {
-                        pawn3.stances.stagger.Notify_BulletImpact(this);
+                        pawn.stances.stagger.Notify_BulletImpact(this);
                     }
                 }
             }
