@@ -17,13 +17,13 @@ namespace NarutoMod
             {
                 FilthMaker.TryMakeFilth(cell, Map, WN_DefOf.WN_ToadOilFilth);
             }
-            var thingList = GenRadial.RadialDistinctThingsAround(Position, Map, def.projectile.explosionRadius, true).OfType<Pawn>().ToList();
-            foreach (var part in thingList)
+            var pawns = GenRadial.RadialDistinctThingsAround(Position, Map, def.projectile.explosionRadius, true).OfType<Pawn>().ToList();
+            foreach (var pawn in pawns)
             {
-                var hediff = HediffMaker.MakeHediff(WN_DefOf.WN_ToadOil, part);
+                var hediff = HediffMaker.MakeHediff(WN_DefOf.WN_ToadOil, pawn);
                 // Each coating disappears after 5000 ticks.
                 hediff.TryGetComp<HediffComp_Disappears>().ticksToDisappear = 5000;
-                part.health.AddHediff(hediff);
+                pawn.health.AddHediff(hediff);
             }
             // The base impact runs last, so Position and Map are still valid for the spreading
             // above.
