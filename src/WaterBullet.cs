@@ -20,9 +20,9 @@ namespace NarutoMod
             base.Impact(hitThing, blockedByShield);
             // The matches are copied to a list because destroying a fire changes the cell's thing
             // list.
-            foreach (Thing item in map.thingGrid.ThingsListAt(position).Where(x => x is Fire).ToList())
+            foreach (Thing fire in map.thingGrid.ThingsListAt(position).Where(x => x is Fire).ToList())
             {
-                item.Destroy(DestroyMode.Vanish);
+                fire.Destroy(DestroyMode.Vanish);
             }
         }
     }
