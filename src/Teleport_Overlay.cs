@@ -19,13 +19,13 @@ namespace NarutoMod
         public override void DoAction()
         {
             base.DoAction();
-            if (sourceAbility is Ability_Teleport ability_Teleport)
+            if (sourceAbility is Ability_Teleport teleport)
             {
-                ability_Teleport.DoAction();
+                teleport.DoAction();
             }
-            else if (sourceAbility is Ability_FlyingRaijin ability_FlyingRaijin)
+            else if (sourceAbility is Ability_FlyingRaijin flyingRaijin)
             {
-                ability_FlyingRaijin.DoAction(target);
+                flyingRaijin.DoAction(target);
             }
         }
 
