@@ -147,9 +147,9 @@ namespace NarutoMod
         {
             get
             {
-                float num = Mathf.Clamp01((float)(Find.TickManager.TicksGame - this.spawnTick) / 120f);
-                float num2 = ((this.leftFadeOutTicks >= 0) ? Mathf.Min((float)this.leftFadeOutTicks / 120f, 1f) : 1f);
-                return Mathf.Min(num, num2);
+                float fadeIn = Mathf.Clamp01((Find.TickManager.TicksGame - this.spawnTick) / 120f);
+                float fadeOut = ((this.leftFadeOutTicks >= 0) ? Mathf.Min(this.leftFadeOutTicks / 120f, 1f) : 1f);
+                return Mathf.Min(fadeIn, fadeOut);
             }
         }
 
@@ -225,10 +225,10 @@ namespace NarutoMod
             {
                 // Position is derived from realPosition every tick. If that cell falls outside the
                 // map, the fade-out starts instead.
-                IntVec3 intVec = new Vector3(this.realPosition.x, 0f, this.realPosition.y).ToIntVec3();
-                if (intVec.InBounds(base.Map))
+                IntVec3 cell = new Vector3(this.realPosition.x, 0f, this.realPosition.y).ToIntVec3();
+                if (cell.InBounds(base.Map))
                 {
-                    base.Position = intVec;
+                    base.Position = cell;
                     // Pawns are pulled every 15 ticks. The interval is hashed by thing id, so
                     // separate whirlwinds act on different ticks.
                     if (this.IsHashIntervalTick(15))
@@ -255,11 +255,11 @@ namespace NarutoMod
                     {
                         // Each puff gets a random grey shade between 0.6 and 1 and lands within
                         // 1.5 cells of the centre.
-                        float num = Rand.Range(0.6f, 1f);
+                        float shade = Rand.Range(0.6f, 1f);
                         FleckMaker.ThrowTornadoDustPuff(new Vector3(this.realPosition.x, 0f, this.realPosition.y)
                         {
                             y = AltitudeLayer.MoteOverhead.AltitudeFor()
-                        } + Vector3Utility.RandomHorizontalOffset(1.5f), base.Map, Rand.Range(1.5f, 3f), new Color(num, num, num));
+                        } + Vector3Utility.RandomHorizontalOffset(1.5f), base.Map, Rand.Range(1.5f, 3f), new Color(shade, shade, shade));
                         return;
                     }
                 }
@@ -294,21 +294,21 @@ namespace NarutoMod
         private void DamageCloseThings()
         {
             // The radial pattern covers every cell within radius of Position, centre included.
-            int num = GenRadial.NumCellsInRadius(this.radius);
-            for (int i = 0; i < num; i++)
+            int cellCount = GenRadial.NumCellsInRadius(this.radius);
+            for (int i = 0; i < cellCount; i++)
             {
-                IntVec3 intVec = base.Position + GenRadial.RadialPattern[i];
-                if (intVec.InBounds(base.Map) && !this.CellImmuneToDamage(intVec))
+                IntVec3 cell = base.Position + GenRadial.RadialPattern[i];
+                if (cell.InBounds(base.Map) && !this.CellImmuneToDamage(cell))
                 {
                     // The list is copied because moving a pawn changes the cell's thing list while
                     // it is being read.
-                    foreach (Pawn thing in (intVec.GetThingList(Map).OfType<Pawn>()).ToList())
+                    foreach (Pawn pawn in (cell.GetThingList(Map).OfType<Pawn>()).ToList())
                     {
                         // Each pawn is moved onto the whirlwind's cell and given the hediff again
                         // on every pass it is inside. The HashSet keeps it listed only once.
-                        thing.Position = Position;
-                        thing.health.AddHediff(hediff);
-                        affectedPawns.Add(thing);
+                        pawn.Position = Position;
+                        pawn.health.AddHediff(hediff);
+                        affectedPawns.Add(pawn);
                     }
                 }
             }
@@ -342,8 +342,7 @@ namespace NarutoMod
 			// can be null for some ticks after spawning.
 			LongEventHandler.ExecuteWhenFinished(delegate
 			{
-				SoundDef tornado = SoundDefOf.Tornado;
-				this.sustainer = tornado.TrySpawnSustainer(SoundInfo.InMap(this, MaintenanceType.PerTick));
+				this.sustainer = SoundDefOf.Tornado.TrySpawnSustainer(SoundInfo.InMap(this, MaintenanceType.PerTick));
 				UpdateSustainerVolume();
 			});
         }
