@@ -4,7 +4,6 @@
  * it falls back to the base graphic.
  */
 using HarmonyLib;
-using System.Runtime.Remoting.Messaging;
 using TaranMagicFramework;
 using UnityEngine;
 using Verse;

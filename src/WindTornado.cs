@@ -15,8 +15,6 @@ using UnityEngine;
 using Verse;
 using Verse.AI;
 using Verse.Sound;
-using static RimWorld.ColonistBar;
-using static UnityEngine.Scripting.GarbageCollector;
 
 namespace NarutoMod
 {
