@@ -17,21 +17,21 @@ namespace NarutoMod
     {
         public override void Generate(Map map, GenStepParams parms)
         {
-            if (!MapGenerator.TryGetVar("RectOfInterest", out CellRect value))
+            if (!MapGenerator.TryGetVar("RectOfInterest", out CellRect rectOfInterest))
             {
-                value = CellRect.SingleCell(map.Center);
+                rectOfInterest = CellRect.SingleCell(map.Center);
             }
-            if (!MapGenerator.TryGetVar("UsedRects", out List<CellRect> value2))
+            if (!MapGenerator.TryGetVar("UsedRects", out List<CellRect> usedRects))
             {
                 // The list is registered in MapGenerator so this step and later steps share one
                 // instance.
-                value2 = new List<CellRect>();
-                MapGenerator.SetVar("UsedRects", value2);
+                usedRects = new List<CellRect>();
+                MapGenerator.SetVar("UsedRects", usedRects);
             }
             // Player-owned or unowned maps get a random enemy faction instead.
             Faction faction = ((map.ParentFaction == null || map.ParentFaction == Faction.OfPlayer) ? Find.FactionManager.RandomEnemyFaction() : map.ParentFaction);
             ResolveParams resolveParams = default(ResolveParams);
-            resolveParams.rect = GetOutpostRect(value, value2, map);
+            resolveParams.rect = GetOutpostRect(rectOfInterest, usedRects, map);
             resolveParams.faction = faction;
             resolveParams.edgeDefenseWidth = 2;
             resolveParams.edgeDefenseTurretsCount = Rand.RangeInclusive(0, 1);
@@ -95,16 +95,16 @@ namespace NarutoMod
             if (faction != null && faction == Faction.OfEmpire && BaseGen.globalSettings.landingPadsGenerated == 0)
             {
                 GenStep_Settlement.GenerateLandingPadNearby(resolveParams.rect, map, faction, out rect);
-                value2.Add(rect);
+                usedRects.Add(rect);
             }
             if (unfogged)
             {
-                foreach (IntVec3 item in resolveParams.rect)
+                foreach (IntVec3 cell in resolveParams.rect)
                 {
-                    MapGenerator.rootsToUnfog.Add(item);
+                    MapGenerator.rootsToUnfog.Add(cell);
                 }
             }
-            value2.Add(resolveParams.rect);
+            usedRects.Add(resolveParams.rect);
             // One or two scrolls, all of one kind picked by a coin flip.
             var amount = new IntRange(1, 2).RandomInRange;
             var scrollDef = Rand.Bool ? WN_DefOf.WN_GenjutsuScroll : WN_DefOf.WN_NinjutsuScroll;
