@@ -39,7 +39,7 @@ namespace NarutoMod
             resolveParams.settlementDontGeneratePawns = settlementDontGeneratePawns;
             // No site part, or an expected enemy count of -1, leaves bedCount null instead of a
             // fixed number.
-            resolveParams.bedCount = ((parms.sitePart != null && parms.sitePart.expectedEnemyCount != -1) ? new int?(parms.sitePart.expectedEnemyCount) : ((int?)null));
+            resolveParams.bedCount = ((parms.sitePart != null && parms.sitePart.expectedEnemyCount != -1) ? new int?(parms.sitePart.expectedEnemyCount) : null);
             resolveParams.sitePart = parms.sitePart;
             resolveParams.attackWhenPlayerBecameEnemy = attackWhenPlayerBecameEnemy;
             resolveParams.pawnGroupKindDef = pawnGroupKindDef;
@@ -85,7 +85,7 @@ namespace NarutoMod
             {
                 // Empire settings are written after the push but before Generate, which is when
                 // BaseGen reads them.
-                BaseGen.globalSettings.minThroneRooms = ((allowGeneratingThronerooms != false) ? 1 : 0);
+                BaseGen.globalSettings.minThroneRooms = (allowGeneratingThronerooms ? 1 : 0);
                 BaseGen.globalSettings.minLandingPads = 1;
             }
             BaseGen.Generate();
