@@ -212,9 +212,9 @@ namespace NarutoMod
         /// </summary>
         private static void AddThing(List<Thing> outThings, ThingDef thingDef, int stackCount)
         {
-            Thing thing1 = ThingMaker.MakeThing(thingDef, null);
-            thing1.stackCount = stackCount;
-            outThings.Add(thing1);
+            Thing thing = ThingMaker.MakeThing(thingDef, null);
+            thing.stackCount = stackCount;
+            outThings.Add(thing);
         }
     }
 
@@ -528,13 +528,13 @@ namespace NarutoMod
                         // Experience is given only when it is positive and the pawn's class is
                         // unlocked. GainXP passes through the prefix above, so a Ninjutsu or
                         // Genjutsu teacher gets double.
-                        if (experiences.xpNinjutsu > 0 && comp.abilityClasses.TryGetValue(WN_DefOf.WN_Ninjutsu, out AbilityClass abilityClass1) && abilityClass1.Unlocked)
+                        if (experiences.xpNinjutsu > 0 && comp.abilityClasses.TryGetValue(WN_DefOf.WN_Ninjutsu, out AbilityClass ninjutsuClass) && ninjutsuClass.Unlocked)
                         {
-                            abilityClass1.GainXP(experiences.xpNinjutsu);
+                            ninjutsuClass.GainXP(experiences.xpNinjutsu);
                         }
-                        if (experiences.xpGenjutsu > 0 && comp.abilityClasses.TryGetValue(WN_DefOf.WN_Genjutsu, out AbilityClass abilityClass2) && abilityClass2.Unlocked)
+                        if (experiences.xpGenjutsu > 0 && comp.abilityClasses.TryGetValue(WN_DefOf.WN_Genjutsu, out AbilityClass genjutsuClass) && genjutsuClass.Unlocked)
                         {
-                            abilityClass2.GainXP(experiences.xpGenjutsu);
+                            genjutsuClass.GainXP(experiences.xpGenjutsu);
                         }
                     }
                 }
