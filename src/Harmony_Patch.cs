@@ -450,7 +450,7 @@ namespace NarutoMod
             {
                 return false;
             }
-            if (__instance.minFactionTechLevel != TechLevel.Undefined && (faction == null || (int)faction.def.techLevel < (int)__instance.minFactionTechLevel))
+            if (__instance.minFactionTechLevel != TechLevel.Undefined && (faction == null || faction.def.techLevel < __instance.minFactionTechLevel))
             {
                 return false;
             }
