@@ -55,7 +55,7 @@ namespace NarutoMod
     /// through either path gets the same reduction.
     /// </summary>
     [HarmonyPatch(typeof(VerbProperties), "AdjustedCooldown", new Type[] { typeof(Tool), typeof(Pawn), typeof(ThingDef), typeof(ThingDef) })]
-    internal static class AdjustedCooldown_Patch2
+    internal static class AdjustedCooldown_ThingDefs_Patch
     {
         public static void Postfix(VerbProperties __instance, Tool tool, Pawn attacker, ThingDef equipment, ThingDef equipmentStuff, ref float __result)
         {
