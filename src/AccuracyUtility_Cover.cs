@@ -67,13 +67,13 @@ namespace NarutoMod
         /// Adds a flat 0.5 when the animal is an insect and the tamer has a WN_BugHost hediff, so
         /// 0.3 becomes 0.8. Nothing here clamps the sum, so 0.7 goes on as 1.2.
         /// </summary>
-        public static float GetTrainChance(float num, Pawn tamer, Pawn animal)
+        public static float GetTrainChance(float chance, Pawn tamer, Pawn animal)
         {
             if (animal.RaceProps.Insect && tamer.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_BugHost) != null)
             {
-                return num + 0.5f;
+                return chance + 0.5f;
             }
-            return num;
+            return chance;
         }
     }
 
