@@ -88,10 +88,10 @@ namespace NarutoMod
         {
             if (__instance.Dead)
             {
-                Hediff firstHediffOfDef = __instance.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Summoned);
-                if (firstHediffOfDef != null)
+                Hediff summoned = __instance.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Summoned);
+                if (summoned != null)
                 {
-                    __instance.health.RemoveHediff(firstHediffOfDef);
+                    __instance.health.RemoveHediff(summoned);
                 }
             }
         }
@@ -108,10 +108,10 @@ namespace NarutoMod
         {
             if (___pawn.Downed)
             {
-                Hediff firstHediffOfDef = ___pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Summoned);
-                if (firstHediffOfDef != null)
+                Hediff summoned = ___pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Summoned);
+                if (summoned != null)
                 {
-                    ___pawn.health.RemoveHediff(firstHediffOfDef);
+                    ___pawn.health.RemoveHediff(summoned);
                 }
             }
         }
