@@ -2,7 +2,7 @@
  * Harmony patches that change game methods to add the mod's powers. A transpiler raises insect
  * taming chance, and marriages or seeing a close pawn die feed the per-pawn trigger data that can
  * awaken powers. Custom fire defs are passed off as vanilla Fire in attachment lookups,
- * firefighting work and fire danger. The static Patch_Pawn_Kill.isBeingKilled turns that off for
+ * firefighting work and fire danger. The static Patch_Pawn_Kill.pawnBeingKilled turns that off for
  * the pawn inside Kill, so its custom fire can be moved to the corpse. Other patches drain a
  * shield hediff before damage, gate equipment on a chakra resource, keep shadow clones out of
  * thoughts, alerts and operations, and give draftable animals the trackers they need.
@@ -226,23 +226,23 @@ namespace NarutoMod
         /// Holds the pawn whose Kill call is in progress. Null outside Kill. The GetAttachment
         /// postfix reads it to skip its custom-fire swap for that pawn.
         /// </summary>
-        public static Pawn isBeingKilled;
+        public static Pawn pawnBeingKilled;
         private static void Prefix(Pawn __instance, out CustomFire __state)
         {
-            // Runs before isBeingKilled is set, so the GetAttachment postfix still turns a Fire
+            // Runs before pawnBeingKilled is set, so the GetAttachment postfix still turns a Fire
             // query into an attached custom fire. The cast gives null for a plain vanilla fire,
             // and then the postfix does nothing.
             __state = __instance.GetAttachment(ThingDefOf.Fire) as CustomFire;
             // Even an immune fire goes with the body, so the postfix finds the cell free for its move.
             if (__state != null) __state.canDestroy = true;
-            isBeingKilled = __instance;
+            pawnBeingKilled = __instance;
         }
 
         private static void Postfix(Pawn __instance, CustomFire __state)
         {
             // Cleared before anything else, so lookups after Kill see custom fires again even if
             // the pawn survived.
-            isBeingKilled = null;
+            pawnBeingKilled = null;
             if (__instance.Dead && __instance.Corpse != null && __state != null)
             {
                 float currentSize = __state.CurrentSize();
@@ -266,7 +266,7 @@ namespace NarutoMod
             // customFires order. The pawn being killed is skipped. The inner GetAttachment calls
             // pass a custom def rather than Fire, so re-entering this postfix does nothing and
             // does not loop.
-            if (__result == null && def == ThingDefOf.Fire && Patch_Pawn_Kill.isBeingKilled != __instance.parent)
+            if (__result == null && def == ThingDefOf.Fire && Patch_Pawn_Kill.pawnBeingKilled != __instance.parent)
             {
                 foreach (ThingDef fireDef in WN_Utils.customFires)
                 {
