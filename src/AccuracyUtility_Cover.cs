@@ -289,10 +289,10 @@ namespace NarutoMod
         /// </summary>
         public static void Prefix(Verb_BeatFire __instance, bool __result)
         {
-            Fire f = (Fire)__instance.currentTarget.Thing;
-            if (f.ticksSinceSpawn == 0)
+            Fire fire = (Fire)__instance.currentTarget.Thing;
+            if (fire.ticksSinceSpawn == 0)
             {
-                f.ticksSinceSpawn = 1;
+                fire.ticksSinceSpawn = 1;
             }
         }
     }
