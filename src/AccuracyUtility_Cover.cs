@@ -518,10 +518,10 @@ namespace NarutoMod
         /// A pawn counts as a clone only when its WN_ShadowClone hediff is a Hediff_ShadowClone. A
         /// hediff of that def with another class yields false and a null out value.
         /// </summary>
-        public static bool IsShadowClone(this Pawn pawn, out Hediff_ShadowClone hediff_ShadowClone)
+        public static bool IsShadowClone(this Pawn pawn, out Hediff_ShadowClone cloneHediff)
         {
-            hediff_ShadowClone = pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_ShadowClone) as Hediff_ShadowClone;
-            return hediff_ShadowClone != null;
+            cloneHediff = pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_ShadowClone) as Hediff_ShadowClone;
+            return cloneHediff != null;
         }
     }
 
