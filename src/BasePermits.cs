@@ -103,10 +103,10 @@ namespace NarutoMod
                     DropPodUtility.MakeDropPodAt(cell, __instance.map, dropPodInfo);
                     Messages.Message("MessagePermitTransportDrop".Translate(__instance.faction.Named("FACTION")),
                         new LookTargets(cell, __instance.map), MessageTypeDefOf.NeutralEvent);
-                    (__instance.caller).royalty.GetPermit(__instance.def, __instance.faction).Notify_Used();
+                    __instance.caller.royalty.GetPermit(__instance.def, __instance.faction).Notify_Used();
                     if (!__instance.free)
                     {
-                        (__instance.caller).royalty.TryRemoveFavor(__instance.faction,
+                        __instance.caller.royalty.TryRemoveFavor(__instance.faction,
                             __instance.def.royalAid.favorCost);
                     }
                 }
@@ -196,10 +196,10 @@ namespace NarutoMod
                     DropPodUtility.MakeDropPodAt(cell, __instance.map, dropPodInfo);
                     Messages.Message("MessagePermitTransportDrop".Translate(__instance.faction.Named("FACTION")),
                         new LookTargets(cell, __instance.map), MessageTypeDefOf.NeutralEvent);
-                    (__instance.caller).royalty.GetPermit(__instance.def, __instance.faction).Notify_Used();
+                    __instance.caller.royalty.GetPermit(__instance.def, __instance.faction).Notify_Used();
                     if (!__instance.free)
                     {
-                        (__instance.caller).royalty.TryRemoveFavor(__instance.faction,
+                        __instance.caller.royalty.TryRemoveFavor(__instance.faction,
                             __instance.def.royalAid.favorCost);
                     }
                 }
@@ -291,10 +291,10 @@ namespace NarutoMod
                     DropPodUtility.MakeDropPodAt(cell, __instance.map, dropPodInfo);
                     Messages.Message("MessagePermitTransportDrop".Translate(__instance.faction.Named("FACTION")),
                         new LookTargets(cell, __instance.map), MessageTypeDefOf.NeutralEvent);
-                    (__instance.caller).royalty.GetPermit(__instance.def, __instance.faction).Notify_Used();
+                    __instance.caller.royalty.GetPermit(__instance.def, __instance.faction).Notify_Used();
                     if (!__instance.free)
                     {
-                        (__instance.caller).royalty.TryRemoveFavor(__instance.faction,
+                        __instance.caller.royalty.TryRemoveFavor(__instance.faction,
                             __instance.def.royalAid.favorCost);
                     }
                 }
