@@ -129,8 +129,8 @@ public static class PawnRenderNodeWorker_AppendDrawRequests_Patch
         {
             // Being a prefix, this adds the overlay request before the original adds the body's
             // own requests to the list.
-            var tenseiCompAbility = parms.pawn.GetAbility(WN_DefOf.WN_TenseiganChakraMode);
-            if (tenseiCompAbility != null && tenseiCompAbility.Active && !tenseiCompAbility.animations.Any())
+            var tenseiganMode = parms.pawn.GetAbility(WN_DefOf.WN_TenseiganChakraMode);
+            if (tenseiganMode != null && tenseiganMode.Active && !tenseiganMode.animations.Any())
             {
                 // Each body type needs its own texture: a body type with defName "Thin" loads
                 // "TenseiganMode_Thin".
