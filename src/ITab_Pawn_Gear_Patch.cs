@@ -29,15 +29,15 @@ namespace NarutoMod
     [HarmonyLib.HarmonyPatch(typeof(ITab_Pawn_Gear), "CanControl", MethodType.Getter)]
     public static class ITab_Pawn_Gear_CanControl
     {
-        public delegate Pawn PawnToShowInfoAbout(ITab_Pawn_Gear __instance);
+        public delegate Pawn SelPawnForGearGetter(ITab_Pawn_Gear __instance);
         /// <summary>
         /// Bound once by reflection to the tab's SelPawnForGear getter, so the postfix can call it
         /// directly.
         /// </summary>
-        public static readonly PawnToShowInfoAbout pawnToShowInfoAbout = (PawnToShowInfoAbout)Delegate.CreateDelegate(typeof(PawnToShowInfoAbout), HarmonyLib.AccessTools.Method(typeof(ITab_Pawn_Gear), "get_SelPawnForGear", null, null));
+        public static readonly SelPawnForGearGetter selPawnForGear = (SelPawnForGearGetter)Delegate.CreateDelegate(typeof(SelPawnForGearGetter), HarmonyLib.AccessTools.Method(typeof(ITab_Pawn_Gear), "get_SelPawnForGear", null, null));
         public static void Postfix(ITab_Pawn_Gear __instance, ref bool __result)
         {
-            if (ITab_Pawn_Gear_Patch.drawingThingRow && pawnToShowInfoAbout(__instance).IsShadowClone())
+            if (ITab_Pawn_Gear_Patch.drawingThingRow && selPawnForGear(__instance).IsShadowClone())
             {
                 __result = false;
             }
