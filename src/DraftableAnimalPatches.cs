@@ -32,18 +32,18 @@ namespace NarutoMod
         /// </summary>
         public static IEnumerable<Gizmo> Postfix(IEnumerable<Gizmo> __result, Pawn __instance)
         {
-            bool flag = false;
+            bool hasDraftToggle = false;
             foreach (var gizmo in __result)
             {
                 // A draft toggle is recognized by its translated description, the same text the
                 // added toggle uses.
-                if (gizmo is Command_Toggle command_Toggle && command_Toggle.defaultDesc == "CommandToggleDraftDesc".Translate())
+                if (gizmo is Command_Toggle toggle && toggle.defaultDesc == "CommandToggleDraftDesc".Translate())
                 {
-                    flag = true;
+                    hasDraftToggle = true;
                 }
                 yield return gizmo;
             }
-            if (!flag && __instance.IsDraftableControllableAnimal())
+            if (!hasDraftToggle && __instance.IsDraftableControllableAnimal())
             {
                 yield return new Command_Toggle
                 {
