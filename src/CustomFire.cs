@@ -228,14 +228,14 @@ namespace NarutoMod
             }
             // Bigger fires smoke more often: size 1.5 gives 1 - 0.75 = 0.25, lerped toward the
             // short end of the smoke interval, plus up to 9 random ticks.
-            float num = this.fireSize / 2f;
-            if (num > 1f)
+            float smokeLerp = this.fireSize / 2f;
+            if (smokeLerp > 1f)
             {
-                num = 1f;
+                smokeLerp = 1f;
             }
-            num = 1f - num;
+            smokeLerp = 1f - smokeLerp;
             var smokeIntervalRange = SmokeIntervalRange;
-            this.ticksUntilSmoke = smokeIntervalRange.Lerped(num) + (int)(10f * Rand.Value);
+            this.ticksUntilSmoke = smokeIntervalRange.Lerped(smokeLerp) + (int)(10f * Rand.Value);
         }
 
         public static void ThrowFireGlow(FleckDef fireGlow, Vector3 c, Map map, float size)
@@ -269,7 +269,7 @@ namespace NarutoMod
         }
         private void DoComplexCalcsOverride()
         {
-            bool flag = false;
+            bool doorInCell = false;
             // The list and maximum are rebuilt from scratch each pass, so they reflect only what
             // is in the cell now.
             flammableList.Clear();
@@ -308,17 +308,17 @@ namespace NarutoMod
                         // A door in the cell cuts the heat this fire pushes to 15%.
                         if (thing is Building_Door)
                         {
-                            flag = true;
+                            doorInCell = true;
                         }
-                        float num = GetFlammability(thing);
-                        if (num < 0.01f)
+                        float flammability = GetFlammability(thing);
+                        if (flammability < 0.01f)
                         {
                             continue;
                         }
                         flammableList.Add(list[i]);
-                        if (num > this.flammabilityMax)
+                        if (flammability > this.flammabilityMax)
                         {
-                            this.flammabilityMax = num;
+                            this.flammabilityMax = flammability;
                         }
                         // Loose fires above size 0.4 may set items in their cell alight, attaching
                         // a new fire of the same def at a fifth of this fire's size.
@@ -345,20 +345,20 @@ namespace NarutoMod
             }
             // Attached fires always damage their parent; loose fires pick a random fuel thing, and
             // items are spared until the fire reaches size 0.4.
-            Thing thing2 = (this.parent != null) ? this.parent : ((flammableList.Count <= 0) ? null : flammableList.RandomElement<Thing>());
-            if (thing2 != null && (this.fireSize >= 0.4f || thing2 == this.parent || thing2.def.category != ThingCategory.Item))
+            Thing target = (this.parent != null) ? this.parent : ((flammableList.Count <= 0) ? null : flammableList.RandomElement<Thing>());
+            if (target != null && (this.fireSize >= 0.4f || target == this.parent || target.def.category != ThingCategory.Item))
             {
-                this.DoFireDamageOverride(thing2);
+                this.DoFireDamageOverride(target);
             }
             if (this.Spawned)
             {
                 // Heat scales with size: a size-1 fire pushes 160, or 24 beside a door.
-                float num2 = this.fireSize * 160f;
-                if (flag)
+                float heat = this.fireSize * 160f;
+                if (doorInCell)
                 {
-                    num2 *= 0.15f;
+                    heat *= 0.15f;
                 }
-                GenTemperature.PushHeat(this.Position, this.Map, num2);
+                GenTemperature.PushHeat(this.Position, this.Map, heat);
                 if (Rand.Value < 0.4f)
                 {
                     // Roughly four passes in ten, melt snow within three cells per unit of fire
@@ -419,33 +419,33 @@ namespace NarutoMod
             // The base hit is 0.0125 + 0.0036 per unit of size, times 150 and randomly rounded:
             // size 1 gives 2.415, so 2 or 3; at the 1.75 cap it is about 2.8, far below the 0.05
             // clamp.
-            int num = (int)(Mathf.Clamp(0.0125f + 0.0036f * this.fireSize, 0.0125f, 0.05f) * 150f).RoundRandom();
-            if (num < 1)
+            int damage = (Mathf.Clamp(0.0125f + 0.0036f * this.fireSize, 0.0125f, 0.05f) * 150f).RoundRandom();
+            if (damage < 1)
             {
-                num = 1;
+                damage = 1;
             }
             // The damage multiplier is applied after rounding and then truncated, so 2 at 1.5
             // gives 3 and 2 at 0.4 gives 0.
-            num = (int)(num * DamageMultiplier);
+            damage = (int)(damage * DamageMultiplier);
             Pawn pawn = targ as Pawn;
             if (pawn != null)
             {
                 BattleLogEntry_DamageTaken battleLogEntry_DamageTaken = new BattleLogEntry_DamageTaken(pawn, RulePackDefOf.DamageEvent_Fire, null);
                 Find.BattleLog.Add(battleLogEntry_DamageTaken);
-                DamageInfo damageInfo = new DamageInfo(WN_DefOf.WN_FlameCustom, (float)num, 0f, -1f, this, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null);
+                DamageInfo damageInfo = new DamageInfo(WN_DefOf.WN_FlameCustom, damage, 0f, -1f, this, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null);
                 damageInfo.SetBodyRegion(BodyPartHeight.Undefined, BodyPartDepth.Outside);
                 targ.TakeDamage(damageInfo).AssociateWithLog(battleLogEntry_DamageTaken);
                 Apparel apparel;
                 // Pawns also lose the same amount on one random piece of worn apparel.
                 if (pawn.apparel != null && pawn.apparel.WornApparel.TryRandomElement(out apparel))
                 {
-                    apparel.TakeDamage(new DamageInfo(WN_DefOf.WN_FlameCustom, (float)num, 0f, -1f, this, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null));
+                    apparel.TakeDamage(new DamageInfo(WN_DefOf.WN_FlameCustom, damage, 0f, -1f, this, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null));
                     return;
                 }
             }
             else
             {
-                targ.TakeDamage(new DamageInfo(WN_DefOf.WN_FlameCustom, (float)num, 0f, -1f, this, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null));
+                targ.TakeDamage(new DamageInfo(WN_DefOf.WN_FlameCustom, damage, 0f, -1f, this, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null));
             }
         }
 
@@ -455,44 +455,44 @@ namespace NarutoMod
         /// </summary>
         private void TrySpreadOverride()
         {
-            IntVec3 intVec = this.Position;
-            bool flag;
+            IntVec3 targetCell = this.Position;
+            bool adjacent;
             if (Rand.Chance(0.8f))
             {
                 // Radial pattern indices 1 to 8 are the eight cells around this one; this branch
                 // is taken four times in five.
-                intVec = this.Position + GenRadial.ManualRadialPattern[Rand.RangeInclusive(1, 8)];
-                flag = true;
+                targetCell = this.Position + GenRadial.ManualRadialPattern[Rand.RangeInclusive(1, 8)];
+                adjacent = true;
             }
             else
             {
                 // Indices 10 to 20 lie a bit farther out; these cells are reached only by a spark
                 // launched along a clear line of sight.
-                intVec = this.Position + GenRadial.ManualRadialPattern[Rand.RangeInclusive(10, 20)];
-                flag = false;
+                targetCell = this.Position + GenRadial.ManualRadialPattern[Rand.RangeInclusive(10, 20)];
+                adjacent = false;
             }
-            if (!intVec.InBounds(this.Map))
+            if (!targetCell.InBounds(this.Map))
             {
                 return;
             }
-            if (!Rand.Chance(FireUtility.ChanceToStartFireIn(intVec, this.Map)))
+            if (!Rand.Chance(FireUtility.ChanceToStartFireIn(targetCell, this.Map)))
             {
                 return;
             }
-            if (!flag)
+            if (!adjacent)
             {
-                CellRect cellRect = CellRect.SingleCell(this.Position);
-                CellRect cellRect2 = CellRect.SingleCell(intVec);
-                if (GenSight.LineOfSight(this.Position, intVec, this.Map, cellRect, cellRect2, null))
+                CellRect sourceRect = CellRect.SingleCell(this.Position);
+                CellRect targetRect = CellRect.SingleCell(targetCell);
+                if (GenSight.LineOfSight(this.Position, targetCell, this.Map, sourceRect, targetRect, null))
                 {
-                    ((SparkCustom)GenSpawn.Spawn(WN_DefOf.WN_SparkCustom, this.Position, this.Map)).Launch(this, intVec, intVec, ProjectileHitFlags.All);
+                    ((SparkCustom)GenSpawn.Spawn(WN_DefOf.WN_SparkCustom, this.Position, this.Map)).Launch(this, targetCell, targetCell, ProjectileHitFlags.All);
                     return;
                 }
             }
             else
             {
                 // Neighbouring cells get a new fire of the same def at size 0.1.
-                TryStartFireIn(def, intVec, Map, 0.1f);
+                TryStartFireIn(def, targetCell, Map, 0.1f);
             }
         }
 
