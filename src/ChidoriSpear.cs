@@ -70,21 +70,21 @@ namespace NarutoMod
 
 		public override void Draw()
 		{
-			float num = this.ArcHeightFactor * GenMath.InverseParabola(this.DistanceCoveredFraction);
+			float arcHeight = this.ArcHeightFactor * GenMath.InverseParabola(this.DistanceCoveredFraction);
 			// The plane's length is the flat distance from launch point to current position, so
 			// the spear stretches as it flies; e.g. 6 cells out gives a 5 by 6 plane centred 3
 			// cells from the origin.
 			test = (origin.Yto0() - this.DrawPos.Yto0()).magnitude;
 			Vector3 pos = Vector3.Lerp(origin, this.DrawPos, 0.5f);
-			Vector3 a = pos + new Vector3(0f, 0f, 1f) * num;
+			Vector3 drawLoc = pos + new Vector3(0f, 0f, 1f) * arcHeight;
 			if (def.projectile.shadowSize > 0f)
 			{
-				DrawShadow(pos, num);
+				DrawShadow(pos, arcHeight);
 			}
 			Comps_PostDraw();
 			// curInd is clamped to the last frame so it can't index past the frame array.
-			int num2 = curInd <= Graphic_Animation.subGraphics.Length - 1 ? curInd : Graphic_Animation.subGraphics.Length - 1;
-			Graphics.DrawMesh(MeshPool.GridPlane(new Vector2(5f, test)), a, ExactRotation, Graphic_Animation.subGraphics[num2].MatSingle, 0);
+			int frame = curInd <= Graphic_Animation.subGraphics.Length - 1 ? curInd : Graphic_Animation.subGraphics.Length - 1;
+			Graphics.DrawMesh(MeshPool.GridPlane(new Vector2(5f, test)), drawLoc, ExactRotation, Graphic_Animation.subGraphics[frame].MatSingle, 0);
 			// Frames advance only on ticks divisible by 5, and prevTick stops several Draw calls
 			// in one tick from advancing it twice.
 			if (prevTick != Find.TickManager.TicksGame && Find.TickManager.TicksGame % 5 == 0)
