@@ -47,10 +47,10 @@ namespace NarutoMod
         {
             base.PostAdd(dinfo);
             CompAbilities comp = pawn.GetComp<CompAbilities>();
-            if (comp != null && comp.abilityResources.TryGetValue(WN_DefOf.WN_ChakraEnergy, out AbilityResource value))
+            if (comp != null && comp.abilityResources.TryGetValue(WN_DefOf.WN_ChakraEnergy, out AbilityResource chakra))
             {
                 // Example: energy 950 with a maximum of 1000 becomes 1000, not 1050.
-                value.energy = Mathf.Min(value.MaxEnergy, value.energy + 100f);
+                chakra.energy = Mathf.Min(chakra.MaxEnergy, chakra.energy + 100f);
             }
         }
     }
