@@ -33,7 +33,7 @@ namespace NarutoMod
                     blindness = (Hediff_MangekyouBlindness)HediffMaker.MakeHediff(WN_DefOf.WN_MangekyouBlindness, pawn, eye);
                     pawn.health.AddHediff(blindness, eye);
                 }
-                blindness.SetEyeEfficiency(offset);
+                blindness.AddEyeEfficiencyOffset(offset);
             }
         }
     }

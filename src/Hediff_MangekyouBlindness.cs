@@ -1,6 +1,6 @@
 /*
  * Eye hediff whose stage is built in code. Its part efficiency offset equals the running total
- * passed to SetEyeEfficiency, and the stage is rebuilt whenever it is missing or flagged for
+ * passed to AddEyeEfficiencyOffset, and the stage is rebuilt whenever it is missing or flagged for
  * recache.
  */
 using Verse;
@@ -30,7 +30,7 @@ namespace NarutoMod
             }
         }
 
-        public void SetEyeEfficiency(float offset)
+        public void AddEyeEfficiencyOffset(float offset)
         {
             // Offsets add up: -0.2 followed by -0.3 leaves -0.5.
             eyeEfficiencyOffset += offset;
