@@ -16,7 +16,7 @@ namespace NarutoMod
         public override void Impact(Thing hitThing, bool blockedByShield = false)
         {
             // The fire may go on another thing in the cell; the bullet still hits what it hit.
-            Thing thingHit = hitThing;
+            Thing originalHitThing = hitThing;
             if (hitThing == null || !CustomFire.CanAttach(hitThing, WN_DefOf.WN_BlackFire))
             {
                 hitThing = Position.GetThingList(Map).FirstOrDefault(x => CustomFire.CanAttach(x, WN_DefOf.WN_BlackFire));
@@ -37,7 +37,7 @@ namespace NarutoMod
                 var fire = CustomFire.GetCustomFire(WN_DefOf.WN_BlackFire, Position, Map, 1f);
                 (ability as Ability_Amaterasu).blackFires.Add(fire);
             }
-            base.Impact(thingHit, blockedByShield);
+            base.Impact(originalHitThing, blockedByShield);
         }
     }
 }
