@@ -17,15 +17,15 @@ public class Ability_SandBurial : Ability
         base.Start(consumeEnergy);
         // The pawn list is copied because the damage can kill pawns and change the map's list
         // during the loop.
-        foreach (var caster in pawn.Map.mapPawns.AllPawns.ToList())
+        foreach (var victim in pawn.Map.mapPawns.AllPawns.ToList())
         {
-            var hediff = caster.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_SandCoffin);
+            var hediff = victim.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_SandCoffin);
             if (hediff != null)
             {
-                caster.health.RemoveHediff(hediff);
+                victim.health.RemoveHediff(hediff);
                 var damage = new DamageInfo(DamageDefOf.Crush, 56f, 0f, -1f, pawn);
                 damage.SetIgnoreArmor(true);
-                caster.TakeDamage(damage);
+                victim.TakeDamage(damage);
             }
         }
     }
