@@ -19,29 +19,29 @@ namespace NarutoMod
             target.health.AddHediff(WN_DefOf.WN_ChakraNetworkDisturbed);
             target.jobs.StopAll();
             Hediff hediff = HediffMaker.MakeHediff(WN_DefOf.WN_Coma, target);
-            hediff.TryGetComp<HediffComp_Disappears>().ticksToDisappear = 360; // 6 seconds
+            hediff.TryGetComp<HediffComp_Disappears>().ticksToDisappear = 6 * GenTicks.TicksPerRealSecond;
             target.health.AddHediff(hediff);
         }
         public override void Start(bool consumeEnergy = true)
         {
             base.Start(consumeEnergy);
             var realTargets = GenRadial.RadialDistinctThingsAround(this.curTarget.Cell, pawn.Map, AbilityTier.AOERadius, true).OfType<Pawn>().Where((Pawn x) => x.HostileTo(pawn)).ToList();
-            foreach (Pawn pawn in realTargets)
+            foreach (Pawn target in realTargets)
             {
-                if (!AbilityTier.requireLineOfSight || GenSight.LineOfSight(this.pawn.Position, pawn.Position, this.pawn.Map))
+                if (!AbilityTier.requireLineOfSight || GenSight.LineOfSight(this.pawn.Position, target.Position, this.pawn.Map))
                 {
-                    if (pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_ChakraNetworkDisturbed, false) == null)
+                    if (target.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_ChakraNetworkDisturbed, false) == null)
                     {
-                        // The loop's pawn is the target, not the caster. It is affected with
+                        // The target is affected with
                         // chance 1 minus its ChakraGenResistance (0.3 gives 70%), and never when
                         // its own Sharingan or Byakugan is active: the eye sees through it.
-                        if (!Thing_TakeDamage_Patch.HasSharinganOrByakuganActive(pawn) && Rand.Chance(1f - pawn.GetStatValue(WN_DefOf.WN_ChakraGenResistance)))
+                        if (!Thing_TakeDamage_Patch.HasSharinganOrByakuganActive(target) && Rand.Chance(1f - target.GetStatValue(WN_DefOf.WN_ChakraGenResistance)))
                         {
-                            DoAction(pawn);
+                            DoAction(target);
                         }
                         else
                         {
-                            Messages.Message("WN.ResistedGenjutsu".Translate(pawn.Named("PAWN")), pawn, MessageTypeDefOf.CautionInput);
+                            Messages.Message("WN.ResistedGenjutsu".Translate(target.Named("PAWN")), target, MessageTypeDefOf.CautionInput);
                         }
                     }
                 }
