@@ -15,9 +15,9 @@ namespace NarutoMod
         {
             base.Start(consumeEnergy);
 
-            foreach (var pawn in GenRadial.RadialDistinctThingsAround(this.curTarget.Cell, this.pawn.Map, this.AbilityTier.effectRadius, true).OfType<Pawn>().Where(x => x.HostileTo(this.pawn)).ToList())
+            foreach (var target in GenRadial.RadialDistinctThingsAround(this.curTarget.Cell, this.pawn.Map, this.AbilityTier.effectRadius, true).OfType<Pawn>().Where(x => x.HostileTo(this.pawn)).ToList())
             {
-                HealthUtility.AdjustSeverity(pawn, HediffDefOf.Hypothermia, 0.99f);
+                HealthUtility.AdjustSeverity(target, HediffDefOf.Hypothermia, 0.99f);
             }
         }
     }

@@ -15,12 +15,12 @@ namespace NarutoMod
         {
             base.Start(consumeEnergy);
 
-            foreach (var pawn in GenRadial.RadialDistinctThingsAround(this.curTarget.Cell, this.pawn.Map, this.AbilityTier.effectRadius, true).OfType<Pawn>().Where(x => x.HostileTo(this.pawn)).ToList())
+            foreach (var target in GenRadial.RadialDistinctThingsAround(this.curTarget.Cell, this.pawn.Map, this.AbilityTier.effectRadius, true).OfType<Pawn>().Where(x => x.HostileTo(this.pawn)).ToList())
             {
                 // Jobs are cleared first; if mindState or its handler is null, the pawn only loses
                 // its jobs.
-                pawn.jobs.StopAll(false, true);
-                pawn.mindState?.mentalStateHandler?.TryStartMentalState(MentalStateDefOf.PanicFlee, null, false, false, null, false, false, false);
+                target.jobs.StopAll(false, true);
+                target.mindState?.mentalStateHandler?.TryStartMentalState(MentalStateDefOf.PanicFlee, null, false, false, null, false, false, false);
             }
         }
     }
