@@ -16,31 +16,31 @@ namespace NarutoMod
         public override void Start(bool consumeEnergy = true)
         {
             base.Start(consumeEnergy);
-            var pawn = this.curTarget.Pawn;
+            var target = this.curTarget.Pawn;
             // At 3,600,000 ticks per year this is 100 years; it is assigned, not added, so an
             // older pawn also ends up at 100.
-            pawn.ageTracker.AgeBiologicalTicks = 360000000L;
+            target.ageTracker.AgeBiologicalTicks = 360000000L;
             // Undefined height and depth do not filter, so only the spine tag selects the part,
             // and the first match gets Frail.
-            BodyPartRecord part = pawn.health.hediffSet.GetNotMissingParts(BodyPartHeight.Undefined, BodyPartDepth.Undefined, BodyPartTagDefOf.Spine).FirstOrDefault();
-            if (part != null)
+            BodyPartRecord spine = target.health.hediffSet.GetNotMissingParts(BodyPartHeight.Undefined, BodyPartDepth.Undefined, BodyPartTagDefOf.Spine).FirstOrDefault();
+            if (spine != null)
             {
-                pawn.health.AddHediff(HediffMaker.MakeHediff(HediffDefOf.Frail, pawn, part), part);
+                target.health.AddHediff(HediffMaker.MakeHediff(HediffDefOf.Frail, target, spine), spine);
             }
-            BodyPartRecord body = pawn.health.hediffSet.GetNotMissingParts().FirstOrDefault(x => x.def == BodyPartDefOf.Torso);
-            if (body != null)
+            BodyPartRecord torso = target.health.hediffSet.GetNotMissingParts().FirstOrDefault(x => x.def == BodyPartDefOf.Torso);
+            if (torso != null)
             {
-                pawn.health.AddHediff(HediffMaker.MakeHediff(HediffDefOf.BadBack, pawn, body), body);
+                target.health.AddHediff(HediffMaker.MakeHediff(HediffDefOf.BadBack, target, torso), torso);
             }
             // Every eye that is still present gets its own cataract, so a pawn with two eyes gets
             // two.
-            foreach (var eyePart in pawn.health.hediffSet.GetNotMissingParts().Where(x => x.def == BodyPartDefOf.Eye))
+            foreach (var eyePart in target.health.hediffSet.GetNotMissingParts().Where(x => x.def == BodyPartDefOf.Eye))
             {
-                pawn.health.AddHediff(HediffMaker.MakeHediff(HediffDefOf.Cataract, pawn, eyePart), eyePart);
+                target.health.AddHediff(HediffMaker.MakeHediff(HediffDefOf.Cataract, target, eyePart), eyePart);
             }
-            foreach (var ear in pawn.health.hediffSet.GetNotMissingParts().Where(x => x.def == WN_DefOf.Ear))
+            foreach (var ear in target.health.hediffSet.GetNotMissingParts().Where(x => x.def == WN_DefOf.Ear))
             {
-                pawn.health.AddHediff(HediffMaker.MakeHediff(WN_DefOf.HearingLoss, pawn, ear), ear);
+                target.health.AddHediff(HediffMaker.MakeHediff(WN_DefOf.HearingLoss, target, ear), ear);
             }
         }
     }
