@@ -37,16 +37,16 @@ namespace NarutoMod
         public override void Start(bool consumeEnergy = true)
         {
             base.Start(consumeEnergy);
-            var mote = GenSpawn.Spawn(LevelHumanReadable == 1 ? WN_DefOf.WN_SixtyFourPalms : WN_DefOf.WN_HundredTwentyEightPalms, pawn.Position, pawn.Map);
+            GenSpawn.Spawn(LevelHumanReadable == 1 ? WN_DefOf.WN_SixtyFourPalms : WN_DefOf.WN_HundredTwentyEightPalms, pawn.Position, pawn.Map);
             pawnsToAttack = GenRadial.RadialDistinctThingsAround(pawn.PositionHeld, pawn.MapHeld, AbilityTier.AOERadius, true).OfType<Pawn>().Where((x) => x.HostileTo(pawn) && x != pawn).ToList();
             this.pawn.stances.SetStance(new Stance_Mobile());
             if (pawnsToAttack.Any())
             {
-                foreach(var pawn in pawnsToAttack)
+                foreach(var target in pawnsToAttack)
                 {
                     // Every target is stunned for 180 ticks up front, so they stay put while the
                     // caster works through the chain.
-                    pawn.stances?.stunner.StunFor(180, this.pawn, true, true);
+                    target.stances?.stunner.StunFor(180, this.pawn, true, true);
                 }
                 initiatedChainingAttack = true;
                 // The first target leaves the queue before the jump, which keeps the queue limited
@@ -118,9 +118,9 @@ namespace NarutoMod
                             // Candidate organs are the target's remaining lungs, heart, liver and
                             // kidneys. If none remain, the organ hit is skipped.
                             var lesionParts = curTarget.Pawn.health.hediffSet.GetNotMissingParts().Where(x => x.def == BodyPartDefOf.Lung || x.def == BodyPartDefOf.Heart || x.def == BodyPartDefOf.Liver || x.def == DefDatabase<BodyPartDef>.GetNamed("Kidney"));
-                            if (lesionParts.Any() && Rand.Chance(0.45f) && lesionParts.TryRandomElement(out BodyPartRecord record))
+                            if (lesionParts.Any() && Rand.Chance(0.45f) && lesionParts.TryRandomElement(out BodyPartRecord organ))
                             {
-                                this.DoDamage(curTarget.Pawn, new DamageInfo(DamageDefOf.Blunt, 6 * damageFactor, 0, -1, pawn, record));
+                                this.DoDamage(curTarget.Pawn, new DamageInfo(DamageDefOf.Blunt, 6 * damageFactor, 0, -1, pawn, organ));
                             }
                             for (int i = 0; i < 6; i++)
                             {
