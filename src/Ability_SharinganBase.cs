@@ -85,13 +85,13 @@ namespace NarutoMod
                     {
                         // Only added parts on this exact eye are considered.
                         var relevantHediffs = pawn.health.hediffSet.hediffs.OfType<Hediff_AddedPart>().Where(x => x.part == eyePart).ToList();
-                        // hediff is the first added part not in the assigned set, and replacement
-                        // is the first one in it. One eye may have both.
-                        var hediff = relevantHediffs.Where(x => !assignedHediffs.Contains(x.def)).FirstOrDefault();
-                        var replacement = relevantHediffs.Where(x => assignedHediffs.Contains(x.def)).FirstOrDefault();
+                        // foreignPart is the first added part not in the assigned set, and
+                        // assignedPart is the first one in it. One eye may have both.
+                        var foreignPart = relevantHediffs.Where(x => !assignedHediffs.Contains(x.def)).FirstOrDefault();
+                        var assignedPart = relevantHediffs.Where(x => assignedHediffs.Contains(x.def)).FirstOrDefault();
                         // A new hediff is added only when no assigned one is present, so starting
                         // again does not stack them.
-                        if (replacement == null)
+                        if (assignedPart == null)
                         {
                             var newHediff = HediffMaker.MakeHediff(GetHediffToAssign, this.pawn, eyePart);
                             TMagicUtils.AddHediffWithoutAbilityExtension(this.pawn, newHediff);
@@ -99,10 +99,10 @@ namespace NarutoMod
                         }
                         // A foreign part is stored and removed even when an assigned hediff was
                         // already on the eye.
-                        if (hediff != null)
+                        if (foreignPart != null)
                         {
-                            this.storedHediffs.Add(hediff);
-                            TMagicUtils.RemoveHediffWithoutAbilityExtension(this.pawn, hediff);
+                            this.storedHediffs.Add(foreignPart);
+                            TMagicUtils.RemoveHediffWithoutAbilityExtension(this.pawn, foreignPart);
                         }
                     }
                 }
@@ -176,9 +176,9 @@ namespace NarutoMod
                 {
                     return "WN.SharinganEyeMustBeImplanted".Translate();
                 }
-                if (!WN_Utils.SharinganAbilityCanActivate(this.pawn, out var validator))
+                if (!WN_Utils.SharinganAbilityCanActivate(this.pawn, out var error))
                 {
-                    return validator;
+                    return error;
                 }
                 // Returns an empty string once all three checks pass.
                 return "";
