@@ -33,8 +33,7 @@ namespace NarutoMod
                 // blocks activation.
                 if (!summonedAnimal.DestroyedOrNull() && !summonedAnimal.Dead)
                 {
-                    Hediff firstHediffOfDef = summonedAnimal.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Summoned);
-                    if (firstHediffOfDef != null)
+                    if (summonedAnimal.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Summoned) != null)
                     {
                         return "WN.CannotSummonMoreThan".Translate(summonedAnimal.kindDef.label);
                     }
