@@ -16,20 +16,20 @@ namespace NarutoMod
         public override void Start(bool consumeEnergy = true)
         {
             base.Start(consumeEnergy);
-            List<Pawn> list = new List<Pawn>();
+            List<Pawn> summons = new List<Pawn>();
             for (int i = 0; i < 2; i++)
             {
-                list.Add(PawnGenerator.GeneratePawn(PawnKindDefOf.Megaspider, null));
+                summons.Add(PawnGenerator.GeneratePawn(PawnKindDefOf.Megaspider, null));
             }
             for (int i = 0; i < 2; i++)
             {
-                list.Add(PawnGenerator.GeneratePawn(PawnKindDefOf.Spelopede, null));
+                summons.Add(PawnGenerator.GeneratePawn(PawnKindDefOf.Spelopede, null));
             }
-            foreach (Pawn p in list)
+            foreach (Pawn summon in summons)
             {
-                WN_Utils.SummonPawn(pawn, p, 25000, 1f);
+                WN_Utils.SummonPawn(pawn, summon, 25000, 1f);
             }
-            LordMaker.MakeNewLord(pawn.Faction, new LordJob_AssaultThings_Auto(pawn.Faction, new List<Thing>(), 1f, false), pawn.Map, list);
+            LordMaker.MakeNewLord(pawn.Faction, new LordJob_AssaultThings_Auto(pawn.Faction, new List<Thing>(), 1f, false), pawn.Map, summons);
         }
     }
 }
