@@ -27,10 +27,9 @@ namespace NarutoMod
                 // passes only if it is in the caster's faction.
                 if (this.pawn != x.Thing)
                 {
-                    Pawn pawn;
-                    if ((pawn = (x.Thing as Pawn)) != null && pawn.RaceProps.Humanlike)
+                    if (x.Thing is Pawn ally && ally.RaceProps.Humanlike)
                     {
-                        return pawn.Faction == this.pawn.Faction;
+                        return ally.Faction == this.pawn.Faction;
                     }
                 }
                 return false;
@@ -60,8 +59,8 @@ namespace NarutoMod
         {
             // Lands on the walkable cell in or around the target that is nearest the caster, or on
             // the target's own cell if none is walkable.
-            var position = target.CellsAdjacent8WayAndInside().Where(x => x.Walkable(pawn.Map)).OrderBy(x => x.DistanceTo(pawn.Position)).ToList();
-            var dest = position.Any() ? position.First() : target.Position;
+            var landingCells = target.CellsAdjacent8WayAndInside().Where(x => x.Walkable(pawn.Map)).OrderBy(x => x.DistanceTo(pawn.Position)).ToList();
+            var dest = landingCells.Any() ? landingCells.First() : target.Position;
 
             this.pawn.Position = dest;
 
