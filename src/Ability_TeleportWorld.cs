@@ -30,10 +30,9 @@ namespace NarutoMod
                 {
                     if (caster != x.Thing)
                     {
-                        Pawn pawn;
-                        if ((pawn = (x.Thing as Pawn)) != null && pawn.RaceProps.Humanlike)
+                        if (x.Thing is Pawn ally && ally.RaceProps.Humanlike)
                         {
-                            return pawn.Faction == caster.Faction;
+                            return ally.Faction == caster.Faction;
                         }
                     }
                     return false;
@@ -48,8 +47,7 @@ namespace NarutoMod
         {
             if (target.HasWorldObject)
             {
-                MapParent mapParent;
-                if ((mapParent = (target.WorldObject as MapParent)) != null && mapParent.HasMap)
+                if (target.WorldObject is MapParent mapParent && mapParent.HasMap)
                 {
                     return mapParent.Map;
                 }
@@ -105,8 +103,8 @@ namespace NarutoMod
         {
             // Walkability is checked on the target's map, and candidates are ordered by distance
             // from the caster's current cell coordinates.
-            var position = target.CellsAdjacent8WayAndInside().Where(x => x.Walkable(target.Map)).OrderBy(x => x.DistanceTo(pawn.Position)).ToList();
-            var dest = position.Any() ? position.First() : target.Position;
+            var landingCells = target.CellsAdjacent8WayAndInside().Where(x => x.Walkable(target.Map)).OrderBy(x => x.DistanceTo(pawn.Position)).ToList();
+            var dest = landingCells.Any() ? landingCells.First() : target.Position;
 
             // Despawning first lets the caster be spawned onto a different map.
             this.pawn.DeSpawn();
