@@ -99,7 +99,7 @@ namespace NarutoMod
                 recursionTrap = false; // Resets recursion guard after calculation
 
                 int divisions = parentAbility.shadowClones.Count + 1; // Include parent
-                return (float)totalEnergy / divisions - totalEnergy;
+                return totalEnergy / divisions - totalEnergy;
             }
         }
 
@@ -322,22 +322,22 @@ namespace NarutoMod
             // copied at their levels.
             foreach (var abilityClass in this.compAbilities.abilityClasses)
             {
-                var _abilityClass = comp.abilityClasses[abilityClass.Key] = comp.CreateAbilityClass(abilityClass.Key, abilityClass.Value.Unlocked);
-                _abilityClass.Unlocked = abilityClass.Value.Unlocked;
-                _abilityClass.level = abilityClass.Value.level;
-                _abilityClass.xpPoints = abilityClass.Value.xpPoints;
-                _abilityClass.xpSinceLastLevel = abilityClass.Value.xpSinceLastLevel;
-                _abilityClass.curSpentSkillPoints = abilityClass.Value.curSpentSkillPoints;
+                var cloneClass = comp.abilityClasses[abilityClass.Key] = comp.CreateAbilityClass(abilityClass.Key, abilityClass.Value.Unlocked);
+                cloneClass.Unlocked = abilityClass.Value.Unlocked;
+                cloneClass.level = abilityClass.Value.level;
+                cloneClass.xpPoints = abilityClass.Value.xpPoints;
+                cloneClass.xpSinceLastLevel = abilityClass.Value.xpSinceLastLevel;
+                cloneClass.curSpentSkillPoints = abilityClass.Value.curSpentSkillPoints;
                 // Every class's energy is set from this ability's own resource, read after the
                 // clamp in Start.
-                _abilityClass.abilityResource.energy = abilityResource.energy;
+                cloneClass.abilityResource.energy = abilityResource.energy;
                 foreach (var tree in abilityClass.Value.UnlockedTrees)
                 {
-                    _abilityClass.UnlockedTrees.Add(tree);
+                    cloneClass.UnlockedTrees.Add(tree);
                 }
-                foreach (var _ability in abilityClass.Value.LearnedAbilities)
+                foreach (var learnedAbility in abilityClass.Value.LearnedAbilities)
                 {
-                    _abilityClass.LearnAbility(_ability.def, false, _ability.level);
+                    cloneClass.LearnAbility(learnedAbility.def, false, learnedAbility.level);
                 }
             }
         }
@@ -356,16 +356,16 @@ namespace NarutoMod
             // The release command appears only while at least one clone exists.
             if (ShouldShowGizmos && shadowClones.Any())
             {
-                Command_Action command_Action = new Command_Action();
-                command_Action.defaultLabel = "WN.ReleaseShadowClones".Translate();
-                command_Action.defaultDesc = "WN.ReleaseShadowClonesDesc".Translate();
-                command_Action.icon = ContentFinder<Texture2D>.Get("UI/Icons/ReleaseShadowClones");
-                command_Action.action = delegate ()
+                Command_Action releaseCommand = new Command_Action();
+                releaseCommand.defaultLabel = "WN.ReleaseShadowClones".Translate();
+                releaseCommand.defaultDesc = "WN.ReleaseShadowClonesDesc".Translate();
+                releaseCommand.icon = ContentFinder<Texture2D>.Get("UI/Icons/ReleaseShadowClones");
+                releaseCommand.action = delegate ()
                 {
                     DestroyAllShadowClones();
                 };
-                command_Action.Order = order;
-                yield return command_Action;
+                releaseCommand.Order = order;
+                yield return releaseCommand;
             }
         }
 
