@@ -16,16 +16,16 @@ namespace NarutoMod
             base.DoAction(target);
             MakeSleep(target);
         }
-        public void MakeSleep(Pawn pawn)
+        public void MakeSleep(Pawn target)
         {
             // Pawns without a rest need are left untouched.
-            if (pawn?.needs?.rest == null)
+            if (target?.needs?.rest == null)
             {
                 return;
             }
-            pawn.needs.rest.CurLevel = 0f;
+            target.needs.rest.CurLevel = 0f;
             LocalTargetInfo sleepTarget;
-            if (RestUtility.CurrentBed(pawn) is Building_Bed bed)
+            if (RestUtility.CurrentBed(target) is Building_Bed bed)
             {
                 sleepTarget = bed;
             }
@@ -34,27 +34,27 @@ namespace NarutoMod
                 // Sleeps in the current bed if there is one. Otherwise it sleeps on the thing
                 // holding the pawn when that is not the pawn itself, and failing that on its own
                 // cell.
-                sleepTarget = pawn.SpawnedParentOrMe != null && pawn.SpawnedParentOrMe != pawn ? (LocalTargetInfo)pawn.SpawnedParentOrMe : (LocalTargetInfo)pawn.Position;
+                sleepTarget = target.SpawnedParentOrMe != null && target.SpawnedParentOrMe != target ? (LocalTargetInfo)target.SpawnedParentOrMe : (LocalTargetInfo)target.Position;
             }
             Job job = JobMaker.MakeJob(JobDefOf.LayDown, sleepTarget);
             job.startInvoluntarySleep = true;
-            pawn.jobs.StartJob(job, JobCondition.InterruptForced, null, false, true, null, JobTag.SatisfyingNeeds);
+            target.jobs.StartJob(job, JobCondition.InterruptForced, null, false, true, null, JobTag.SatisfyingNeeds);
             // Mental states flagged recoverFromCollapsingExhausted end at once.
-            if (pawn.InMentalState && pawn.MentalStateDef.recoverFromCollapsingExhausted)
+            if (target.InMentalState && target.MentalStateDef.recoverFromCollapsingExhausted)
             {
-                pawn.mindState.mentalStateHandler.CurState.RecoverFromState();
+                target.mindState.mentalStateHandler.CurState.RecoverFromState();
             }
             // A null life stage counts as a negative event, so the message and the Exhausted tale
             // are still recorded.
-            if (pawn.ageTracker.CurLifeStage?.involuntarySleepIsNegativeEvent ?? true)
+            if (target.ageTracker.CurLifeStage?.involuntarySleepIsNegativeEvent ?? true)
             {
-                if (PawnUtility.ShouldSendNotificationAbout(pawn))
+                if (PawnUtility.ShouldSendNotificationAbout(target))
                 {
-                    Messages.Message("MessageInvoluntarySleep".Translate(pawn.LabelShort, pawn), pawn, MessageTypeDefOf.NegativeEvent);
+                    Messages.Message("MessageInvoluntarySleep".Translate(target.LabelShort, target), target, MessageTypeDefOf.NegativeEvent);
                 }
                 TaleRecorder.RecordTale(TaleDefOf.Exhausted, new object[]
                 {
-                    pawn
+                    target
                 });
             }
         }
