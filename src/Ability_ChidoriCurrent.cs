@@ -18,39 +18,39 @@ public class Ability_ChidoriCurrent : Ability
         base.Start(consumeEnergy);
         var mote = MakeAnimation(WN_DefOf.WN_ChidoriCurrent);
         mote.exactPosition = pawn.Position.ToVector3Shifted();
-        var which = LevelHumanReadable == 1 ? 4 : 5;
+        var size = LevelHumanReadable == 1 ? 4 : 5;
         var damage = LevelHumanReadable == 1 ? 10 : 14;
-        var num = LevelHumanReadable == 1 ? 4 : 6;
-        var num2 = LevelHumanReadable == 1 ? 6 : 8;
-        mote.Scale = which;
+        var stunSeconds = LevelHumanReadable == 1 ? 4 : 6;
+        var mechStunSeconds = LevelHumanReadable == 1 ? 6 : 8;
+        mote.Scale = size;
         GenSpawn.Spawn(mote, pawn.Position, pawn.Map);
-        var cellRect = GenAdj.OccupiedRect(pawn.Position, pawn.Rotation, new IntVec2(which, which));
-        foreach (var item in cellRect)
+        var cellRect = GenAdj.OccupiedRect(pawn.Position, pawn.Rotation, new IntVec2(size, size));
+        foreach (var cell in cellRect)
         {
-            foreach (var item2 in item.GetThingList(pawn.Map).OfType<Pawn>().ToList())
+            foreach (var victim in cell.GetThingList(pawn.Map).OfType<Pawn>().ToList())
             {
-                if (item2 == pawn)
+                if (victim == pawn)
                 {
                     continue;
                 }
 
-                if (item2.RaceProps.IsMechanoid)
+                if (victim.RaceProps.IsMechanoid)
                 {
                     // Seconds become ticks at 60 per second, e.g. 6 becomes 360 ticks. The
                     // null-conditionals skip pawns lacking a stance or stunner tracker.
-                    item2.stances?.stunner?.StunFor((int)(num2 * 60f), pawn, true, true);
-                    DoDamage(item2, new DamageInfo(DamageDefOf.Burn, damage * 2, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null));
+                    victim.stances?.stunner?.StunFor(mechStunSeconds * GenTicks.TicksPerRealSecond, pawn, true, true);
+                    DoDamage(victim, new DamageInfo(DamageDefOf.Burn, damage * 2, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null));
                     // The Dead check keeps Kill from running on a mechanoid the double damage
                     // already killed.
-                    if (Rand.Chance(0.25f) && !item2.Dead)
+                    if (Rand.Chance(0.25f) && !victim.Dead)
                     {
-                        item2.Kill();
+                        victim.Kill();
                     }
                 }
                 else
                 {
-                    item2.stances?.stunner?.StunFor((int)(num * 60f), pawn, true, true);
-                    DoDamage(item2, new DamageInfo(DamageDefOf.Burn, damage, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null));
+                    victim.stances?.stunner?.StunFor(stunSeconds * GenTicks.TicksPerRealSecond, pawn, true, true);
+                    DoDamage(victim, new DamageInfo(DamageDefOf.Burn, damage, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null));
                 }
             }
         }
