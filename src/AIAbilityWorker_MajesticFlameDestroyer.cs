@@ -48,7 +48,7 @@ namespace NarutoMod
         private List<IntVec3> AffectedCells(Ability ability, LocalTargetInfo target)
         {
             tmpCells.Clear();
-            UnityEngine.Vector3 lhs = ability.pawn.Position.ToVector3Shifted().Yto0();
+            UnityEngine.Vector3 origin = ability.pawn.Position.ToVector3Shifted().Yto0();
             IntVec3 cell = target.Cell.ClampInsideMap(ability.pawn.Map);
             // A target on the caster's own cell gives no direction, so the list is empty and the
             // ally check passes.
@@ -59,18 +59,18 @@ namespace NarutoMod
             // The direction is normalised and the end point pushed out to the full effect radius.
             // Example: caster (10,10), target (13,14), length 5, direction (0.6, 0.8); with radius
             // 10 the end point becomes (16,18).
-            float num = (cell - ability.pawn.Position).LengthHorizontal;
-            float num2 = (float)(cell.x - ability.pawn.Position.x) / num;
-            float num3 = (float)(cell.z - ability.pawn.Position.z) / num;
-            cell.x = UnityEngine.Mathf.RoundToInt((float)ability.pawn.Position.x + num2 * ability.AbilityTier.effectRadius);
-            cell.z = UnityEngine.Mathf.RoundToInt((float)ability.pawn.Position.z + num3 * ability.AbilityTier.effectRadius);
-            float num4 = UnityEngine.Vector3.SignedAngle(cell.ToVector3Shifted().Yto0() - lhs, UnityEngine.Vector3.right, UnityEngine.Vector3.up);
-            float f = 1.5f;
+            float length = (cell - ability.pawn.Position).LengthHorizontal;
+            float dirX = (cell.x - ability.pawn.Position.x) / length;
+            float dirZ = (cell.z - ability.pawn.Position.z) / length;
+            cell.x = UnityEngine.Mathf.RoundToInt(ability.pawn.Position.x + dirX * ability.AbilityTier.effectRadius);
+            cell.z = UnityEngine.Mathf.RoundToInt(ability.pawn.Position.z + dirZ * ability.AbilityTier.effectRadius);
+            float axisAngle = UnityEngine.Vector3.SignedAngle(cell.ToVector3Shifted().Yto0() - origin, UnityEngine.Vector3.right, UnityEngine.Vector3.up);
+            float halfWidth = 1.5f;
             // Half-angle of the cone, in degrees, chosen so the cone is 1.5 cells wide on each
-            // side at the end point. Example: length 10 gives num5 of about 10.11 and a half-angle
+            // side at the end point. Example: length 10 gives sideLength of about 10.11 and a half-angle
             // of about 8.5 degrees.
-            float num5 = UnityEngine.Mathf.Sqrt(UnityEngine.Mathf.Pow((cell - ability.pawn.Position).LengthHorizontal, 2f) + UnityEngine.Mathf.Pow(f, 2f));
-            float num6 = 57.29578f * UnityEngine.Mathf.Asin(f / num5);
+            float sideLength = UnityEngine.Mathf.Sqrt(UnityEngine.Mathf.Pow((cell - ability.pawn.Position).LengthHorizontal, 2f) + UnityEngine.Mathf.Pow(halfWidth, 2f));
+            float halfAngle = 57.29578f * UnityEngine.Mathf.Asin(halfWidth / sideLength);
             // Drops cells that are off the map, the caster's own cell, filled, beyond the radius,
             // or out of the caster's line of sight.
             bool CanUseCell(IntVec3 @in)
@@ -96,33 +96,33 @@ namespace NarutoMod
             // Scans every cell in the radius and keeps those whose bearing is within the
             // half-angle of the axis. DeltaAngle wraps, so bearings on either side of ±180 still
             // compare correctly.
-            int num7 = GenRadial.NumCellsInRadius(ability.AbilityTier.effectRadius);
-            for (int i = 0; i < num7; i++)
+            int radialCellCount = GenRadial.NumCellsInRadius(ability.AbilityTier.effectRadius);
+            for (int i = 0; i < radialCellCount; i++)
             {
                 IntVec3 item = ability.pawn.Position + GenRadial.RadialPattern[i];
-                if (CanUseCell(item) && UnityEngine.Mathf.Abs(UnityEngine.Mathf.DeltaAngle(UnityEngine.Vector3.SignedAngle(item.ToVector3Shifted().Yto0() - lhs, UnityEngine.Vector3.right, UnityEngine.Vector3.up), num4)) <= num6)
+                if (CanUseCell(item) && UnityEngine.Mathf.Abs(UnityEngine.Mathf.DeltaAngle(UnityEngine.Vector3.SignedAngle(item.ToVector3Shifted().Yto0() - origin, UnityEngine.Vector3.right, UnityEngine.Vector3.up), axisAngle)) <= halfAngle)
                 {
                     tmpCells.Add(item);
                 }
             }
             // The straight line to the end point adds axis cells that the narrow angle test can
             // miss near the caster.
-            List<IntVec3> list = GenSight.BresenhamCellsBetween(ability.pawn.Position, cell);
-            for (int j = 0; j < list.Count; j++)
+            List<IntVec3> lineCells = GenSight.BresenhamCellsBetween(ability.pawn.Position, cell);
+            for (int j = 0; j < lineCells.Count; j++)
             {
-                IntVec3 item2 = list[j];
-                if (!tmpCells.Contains(item2) && CanUseCell(item2))
+                IntVec3 lineCell = lineCells[j];
+                if (!tmpCells.Contains(lineCell) && CanUseCell(lineCell))
                 {
-                    tmpCells.Add(item2);
+                    tmpCells.Add(lineCell);
                 }
             }
             // Loops over a copy because tmpCells grows inside the loop. The eight neighbours skip
             // CanUseCell, which widens the area by one cell on every side.
-            foreach (IntVec3 item3 in tmpCells.ToList())
+            foreach (IntVec3 coneCell in tmpCells.ToList())
             {
-                foreach (IntVec3 item4 in GenAdjFast.AdjacentCells8Way(item3))
+                foreach (IntVec3 neighbour in GenAdjFast.AdjacentCells8Way(coneCell))
                 {
-                    tmpCells.Add(item4);
+                    tmpCells.Add(neighbour);
                 }
             }
             // Overlapping neighbourhoods add the same cell many times, so duplicates are removed
