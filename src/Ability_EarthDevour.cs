@@ -17,28 +17,28 @@ public class Ability_EarthDevour : Ability
     {
         base.Start(consumeEnergy);
         var cell = curTarget.Cell;
-        var which = LevelHumanReadable != 1 ? 8 : 5;
+        var size = LevelHumanReadable != 1 ? 8 : 5;
         var damage = LevelHumanReadable != 1 ? 15 : 12;
         var hediffDef = LevelHumanReadable != 1 ? WN_DefOf.WN_EarthDevour_Tier2 : WN_DefOf.WN_EarthDevour_Tier1;
-        foreach (var item in GenAdj.OccupiedRect(cell, pawn.Rotation, new IntVec2(which, which)))
+        foreach (var areaCell in GenAdj.OccupiedRect(cell, pawn.Rotation, new IntVec2(size, size)))
         {
             // The cell's pawns are copied with ToList since damage can kill or move them mid-loop.
-            foreach (var item2 in item.GetThingList(pawn.Map).OfType<Pawn>().ToList())
+            foreach (var victim in areaCell.GetThingList(pawn.Map).OfType<Pawn>().ToList())
             {
                 // Pawns with no intact bottom-outside part are skipped entirely and get neither
                 // the hediff nor the damage.
-                if (item2 == pawn || !item2.health.hediffSet.GetNotMissingParts(BodyPartHeight.Bottom, BodyPartDepth.Outside).TryRandomElement(out var result))
+                if (victim == pawn || !victim.health.hediffSet.GetNotMissingParts(BodyPartHeight.Bottom, BodyPartDepth.Outside).TryRandomElement(out var bodyPart))
                 {
                     continue;
                 }
 
                 var mote = MakeAnimation(WN_DefOf.WN_EarthDevour);
-                mote.Scale = which;
-                mote.exactPosition = item2.Position.ToVector3Shifted();
-                mote.Attach(item2);
-                GenSpawn.Spawn(mote, item2.Position, pawn.Map);
-                item2.health.AddHediff(hediffDef);
-                DoDamage(item2, new DamageInfo(DamageDefOf.Blunt, damage, 0f, -1f, null, result));
+                mote.Scale = size;
+                mote.exactPosition = victim.Position.ToVector3Shifted();
+                mote.Attach(victim);
+                GenSpawn.Spawn(mote, victim.Position, pawn.Map);
+                victim.health.AddHediff(hediffDef);
+                DoDamage(victim, new DamageInfo(DamageDefOf.Blunt, damage, 0f, -1f, null, bodyPart));
             }
         }
     }
