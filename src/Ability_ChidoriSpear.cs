@@ -26,7 +26,6 @@ public class Ability_ChidoriSpear : Ability
         var chidoriSpear = (ChidoriSpear)GenSpawn.Spawn(LevelHumanReadable == 1 ? WN_DefOf.WN_ChidoriSpear_TierI : WN_DefOf.WN_ChidoriSpear_TierII, pawn.Position, pawn.Map);
         chidoriSpear.overlay = mote;
         chidoriSpear.ability = this;
-        var num = ProjectileHitFlags.IntendedTarget;
-        chidoriSpear.Launch(pawn, pawn.DrawPos, curTarget, curTarget, num);
+        chidoriSpear.Launch(pawn, pawn.DrawPos, curTarget, curTarget, ProjectileHitFlags.IntendedTarget);
     }
 }
