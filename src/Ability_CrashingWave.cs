@@ -19,16 +19,16 @@ public class Ability_CrashingWave : Ability
     public override void Start(bool consumeEnergy = true)
     {
         base.Start(consumeEnergy);
-        var intVec = curTarget.Cell;
+        var center = curTarget.Cell;
         var mote = MakeAnimation(WN_DefOf.WN_CrashingWave);
-        mote.exactPosition = intVec.ToVector3Shifted();
+        mote.exactPosition = center.ToVector3Shifted();
         // Gathered before the loop so things pushed inside it aren't collected twice.
-        var list = GenRadial.RadialDistinctThingsAround(intVec, pawn.Map, AbilityTier.AOERadius).ToList();
+        var things = GenRadial.RadialDistinctThingsAround(center, pawn.Map, AbilityTier.AOERadius).ToList();
         mote.Scale = AbilityTier.AOERadius;
-        GenSpawn.Spawn(mote, intVec, pawn.Map);
-        var num = LevelHumanReadable == 1 ? 15 : 18;
+        GenSpawn.Spawn(mote, center, pawn.Map);
+        var damage = LevelHumanReadable == 1 ? 15 : 18;
         var knockBackDistance = LevelHumanReadable == 1 ? 4 : 6;
-        foreach (var item in list)
+        foreach (var item in things)
         {
             if (item is Fire)
             {
@@ -43,7 +43,7 @@ public class Ability_CrashingWave : Ability
 
             if (item is Pawn targetPawn)
             {
-                TryToKnockBack(intVec, targetPawn, knockBackDistance);
+                TryToKnockBack(center, targetPawn, knockBackDistance);
                 AddHediff(new HediffProps
                 {
                     hediff = WN_DefOf.WN_CrashingWaveBreathingDifficulties,
@@ -51,7 +51,7 @@ public class Ability_CrashingWave : Ability
                 }, targetPawn);
             }
 
-            DoDamage(item, new DamageInfo(DamageDefOf.Blunt, num));
+            DoDamage(item, new DamageInfo(DamageDefOf.Blunt, damage));
         }
     }
 
@@ -80,10 +80,10 @@ public class Ability_CrashingWave : Ability
                 return false;
             }
 
-            var intVec = root.DistanceTo(thing.Position);
-            var num = root.DistanceTo(x);
-            var num2 = thing.Position.DistanceTo(x);
-            if (intVec > num)
+            var thingDistance = root.DistanceTo(thing.Position);
+            var cellDistance = root.DistanceTo(x);
+            var travelDistance = thing.Position.DistanceTo(x);
+            if (thingDistance > cellDistance)
             {
                 return false;
             }
@@ -91,7 +91,7 @@ public class Ability_CrashingWave : Ability
             // Because the distance from root to x can be at most the distance from root to the
             // thing plus the distance from the thing to x, this holds only for cells nearly
             // straight out from root.
-            if (num > num2 + (distanceDiff - 1f))
+            if (cellDistance > travelDistance + (distanceDiff - 1f))
             {
                 return true;
             }
