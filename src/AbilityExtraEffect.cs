@@ -42,11 +42,9 @@ namespace NarutoMod
             {
                 if (thing != pawn)
                 {
-                    // The pattern variable shadows the field, so the caster is reached as
-                    // this.pawn inside this block.
-                    if (thing is Pawn pawn)
+                    if (thing is Pawn victim)
                     {
-                        pawn.stances?.stunner?.StunFor(240, this.pawn, true, true);
+                        victim.stances?.stunner?.StunFor(240, this.pawn, true, true);
                     }
                     thing.TakeDamage(new DamageInfo(DamageDefOf.Crush, 30f, 1f, -1f, this.pawn));
                 }
@@ -59,18 +57,18 @@ namespace NarutoMod
         public override void Start(bool consumeEnergy = true)
         {
             base.Start(consumeEnergy);
-            Hediff_Summoned hediff_Summoned = pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Summoned) as Hediff_Summoned;
+            Hediff_Summoned casterSummoned = pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Summoned) as Hediff_Summoned;
             for (int i = 0; i < 8; i++)
             {
                 Pawn split = PawnGenerator.GeneratePawn(WN_DefOf.WN_KatsuyuSplit);
                 GenSpawn.Spawn(split, pawn.Position, pawn.Map);
                 WN_Utils.TameAndTrain(pawn, split);
-                Hediff_Summoned hediff_Summoned2 = HediffMaker.MakeHediff(WN_DefOf.WN_Summoned, split) as Hediff_Summoned;
-                hediff_Summoned2.overlayScale = hediff_Summoned.overlayScale;
+                Hediff_Summoned splitSummoned = HediffMaker.MakeHediff(WN_DefOf.WN_Summoned, split) as Hediff_Summoned;
+                splitSummoned.overlayScale = casterSummoned.overlayScale;
                 // Each split copies the ticks left on the caster's summon timer, so all eight
                 // vanish when the original would have.
-                hediff_Summoned2.TryGetComp<HediffComp_Disappears>().ticksToDisappear = hediff_Summoned.TryGetComp<HediffComp_Disappears>().ticksToDisappear;
-                split.health.AddHediff(hediff_Summoned2);
+                splitSummoned.TryGetComp<HediffComp_Disappears>().ticksToDisappear = casterSummoned.TryGetComp<HediffComp_Disappears>().ticksToDisappear;
+                split.health.AddHediff(splitSummoned);
             }
 
             // The caster is destroyed only after all eight splits are spawned, so they take its
