@@ -10,15 +10,11 @@ using System.Collections.Generic;
 using System.Linq;
 using TaranMagicFramework;
 using Verse;
-using TaranMagicFramework;
 using Verse.AI;
 using Verse.Sound;
 using Verse.AI.Group;
 using RimWorld;
-using Verse.AI.Group;
-using RimWorld;
 using static RimWorld.FleckCreationData;
-using NarutoMod;
 using UnityEngine;
 
 namespace NarutoMod
@@ -50,13 +46,13 @@ namespace NarutoMod
             var cells = CellRect.CenteredOn(curTarget.Cell, 4, 4);
             foreach (var cell in cells)
             {
-                var project = ThingMaker.MakeThing(WN_DefOf.WN_AmaterasuProjectile) as AmaterasuProjectile;
+                var projectile = ThingMaker.MakeThing(WN_DefOf.WN_AmaterasuProjectile) as AmaterasuProjectile;
                 // Each projectile spawns at the caster and gets its ability link before Launch, so
                 // the link exists for its whole flight.
-                GenSpawn.Spawn(project, this.pawn.Position, this.pawn.Map);
-                project.ability = this;
-                project.Launch(this.pawn, cell, cell, ProjectileHitFlags.IntendedTarget);
-                this.blackFiresProjectiles.Add(project);
+                GenSpawn.Spawn(projectile, this.pawn.Position, this.pawn.Map);
+                projectile.ability = this;
+                projectile.Launch(this.pawn, cell, cell, ProjectileHitFlags.IntendedTarget);
+                this.blackFiresProjectiles.Add(projectile);
             }
         }
 
