@@ -89,11 +89,11 @@ public class Ability_Byakugan : Ability_Toggleable
 
         // The query is materialized with ToList before unfogging so the fog grid isn't changed
         // while the lazy query is still reading it.
-        foreach (var item in (from x in pawn.Map.AllCells
+        foreach (var cell in (from x in pawn.Map.AllCells
             where x.DistanceTo(pawn.Position) <= 30f && x.Fogged(pawn.Map)
             select x).ToList())
         {
-            pawn.Map.fogGrid.Unfog(item);
+            pawn.Map.fogGrid.Unfog(cell);
         }
     }
 
@@ -114,7 +114,7 @@ public class Ability_Byakugan : Ability_Toggleable
             yield break;
         }
 
-        var command_Toggle = new Command_Toggle
+        var xrayToggle = new Command_Toggle
         {
             defaultLabel = "WN.XRay".Translate(),
             defaultDesc = "WN.XRayDesc".Translate(),
@@ -126,7 +126,7 @@ public class Ability_Byakugan : Ability_Toggleable
             isActive = () => xrayEnabled,
             Order = order
         };
-        yield return command_Toggle;
+        yield return xrayToggle;
     }
 
     public override void End()
@@ -139,9 +139,9 @@ public class Ability_Byakugan : Ability_Toggleable
             if (pawn.genes.HasGene(WN_DefOf.WN_ByakuganGene))
             {
                 // Copied with ToList because RemoveHediff changes the hediff list being iterated.
-                foreach (var item in pawn.health.hediffSet.hediffs.Where(x => WN_DefOf.WN_Byakugan_Implant == x.def).ToList())
+                foreach (var implant in pawn.health.hediffSet.hediffs.Where(x => WN_DefOf.WN_Byakugan_Implant == x.def).ToList())
                 {
-                    pawn.health.RemoveHediff(item);
+                    pawn.health.RemoveHediff(implant);
                 }
             }
 
