@@ -67,7 +67,7 @@ public class Ability_EightInnerGates : Ability_Toggleable
             AddHediff(new HediffProps
             {
                 hediff = WN_DefOf.WN_GatesStrain,
-                durationTicks = 60000
+                durationTicks = GenDate.TicksPerDay
             }, pawn);
         }
 
@@ -76,7 +76,7 @@ public class Ability_EightInnerGates : Ability_Toggleable
             AddHediff(new HediffProps
             {
                 hediff = WN_DefOf.WN_GatesStrain,
-                durationTicks = 60000
+                durationTicks = GenDate.TicksPerDay
             }, pawn);
         }
 
@@ -92,7 +92,7 @@ public class Ability_EightInnerGates : Ability_Toggleable
             AddHediff(new HediffProps
             {
                 hediff = WN_DefOf.WN_GatesStrain,
-                durationTicks = 60000
+                durationTicks = GenDate.TicksPerDay
             }, pawn);
         }
         else
@@ -126,13 +126,13 @@ public class Ability_EightInnerGates : Ability_Toggleable
                 continue;
             }
 
-            var command_ToggleAbi = new Command_ToggleAbility(this)
+            var tierToggle = new Command_ToggleAbility(this)
             {
                 defaultLabel = tier.label,
                 defaultDesc = def.description,
                 icon = tier.icon
             };
-            command_ToggleAbi.toggleAction = delegate
+            tierToggle.toggleAction = delegate
             {
                 // The level changes before the activation check, so the cost and validator apply
                 // to the chosen tier. The change stays even if activation is then refused.
@@ -150,8 +150,8 @@ public class Ability_EightInnerGates : Ability_Toggleable
                     DoCast((Thing)null);
                 }
             };
-            command_ToggleAbi.isActive = () => Active && AbilityTier == tier;
-            yield return command_ToggleAbi;
+            tierToggle.isActive = () => Active && AbilityTier == tier;
+            yield return tierToggle;
         }
     }
 }
