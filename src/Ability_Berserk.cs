@@ -17,7 +17,7 @@ namespace NarutoMod
             target.jobs.StopAll();
             if (target.mindState.mentalStateHandler.TryStartMentalState(MentalStateDefOf.Berserk))
             {
-                target.mindState.mentalStateHandler.CurState.forceRecoverAfterTicks = 2500;
+                target.mindState.mentalStateHandler.CurState.forceRecoverAfterTicks = GenDate.TicksPerHour;
             }
         }
     }
