@@ -26,14 +26,14 @@ namespace NarutoMod
         {
             if (animations.Any())
             {
-                Command_Action command_Action = new Command_Action();
-                command_Action.defaultLabel = "WN.CancelBlizzard".Translate();
-                command_Action.icon = AbilityIcon();
-                command_Action.action = delegate
+                Command_Action cancelCommand = new Command_Action();
+                cancelCommand.defaultLabel = "WN.CancelBlizzard".Translate();
+                cancelCommand.icon = AbilityIcon();
+                cancelCommand.action = delegate
                 {
                     End();
                 };
-                yield return command_Action; 
+                yield return cancelCommand; 
             }
             else
             {
