@@ -39,8 +39,8 @@ namespace NarutoMod
         {
             // Candidates are the walkable cells in and around the target, nearest to the caster
             // first. If none is walkable, the target's own position is used.
-            var position = target.CellsAdjacent8WayAndInside().Where(x => x.Walkable(pawn.Map)).OrderBy(x => x.DistanceTo(pawn.Position)).ToList();
-            var dest = position.Any() ? position.First() : target.Position;
+            var cells = target.CellsAdjacent8WayAndInside().Where(x => x.Walkable(pawn.Map)).OrderBy(x => x.DistanceTo(pawn.Position)).ToList();
+            var dest = cells.Any() ? cells.First() : target.Position;
             
             this.pawn.Position = dest;
 
