@@ -15,10 +15,10 @@ namespace NarutoMod
 {
     public class Ability_ChakraLeech : Ability_Toggleable
     {
-        public void DoChakraLeech(Pawn pawn)
+        public void DoChakraLeech(Pawn target)
         {
             // Non-pawns, pawns without the abilities comp or without a chakra resource are left untouched.
-            var comp = pawn?.GetComp<CompAbilities>();
+            var comp = target?.GetComp<CompAbilities>();
             if (comp != null)
             {
                 var abilityResource = comp.abilityResources.TryGetValue(WN_DefOf.WN_ChakraEnergy);
