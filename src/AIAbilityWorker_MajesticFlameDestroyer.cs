@@ -73,25 +73,25 @@ namespace NarutoMod
             float halfAngle = 57.29578f * UnityEngine.Mathf.Asin(halfWidth / sideLength);
             // Drops cells that are off the map, the caster's own cell, filled, beyond the radius,
             // or out of the caster's line of sight.
-            bool CanUseCell(IntVec3 @in)
+            bool CanUseCell(IntVec3 candidate)
             {
-                if (!@in.InBounds(ability.pawn.Map))
+                if (!candidate.InBounds(ability.pawn.Map))
                 {
                     return false;
                 }
-                if (@in == ability.pawn.Position)
+                if (candidate == ability.pawn.Position)
                 {
                     return false;
                 }
-                if (@in.Filled(ability.pawn.Map))
+                if (candidate.Filled(ability.pawn.Map))
                 {
                     return false;
                 }
-                if (!@in.InHorDistOf(ability.pawn.Position, ability.AbilityTier.effectRadius))
+                if (!candidate.InHorDistOf(ability.pawn.Position, ability.AbilityTier.effectRadius))
                 {
                     return false;
                 }
-                return GenSight.LineOfSight(ability.pawn.Position, @in, ability.pawn.Map, skipFirstCell: true);
+                return GenSight.LineOfSight(ability.pawn.Position, candidate, ability.pawn.Map, skipFirstCell: true);
             }
             // Scans every cell in the radius and keeps those whose bearing is within the
             // half-angle of the axis. DeltaAngle wraps, so bearings on either side of ±180 still
@@ -99,10 +99,10 @@ namespace NarutoMod
             int radialCellCount = GenRadial.NumCellsInRadius(ability.AbilityTier.effectRadius);
             for (int i = 0; i < radialCellCount; i++)
             {
-                IntVec3 item = ability.pawn.Position + GenRadial.RadialPattern[i];
-                if (CanUseCell(item) && UnityEngine.Mathf.Abs(UnityEngine.Mathf.DeltaAngle(UnityEngine.Vector3.SignedAngle(item.ToVector3Shifted().Yto0() - origin, UnityEngine.Vector3.right, UnityEngine.Vector3.up), axisAngle)) <= halfAngle)
+                IntVec3 radialCell = ability.pawn.Position + GenRadial.RadialPattern[i];
+                if (CanUseCell(radialCell) && UnityEngine.Mathf.Abs(UnityEngine.Mathf.DeltaAngle(UnityEngine.Vector3.SignedAngle(radialCell.ToVector3Shifted().Yto0() - origin, UnityEngine.Vector3.right, UnityEngine.Vector3.up), axisAngle)) <= halfAngle)
                 {
-                    tmpCells.Add(item);
+                    tmpCells.Add(radialCell);
                 }
             }
             // The straight line to the end point adds axis cells that the narrow angle test can
