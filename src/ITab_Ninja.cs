@@ -153,16 +153,16 @@ namespace NarutoMod
                                 Text.Anchor = TextAnchor.MiddleCenter;
                                 // Falls back to the ability's own icon when the tier has none.
                                 var icon = tier.icon ?? ability.icon;
-                                var rect2 = new Rect(loc.x, loc.y, iconSize, iconSize);
-                                GUI.DrawTexture(rect2, icon);
+                                var iconRect = new Rect(loc.x, loc.y, iconSize, iconSize);
+                                GUI.DrawTexture(iconRect, icon);
                                 Text.Anchor = TextAnchor.UpperLeft;
                                 if (learned)
                                 {
-                                    TooltipHandler.TipRegion(rect2, learnedAbility.GetAbilityInfo(true));
+                                    TooltipHandler.TipRegion(iconRect, learnedAbility.GetAbilityInfo(true));
                                 }
                                 else
                                 {
-                                    TooltipHandler.TipRegion(rect2,
+                                    TooltipHandler.TipRegion(iconRect,
                                         tier.GetTierInfo(pawn, abilityClass.def, learnedAbility, ability));
                                 }
                             }
@@ -305,9 +305,9 @@ namespace NarutoMod
             Vector2 iconCursor = new Vector2(treeRect.xMax - iconSize - 15f, treeRect.yMax - iconSize - 5f);
             foreach(var (icon, tip) in icons)
             {
-                var rect3 = new Rect(iconCursor.x, iconCursor.y, iconSize, iconSize);
-                GUI.DrawTexture(rect3, icon);
-                TooltipHandler.TipRegion(rect3, tip);
+                var iconRect = new Rect(iconCursor.x, iconCursor.y, iconSize, iconSize);
+                GUI.DrawTexture(iconRect, icon);
+                TooltipHandler.TipRegion(iconRect, tip);
                 // Each further icon moves left by its size plus 5, for example 55 pixels at size
                 // 50.
                 iconCursor.x -= iconSize + 5;
