@@ -40,14 +40,14 @@ public class InteractionWorker_RecruitAttempt_Interacted_Patch
 		}
 	}
 
-	public static float GetTameChance(float num, Pawn tamer, Pawn animal)
+	public static float GetTameChance(float chance, Pawn tamer, Pawn animal)
 	{
 		// An insect recipient with a WN_BugHost tamer adds 0.5, so 0.3 becomes 0.8; otherwise the
 		// value is returned unchanged.
 		if (animal.RaceProps.Insect && tamer.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_BugHost) != null)
 		{
-			return num + 0.5f;
+			return chance + 0.5f;
 		}
-		return num;
+		return chance;
 	}
 }
