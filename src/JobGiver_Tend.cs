@@ -27,7 +27,7 @@ namespace NarutoMod
 			// Rejects things that aren't pawns, patients not lying properly, patients that need no
 			// tending now, and forbidden or unreservable pawns. It also rejects pawns in an
 			// aggressive mental state, unless they have scaria.
-			if (t is not Pawn pawn2 || !GoodLayingStatusForTend(pawn2, pawn) || !HealthAIUtility.ShouldBeTendedNowByPlayer(pawn2) || pawn2.IsForbidden(pawn) || !pawn.CanReserve(pawn2, 1, -1, null, forced) || (pawn2.InAggroMentalState && !pawn2.health.hediffSet.HasHediff(HediffDefOf.Scaria)))
+			if (t is not Pawn patient || !GoodLayingStatusForTend(patient, pawn) || !HealthAIUtility.ShouldBeTendedNowByPlayer(patient) || patient.IsForbidden(pawn) || !pawn.CanReserve(patient, 1, -1, null, forced) || (patient.InAggroMentalState && !patient.health.hediffSet.HasHediff(HediffDefOf.Scaria)))
 			{
 				return false;
 			}
