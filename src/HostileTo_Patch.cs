@@ -36,26 +36,26 @@ public static class HostileTo_Patch
 	// way for insects.
 	public static Pawn GetHuman(Thing a, Thing b)
 	{
-		if (a is Pawn pawn && pawn.RaceProps.Humanlike)
+		if (a is Pawn pawnA && pawnA.RaceProps.Humanlike)
 		{
-			return pawn;
+			return pawnA;
 		}
-		if (b is Pawn pawn2 && pawn2.RaceProps.Humanlike)
+		if (b is Pawn pawnB && pawnB.RaceProps.Humanlike)
 		{
-			return pawn2;
+			return pawnB;
 		}
 		return null;
 	}
 
 	public static Pawn GetInsect(Thing a, Thing b)
 	{
-		if (a is Pawn pawn && pawn.RaceProps.Insect)
+		if (a is Pawn pawnA && pawnA.RaceProps.Insect)
 		{
-			return pawn;
+			return pawnA;
 		}
-		if (b is Pawn pawn2 && pawn2.RaceProps.Insect)
+		if (b is Pawn pawnB && pawnB.RaceProps.Insect)
 		{
-			return pawn2;
+			return pawnB;
 		}
 		return null;
 	}
