@@ -43,9 +43,9 @@ namespace NarutoMod
                 {
                     // Null or despawned things are skipped. When none are left, the pawn gets the
                     // assault duty with no focus.
-                    if (things.Where((Thing t) => t?.Spawned ?? false).TryRandomElement<Thing>(out var result))
+                    if (things.Where((Thing t) => t?.Spawned ?? false).TryRandomElement<Thing>(out var target))
                     {
-                        lord.ownedPawns[i].mindState.duty = new PawnDuty(WN_DefOf.WN_AssaultThings, result);
+                        lord.ownedPawns[i].mindState.duty = new PawnDuty(WN_DefOf.WN_AssaultThings, target);
                     }
                     else
                     {
@@ -57,8 +57,8 @@ namespace NarutoMod
 
         public override void LordToilTick()
         {
-            // The literal 300 matches UpdateIntervalTicks, and tick 0 also triggers an update.
-            if (lord.ticksInToil % 300 == 0)
+            // Tick 0 also triggers an update.
+            if (lord.ticksInToil % UpdateIntervalTicks == 0)
             {
                 UpdateAllDuties();
             }
