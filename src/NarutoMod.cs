@@ -68,8 +68,8 @@ namespace NarutoMod
 		{
 			// The cursor starts at the rect's top-left and is passed by ref so the drawing routine
 			// can move it.
-			Vector2 zero = new Vector2(inRect.x, inRect.y);
-			Window_UISettings.MainSettings(inRect.width, ref zero);
+			Vector2 pos = new Vector2(inRect.x, inRect.y);
+			Window_UISettings.MainSettings(inRect.width, ref pos);
 		}
 
 	}
