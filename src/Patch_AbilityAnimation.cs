@@ -134,8 +134,8 @@ namespace NarutoMod
                             // becomes 100. The attacker then takes 5 cut damage from the victim;
                             // that hit comes back through this prefix with the roles swapped, and
                             // a bitten bug host does not bite back, else two would bite forever.
-                            var gene = victim.GetComp<CompAbilities>().abilityResources[WN_DefOf.WN_ChakraEnergy];
-                            gene.energy = Mathf.Min(gene.MaxEnergy, gene.energy + 5f);
+                            var chakra = victim.GetComp<CompAbilities>().abilityResources[WN_DefOf.WN_ChakraEnergy];
+                            chakra.energy = Mathf.Min(chakra.MaxEnergy, chakra.energy + 5f);
                             if (!biting)
                             {
                                 biting = true;
@@ -242,17 +242,17 @@ namespace NarutoMod
                     var skinShader = ShaderUtility.GetSkinShader(__instance.pawn.story.SkinColorOverriden);
                     // The made gene is never added to the character's genes. It exists only as the
                     // source record that lets the eye-drawing patch recognise this graphic later.
-                    Gene value = GeneMaker.MakeGene(WN_DefOf.WN_Sharingan, __instance.pawn);
+                    Gene sourceGene = GeneMaker.MakeGene(WN_DefOf.WN_Sharingan, __instance.pawn);
                     var graphics = WN_DefOf.WN_Sharingan.graphicData.GetGraphics(__instance.pawn, skinShader, color);
-                    __instance.geneGraphics.Add(new GeneGraphicRecord(graphics.Item1, graphics.Item2, value));
+                    __instance.geneGraphics.Add(new GeneGraphicRecord(graphics.Item1, graphics.Item2, sourceGene));
                 }
                 if (!__instance.pawn.genes.HasGene(WN_DefOf.WN_ByakuganGene) && __instance.pawn.HasByakuganHediff(out var byakuganHediffs))
                 {
                     var color = __instance.pawn.story.SkinColorOverriden ? PawnGraphicSet.RottingColorDefault * __instance.pawn.story.SkinColor : PawnGraphicSet.RottingColorDefault;
                     var skinShader = ShaderUtility.GetSkinShader(__instance.pawn.story.SkinColorOverriden);
-                    Gene value = GeneMaker.MakeGene(WN_DefOf.WN_ByakuganGene, __instance.pawn);
+                    Gene sourceGene = GeneMaker.MakeGene(WN_DefOf.WN_ByakuganGene, __instance.pawn);
                     var graphics = WN_DefOf.WN_ByakuganGene.graphicData.GetGraphics(__instance.pawn, skinShader, color);
-                    __instance.geneGraphics.Add(new GeneGraphicRecord(graphics.Item1, graphics.Item2, value));
+                    __instance.geneGraphics.Add(new GeneGraphicRecord(graphics.Item1, graphics.Item2, sourceGene));
                 }
             }
         }
@@ -289,15 +289,15 @@ namespace NarutoMod
         public static bool HasByakuganHediff(this Pawn pawn, out List<Hediff> hediffs)
         {
             hediffs = new List<Hediff>();
-            Hediff firstHediffOfDef = pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Byakugan_Implant, false);
-            if (firstHediffOfDef != null)
+            Hediff implant = pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Byakugan_Implant, false);
+            if (implant != null)
             {
-                hediffs.Add(firstHediffOfDef);
+                hediffs.Add(implant);
             }
-            Hediff firstHediffOfDef2 = pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_FalseByakugan, false);
-            if (firstHediffOfDef2 != null)
+            Hediff falseByakugan = pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_FalseByakugan, false);
+            if (falseByakugan != null)
             {
-                hediffs.Add(firstHediffOfDef2);
+                hediffs.Add(falseByakugan);
             }
             return hediffs.Any<Hediff>();
         }
@@ -318,11 +318,11 @@ namespace NarutoMod
         {
             foreach (Type type in typeof(PawnRenderer).GetNestedTypes(AccessTools.all))
             {
-                foreach (var item in type.GetMethods(AccessTools.all))
+                foreach (var method in type.GetMethods(AccessTools.all))
                 {
-                    if (item.Name.Contains("DrawExtraEyeGraphic"))
+                    if (method.Name.Contains("DrawExtraEyeGraphic"))
                     {
-                        return item;
+                        return method;
                     }
                 }
             }
@@ -473,14 +473,14 @@ namespace NarutoMod
             var modifyMatIfNeedInfo = AccessTools.Method(typeof(PawnRenderer_MatAt_Patch), nameof(ModifyMatIfNeed));
             // Argument slot 0 is the renderer instance, so the flags' argument slot is its
             // parameter index plus one; a flags parameter at index 3 is loaded as argument 4.
-            int devToolStuffIndex = method.GetParameters().FirstIndexOf(x => x.ParameterType == typeof(PawnRenderFlags)) + 1;
+            int flagsArgIndex = method.GetParameters().FirstIndexOf(x => x.ParameterType == typeof(PawnRenderFlags)) + 1;
             foreach (var instruction in instructions)
             {
                 yield return instruction;
                 if (instruction.Calls(matAtInfo))
                 {
                     yield return new CodeInstruction(OpCodes.Ldarg_0);
-                    yield return new CodeInstruction(OpCodes.Ldarg_S, devToolStuffIndex);
+                    yield return new CodeInstruction(OpCodes.Ldarg_S, flagsArgIndex);
                     yield return new CodeInstruction(OpCodes.Call, modifyMatIfNeedInfo);
                 }
             }
