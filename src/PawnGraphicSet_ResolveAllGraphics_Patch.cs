@@ -10,7 +10,6 @@ using Verse;
 
 namespace NarutoMod
 {
-    // Verse.PawnGraphicSet
     [HarmonyPatch(typeof(PawnGraphicSet), "ResolveAllGraphics")]
     public static class PawnGraphicSet_ResolveAllGraphics_Patch
     {
@@ -25,13 +24,13 @@ namespace NarutoMod
                 {
                     var color = __instance.pawn.story.SkinColor;
                     color.a *= 0.8f;
-                    var color2 = __instance.pawn.story.favoriteColor.Value;
-                    color2.a *= 0.8f;
+                    var favoriteColor = __instance.pawn.story.favoriteColor.Value;
+                    favoriteColor.a *= 0.8f;
                     // Both color slots get the favorite color at 80% alpha, and the head type's
                     // graphic path is passed as the mask path so the tattoo follows the head
                     // shape.
                     __instance.faceTattooGraphic = GraphicDatabase.Get<Graphic_Multi>
-                        (__instance.pawn.style.FaceTattoo.texPath, ShaderDatabase.CutoutSkinOverlay, Vector2.one, color2, color2, null, __instance.pawn.story.headType.graphicPath);
+                        (__instance.pawn.style.FaceTattoo.texPath, ShaderDatabase.CutoutSkinOverlay, Vector2.one, favoriteColor, favoriteColor, null, __instance.pawn.story.headType.graphicPath);
                 }
             }
         }

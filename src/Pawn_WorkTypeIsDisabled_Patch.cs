@@ -8,7 +8,6 @@ using Verse;
 
 namespace NarutoMod
 {
-    // Verse.Pawn
     [HarmonyPatch(typeof(Pawn), "WorkTypeIsDisabled")]
     public static class Pawn_WorkTypeIsDisabled_Patch
     {
