@@ -27,12 +27,12 @@ namespace NarutoMod
             // No part is added when the pawns value is null.
             if (pawns.GetValue(slate) != null)
             {
-                QuestPart_ActivateDeathAcidifiers questPart_Enrage = new QuestPart_ActivateDeathAcidifiers();
+                QuestPart_ActivateDeathAcidifiers questPart = new QuestPart_ActivateDeathAcidifiers();
                 // Uses the quest-ID-prefixed form of the node's signal; when that is null, it
                 // falls back to the slate's inSignal value.
-                questPart_Enrage.inSignal = QuestGenUtility.HardcodedSignalWithQuestID(inSignal.GetValue(slate)) ?? QuestGen.slate.Get<string>("inSignal");
-                questPart_Enrage.pawns.AddRange(pawns.GetValue(slate));
-                QuestGen.quest.AddPart(questPart_Enrage);
+                questPart.inSignal = QuestGenUtility.HardcodedSignalWithQuestID(inSignal.GetValue(slate)) ?? QuestGen.slate.Get<string>("inSignal");
+                questPart.pawns.AddRange(pawns.GetValue(slate));
+                QuestGen.quest.AddPart(questPart);
             }
         }
     }
