@@ -40,7 +40,7 @@ namespace NarutoMod
 		{
 			// An ideology without a genjutsu-teacher role returns null here. That permits the
 			// start and bypasses the base checks entirely.
-			Precept_Role chosenTeacher = ritual.ideo.RolesListForReading.FirstOrDefault((Precept_Role r) => r.def == global::NarutoMod.WN_DefOf.WN_IdeoRole_GenjutsuTeacher);
+			Precept_Role chosenTeacher = ritual.ideo.RolesListForReading.FirstOrDefault((Precept_Role r) => r.def == WN_DefOf.WN_IdeoRole_GenjutsuTeacher);
 			if (chosenTeacher == null)
 			{
 				return null;

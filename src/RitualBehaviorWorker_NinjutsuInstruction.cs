@@ -40,14 +40,14 @@ namespace NarutoMod
 		{
 			// When the ideology has no ninjutsu-teacher role at all, null is returned at once.
 			// That allows the start and also skips the base checks.
-			Precept_Role warmonger = ritual.ideo.RolesListForReading.FirstOrDefault((Precept_Role r) => r.def == global::NarutoMod.WN_DefOf.WN_IdeoRole_NinjutsuTeacher);
-			if (warmonger == null)
+			Precept_Role chosenTeacher = ritual.ideo.RolesListForReading.FirstOrDefault((Precept_Role r) => r.def == WN_DefOf.WN_IdeoRole_NinjutsuTeacher);
+			if (chosenTeacher == null)
 			{
 				return null;
 			}
-			if (warmonger.ChosenPawnSingle() == null)
+			if (chosenTeacher.ChosenPawnSingle() == null)
 			{
-				return "CantStartRitualRoleNotAssigned".Translate(warmonger.LabelCap);
+				return "CantStartRitualRoleNotAssigned".Translate(chosenTeacher.LabelCap);
 			}
 			// Only after the role check passes do the base class's own start conditions get a say.
 			return base.CanStartRitualNow(target, ritual, selectedPawn, forcedForRole);
