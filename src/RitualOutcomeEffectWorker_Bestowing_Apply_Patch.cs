@@ -50,8 +50,8 @@ namespace NarutoMod
 
             // Quality comes from ritual progress and is reused for both the outcome roll and the
             // honor lookup below.
-            float quality  = ((RitualOutcomeEffectWorker_FromQuality)__instance).GetQuality(jobRitual, progress);
-            OutcomeChance outcome = ((RitualOutcomeEffectWorker_FromQuality)__instance).GetOutcome(quality, jobRitual);
+            float quality  = __instance.GetQuality(jobRitual, progress);
+            OutcomeChance outcome = __instance.GetOutcome(quality, jobRitual);
 
             LookTargets lookTargets = pawn;
             string extraText = null;
@@ -60,8 +60,7 @@ namespace NarutoMod
             // null and the title letter leaves it out.
             if (jobRitual.Ritual != null)
             {
-                ((RitualOutcomeEffectWorker_FromQuality)__instance)
-                    .ApplyAttachableOutcome(totalPresence, jobRitual, outcome, out extraText, ref lookTargets);
+                __instance.ApplyAttachableOutcome(totalPresence, jobRitual, outcome, out extraText, ref lookTargets);
             }
 
             // Title change.
@@ -84,11 +83,11 @@ namespace NarutoMod
             // Witness memories.
             foreach (KeyValuePair<Pawn, int> keyValuePair in totalPresence)
             {
-                Pawn key = keyValuePair.Key;
+                Pawn attendee = keyValuePair.Key;
                 // The target pawn is left out, so only the other attendees gain the outcome
                 // memory.
-                if (key != pawn)
-                    key.needs.mood.thoughts.memories.TryGainMemory(outcome.memory, null, null);
+                if (attendee != pawn)
+                    attendee.needs.mood.thoughts.memories.TryGainMemory(outcome.memory, null, null);
             }
 
             // Honor.
