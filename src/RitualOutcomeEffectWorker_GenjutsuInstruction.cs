@@ -44,14 +44,14 @@ namespace NarutoMod
 			}
 			foreach (KeyValuePair<Pawn, int> keyValuePair in totalPresence)
 			{
-				Pawn key = keyValuePair.Key;
+				Pawn attendee = keyValuePair.Key;
 				// Skips the organizer and anyone more than 18 cells away horizontally, so those
 				// pawns get no mood memory.
-				if (key != organizer && organizer.Position.InHorDistOf(key.Position, 18f))
+				if (attendee != organizer && organizer.Position.InHorDistOf(attendee.Position, 18f))
 				{
-					Thought_Memory newThought = base.MakeMemory(key, jobRitual, memoryDef);
+					Thought_Memory newThought = base.MakeMemory(attendee, jobRitual, memoryDef);
 					newThought.otherPawn = organizer;
-					key.needs.mood.thoughts.memories.TryGainMemory(newThought, null);
+					attendee.needs.mood.thoughts.memories.TryGainMemory(newThought, null);
 				}
 			}
 			TaggedString taggedString = "WN.LetterFinishedInstruction".Translate(organizer.Named("ORGANIZER")).CapitalizeFirst() + " " + memoryDef.defName.Translate() + "\n\n" + this.OutcomeQualityBreakdownDesc(quality, progress, jobRitual);
@@ -65,11 +65,11 @@ namespace NarutoMod
 			{
 				taggedString += "\n\n" + letterExtra;
 			}
-			string value;
-			base.ApplyDevelopmentPoints(jobRitual.Ritual, outcome, out value);
-			if (value != null)
+			string developmentText;
+			base.ApplyDevelopmentPoints(jobRitual.Ritual, outcome, out developmentText);
+			if (developmentText != null)
 			{
-				taggedString += "\n\n" + value;
+				taggedString += "\n\n" + developmentText;
 			}
 			// The positive letter type needs positivityIndex above zero, so an index of 0 is sent
 			// as a negative letter.
@@ -101,10 +101,10 @@ namespace NarutoMod
                 CompAbilities comp = pawn.GetComp<CompAbilities>();
                 if (comp != null)
                 {
-                    AbilityClass tree = comp.GetAbilityClass(WN_DefOf.WN_Genjutsu);
-                    if(tree != null && tree.Unlocked)
+                    AbilityClass abilityClass = comp.GetAbilityClass(WN_DefOf.WN_Genjutsu);
+                    if(abilityClass != null && abilityClass.Unlocked)
                     {
-                        tree.GainXP(expGain);
+                        abilityClass.GainXP(expGain);
                     }
                     else
                     {

@@ -44,14 +44,14 @@ namespace NarutoMod
 			}
 			foreach (KeyValuePair<Pawn, int> keyValuePair in totalPresence)
 			{
-				Pawn key = keyValuePair.Key;
+				Pawn attendee = keyValuePair.Key;
 				// The organizer gets no memory here, and attendees more than 18 cells away
 				// horizontally are left out of the mood effect.
-				if (key != organizer && organizer.Position.InHorDistOf(key.Position, 18f))
+				if (attendee != organizer && organizer.Position.InHorDistOf(attendee.Position, 18f))
 				{
-					Thought_Memory newThought = base.MakeMemory(key, jobRitual, memoryDef);
+					Thought_Memory newThought = base.MakeMemory(attendee, jobRitual, memoryDef);
 					newThought.otherPawn = organizer;
-					key.needs.mood.thoughts.memories.TryGainMemory(newThought, null);
+					attendee.needs.mood.thoughts.memories.TryGainMemory(newThought, null);
 				}
 			}
 			TaggedString taggedString = "WN.LetterFinishedInstruction".Translate(organizer.Named("ORGANIZER")).CapitalizeFirst() + " " + memoryDef.defName.Translate() + "\n\n" + this.OutcomeQualityBreakdownDesc(quality, progress, jobRitual);
@@ -65,11 +65,11 @@ namespace NarutoMod
 			{
 				taggedString += "\n\n" + letterExtra;
 			}
-			string value;
-			base.ApplyDevelopmentPoints(jobRitual.Ritual, outcome, out value);
-			if (value != null)
+			string developmentText;
+			base.ApplyDevelopmentPoints(jobRitual.Ritual, outcome, out developmentText);
+			if (developmentText != null)
 			{
-				taggedString += "\n\n" + value;
+				taggedString += "\n\n" + developmentText;
 			}
 			// Only a positivityIndex above zero gets the positive letter type, so a neutral
 			// outcome of 0 is sent as a negative one.
@@ -102,10 +102,10 @@ namespace NarutoMod
                 CompAbilities comp = pawn.GetComp<CompAbilities>();
                 if (comp != null)
                 {
-                    AbilityClass tree = comp.GetAbilityClass(WN_DefOf.WN_Ninjutsu);
-                    if (tree != null && tree.Unlocked)
+                    AbilityClass abilityClass = comp.GetAbilityClass(WN_DefOf.WN_Ninjutsu);
+                    if (abilityClass != null && abilityClass.Unlocked)
                     {
-                        tree.GainXP(expGain);
+                        abilityClass.GainXP(expGain);
                     }
                     else
                     {
