@@ -75,22 +75,22 @@ namespace NarutoMod
                     // Abilities without a label get no row.
                     if (text == null || text.Length <= 0) continue;
 
-                    bool val = true;
+                    bool enabled = true;
                     // An ability missing from the dictionary defaults to enabled and is recorded.
                     // Every listed ability therefore gains an entry the first time it is shown.
-                    if (!uiSettings.abilityStates.TryGetValue(ability.def, out val))
+                    if (!uiSettings.abilityStates.TryGetValue(ability.def, out enabled))
                     {
-                        uiSettings.abilityStates[ability.def] = val = true;
+                        uiSettings.abilityStates[ability.def] = enabled = true;
                     }
 
                     // Display icon to the left of the checkbox
                     GUI.DrawTexture(new Rect(pos.x, pos.y, 24f, 24f), ability.AbilityIcon());
 
                     // Adjust checkbox position to account for the icon
-                    Widgets.CheckboxLabeled(new Rect(pos.x + 24 + 5, pos.y, entryWidth, 24f), text, ref val, false, null, null, false);
+                    Widgets.CheckboxLabeled(new Rect(pos.x + 24 + 5, pos.y, entryWidth, 24f), text, ref enabled, false, null, null, false);
 
                     // The checkbox result is written back every frame, whether or not it changed.
-                    uiSettings.abilityStates[ability.def] = val;
+                    uiSettings.abilityStates[ability.def] = enabled;
                     pos.y += 24f;
                 }
             }
@@ -110,11 +110,11 @@ namespace NarutoMod
 
             // The old value is kept so the ability defs are rewritten only on the frame the
             // checkbox actually toggles.
-            bool val = NarutoModSettings.hideCombatAbilitiesWhenNotDrafted;
+            bool wasHidden = NarutoModSettings.hideCombatAbilitiesWhenNotDrafted;
 
             Widgets.CheckboxLabeled(new Rect(pos.x, pos.y, entryWidth, 24), "WN.HideCombatAbilityButtonsWhenNotDrafted".Translate(), ref NarutoModSettings.hideCombatAbilitiesWhenNotDrafted);
 
-            if (val != NarutoModSettings.hideCombatAbilitiesWhenNotDrafted)
+            if (wasHidden != NarutoModSettings.hideCombatAbilitiesWhenNotDrafted)
             {
                 // Turning hiding on affects only the abilities in abilitiesDontShowWhenNonDrafted
                 // that belong to this mod's group. Turning it off shows every def in the group,
@@ -141,23 +141,23 @@ namespace NarutoMod
 
             // AI mode row: a 150-pixel label, then three 75-pixel radio buttons at offsets 190,
             // 280 and 370 from pos.x (label end + 40, then 15-pixel gaps).
-            Rect rect93 = new Rect(pos.x, pos.y, 150f, 24f);
+            Rect labelRect = new Rect(pos.x, pos.y, 150f, 24f);
 
-            Widgets.Label(rect93, "WN.AIMode".Translate());
-            Rect rect94 = new Rect(rect93.xMax + 40f, rect93.y, 75f, rect93.height);
-            if (Widgets.RadioButtonLabeled(rect94, "Off".Translate(), NarutoModSettings.AIMode == AIMode.Off))
+            Widgets.Label(labelRect, "WN.AIMode".Translate());
+            Rect offRect = new Rect(labelRect.xMax + 40f, labelRect.y, 75f, labelRect.height);
+            if (Widgets.RadioButtonLabeled(offRect, "Off".Translate(), NarutoModSettings.AIMode == AIMode.Off))
             {
                 NarutoModSettings.AIMode = AIMode.Off;
             }
 
-            Rect rect95 = new Rect(rect94.xMax + 15, rect93.y, 75f, rect93.height);
-            if (Widgets.RadioButtonLabeled(rect95, "WN.Normal".Translate(), NarutoModSettings.AIMode == AIMode.Normal))
+            Rect normalRect = new Rect(offRect.xMax + 15, labelRect.y, 75f, labelRect.height);
+            if (Widgets.RadioButtonLabeled(normalRect, "WN.Normal".Translate(), NarutoModSettings.AIMode == AIMode.Normal))
             {
                 NarutoModSettings.AIMode = AIMode.Normal;
             }
 
-            Rect rect96 = new Rect(rect95.xMax + 15, rect93.y, 75f, rect93.height);
-            if (Widgets.RadioButtonLabeled(rect96, "WN.Hard".Translate(), NarutoModSettings.AIMode == AIMode.Hard))
+            Rect hardRect = new Rect(normalRect.xMax + 15, labelRect.y, 75f, labelRect.height);
+            if (Widgets.RadioButtonLabeled(hardRect, "WN.Hard".Translate(), NarutoModSettings.AIMode == AIMode.Hard))
             {
                 NarutoModSettings.AIMode = AIMode.Hard;
             }
