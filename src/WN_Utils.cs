@@ -379,9 +379,8 @@ namespace NarutoMod
                     // Snake sage mode adds 3 to 6 toxic scratch damage to the hit part.
                     victim.TakeDamage(new DamageInfo(WN_DefOf.ScratchToxic, Rand.Range(3f, 6f), 1f, -1f, null, part, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                 }
-                var ability_FrogSageMode = caster.GetAbility(WN_DefOf.WN_FrogSageMode) as Ability_FrogSageMode;
-                bool flag7 = ability_FrogSageMode != null && ability_FrogSageMode.Active;
-                if (flag7)
+                var frogSageMode = caster.GetAbility(WN_DefOf.WN_FrogSageMode) as Ability_FrogSageMode;
+                if (frogSageMode != null && frogSageMode.Active)
                 {
                     // The facing is taken from the angle between caster and victim, and the cells
                     // used are the side of the 3x3 square around the caster that faces that way.
@@ -393,7 +392,7 @@ namespace NarutoMod
                     List<IntVec3> edgeCells = rect.GetEdgeCells(rot).ToList<IntVec3>();
                     // The main victim is damaged on the struck part, and other pawns on the facing
                     // edge are damaged with no part.
-                    ability_FrogSageMode.DamagePawn(victim, part);
+                    frogSageMode.DamagePawn(victim, part);
                     foreach (IntVec3 c in edgeCells)
                     {
                         // Each cell's pawns are copied into a new list and walked from the end, so
@@ -404,35 +403,32 @@ namespace NarutoMod
                         int i = list.Count - 1;
                         while (i >= 0)
                         {
-                            Pawn pawn2 = list[i];
+                            Pawn edgePawn = list[i];
                             // The main victim is skipped here so a victim standing on an edge cell
                             // is not hit twice.
-                            bool flag9 = pawn != pawn2;
-                            if (flag9)
+                            if (pawn != edgePawn)
                             {
-                                ability_FrogSageMode.DamagePawn(pawn2, null);
+                                frogSageMode.DamagePawn(edgePawn, null);
                             }
                             i--;
                         }
                     }
                 }
-                var ability = caster.GetAbility(WN_DefOf.WN_MorningPeacock) as Ability;
-                bool flag8 = ability != null && ability.Active;
-                if (flag8)
+                var morningPeacock = caster.GetAbility(WN_DefOf.WN_MorningPeacock) as Ability;
+                if (morningPeacock != null && morningPeacock.Active)
                 {
-                    Mote_Animation mote_Animation = ability.MakeAnimation(WN_DefOf.WN_MorningPeacockAnimation);
+                    Mote_Animation mote_Animation = morningPeacock.MakeAnimation(WN_DefOf.WN_MorningPeacockAnimation);
                     mote_Animation.Attach(victim);
                     GenSpawn.Spawn(mote_Animation, victim.PositionHeld, victim.MapHeld, WipeMode.Vanish);
                     // Morning Peacock attaches its hit animation to the victim and adds 7 burn
                     // damage with no armour penetration.
-                    ability.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, 7f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                    morningPeacock.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, 7f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                 }
-                var ability2 = caster.GetAbility(WN_DefOf.WN_SwordOfKarasuAbility) as Ability;
-                bool flag10 = ability2 != null && ability2.Active;
-                if (flag10)
+                var swordOfKarasu = caster.GetAbility(WN_DefOf.WN_SwordOfKarasuAbility) as Ability;
+                if (swordOfKarasu != null && swordOfKarasu.Active)
                 {
                     // The Karasu sword adds a flat 18 burn damage with no armour penetration.
-                    ability2.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, 18f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                    swordOfKarasu.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, 18f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                 }
                 var ability_ChakraLeech = caster.GetAbility(WN_DefOf.WN_ChakraLeech) as Ability_ChakraLeech;
                 bool flag11 = ability_ChakraLeech != null && ability_ChakraLeech.Active;
@@ -453,20 +449,18 @@ namespace NarutoMod
                         ability_Kubikiribocho.DoDurabilityHeal(caster);
                     }
                 }
-                var ability3 = caster.GetAbility(WN_DefOf.WN_GentleFist) as Ability;
-                bool flag14 = ability3 != null && ability3.Active;
-                if (flag14)
+                var gentleFist = caster.GetAbility(WN_DefOf.WN_GentleFist) as Ability;
+                if (gentleFist != null && gentleFist.Active)
                 {
-                    WN_Utils.DoGentleFist(caster, pawn, ability3);
+                    WN_Utils.DoGentleFist(caster, pawn, gentleFist);
                 }
-                var ability4 = caster.GetAbility(WN_DefOf.WN_Rasengan) as Ability;
-                bool flag15 = ability4 != null && ability4.Active;
-                if (flag15)
+                var rasengan = caster.GetAbility(WN_DefOf.WN_Rasengan) as Ability;
+                if (rasengan != null && rasengan.Active)
                 {
                     // Rasengan knocks the pawn back from the ability owner's cell with a force
                     // value of 6, then deals 54 blunt damage.
-                    Ability_CrashingWave.TryToKnockBack(ability4.pawn.Position, pawn, 6f);
-                    ability4.DoDamage(pawn, new DamageInfo(DamageDefOf.Blunt, 54f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                    Ability_CrashingWave.TryToKnockBack(rasengan.pawn.Position, pawn, 6f);
+                    rasengan.DoDamage(pawn, new DamageInfo(DamageDefOf.Blunt, 54f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                 }
                 bool flag16 = caster.HasActiveAbility(WN_DefOf.WN_LightningChakraMode);
                 if (flag16)
@@ -475,27 +469,25 @@ namespace NarutoMod
                     // the caster, with 50 damage and the caster as instigator.
                     GenExplosion.DoExplosion(caster.Position, caster.Map, 1.5f, DamageDefOf.EMP, caster, 50, -1f, null, null, null, null, null, 0f, 1, null, false, null, 0f, 1, 0f, false, null, null, null, true, 1f, 0f, true, null, 1f);
                 }
-                var ability5 = caster.GetAbility(WN_DefOf.WN_LightningBlade) as Ability;
-                bool flag17 = ability5 != null && ability5.Active;
-                if (flag17)
+                var lightningBlade = caster.GetAbility(WN_DefOf.WN_LightningBlade) as Ability;
+                if (lightningBlade != null && lightningBlade.Active)
                 {
                     // Level 1 gives 14 burn and 19 cut, and higher levels give 16 burn and 21 cut.
-                    int num = (ability5.LevelHumanReadable == 1) ? 14 : 16;
-                    int num2 = (ability5.LevelHumanReadable == 1) ? 19 : 21;
+                    int burnDamage = (lightningBlade.LevelHumanReadable == 1) ? 14 : 16;
+                    int cutDamage = (lightningBlade.LevelHumanReadable == 1) ? 19 : 21;
                     bool flag18 = pawn != null;
                     if (flag18)
                     {
                         // The damage is aimed at the victim's torso if it still has one. Otherwise
                         // the part is null and the game picks a part.
-                        BodyPartRecord bodyPartRecord = pawn.health.hediffSet.GetNotMissingParts(BodyPartHeight.Undefined, BodyPartDepth.Undefined, null, null).FirstOrDefault((BodyPartRecord x) => x.def == BodyPartDefOf.Torso);
-                        BodyPartRecord bodyPartRecord2 = bodyPartRecord;
+                        BodyPartRecord torso = pawn.health.hediffSet.GetNotMissingParts(BodyPartHeight.Undefined, BodyPartDepth.Undefined, null, null).FirstOrDefault((BodyPartRecord x) => x.def == BodyPartDefOf.Torso);
                         bool isMechanoid = pawn.RaceProps.IsMechanoid;
                         if (isMechanoid)
                         {
                             // Mechanoids take triple cut damage, 57 at level 1 or 63 above it,
                             // with 3 armour penetration, and no burn. They then die outright 75%
                             // of the time if still alive.
-                            ability5.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, (float)(num2 * 3), 3f, -1f, caster, bodyPartRecord2, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                            lightningBlade.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, cutDamage * 3, 3f, -1f, caster, torso, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                             bool flag19 = Rand.Chance(0.75f) && !pawn.Dead;
                             if (flag19)
                             {
@@ -504,12 +496,11 @@ namespace NarutoMod
                         }
                         else
                         {
-                            ability5.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, (float)num2, 3f, -1f, caster, bodyPartRecord2, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
-                            ability5.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, (float)num, 0f, -1f, caster, bodyPartRecord2, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
-                            Pawn pawn2 = pawn;
-                            if (pawn2 != null)
+                            lightningBlade.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, cutDamage, 3f, -1f, caster, torso, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                            lightningBlade.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, burnDamage, 0f, -1f, caster, torso, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                            if (pawn != null)
                             {
-                                Pawn_StanceTracker stances = pawn2.stances;
+                                Pawn_StanceTracker stances = pawn.stances;
                                 if (stances != null)
                                 {
                                     // Organic pawns are stunned for 60 ticks after the cut and
@@ -523,12 +514,12 @@ namespace NarutoMod
                     {
                         // Non-pawn victims such as buildings take the same cut and burn damage
                         // with no part.
-                        ability5.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, (float)num2, 3f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
-                        ability5.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, (float)num, 0f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                        lightningBlade.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, cutDamage, 3f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                        lightningBlade.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, burnDamage, 0f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                     }
                     // At level 1 the caster is stunned for 180 ticks unless they have Sharingan or
                     // Byakugan active.
-                    bool flag20 = ability5.LevelHumanReadable == 1 && !Thing_TakeDamage_Patch.HasSharinganOrByakuganActive(caster);
+                    bool flag20 = lightningBlade.LevelHumanReadable == 1 && !Thing_TakeDamage_Patch.HasSharinganOrByakuganActive(caster);
                     if (flag20)
                     {
                         Pawn_StanceTracker stances2 = caster.stances;
@@ -539,28 +530,26 @@ namespace NarutoMod
                     }
                 }
             }
-            var ability6 = caster.GetAbility(WN_DefOf.WN_AddFire) as Ability;
-            bool flag21 = ability6 != null && ability6.Active;
-            if (flag21)
+            var addFire = caster.GetAbility(WN_DefOf.WN_AddFire) as Ability;
+            if (addFire != null && addFire.Active)
             {
                 // Level 1 Add Fire adds burn only to melee hits, on the struck part. Higher levels
                 // also apply to ranged hits, play a hit animation, and have a 10% chance to set
                 // the victim on fire.
-                bool flag22 = ability6.LevelHumanReadable == 1;
-                if (flag22)
+                if (addFire.LevelHumanReadable == 1)
                 {
                     bool flag23 = !rangedAttack;
                     if (flag23)
                     {
-                        ability6.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, (float)Rand.Range(1, 2), 0f, -1f, caster, part, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                        addFire.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, Rand.Range(1, 2), 0f, -1f, caster, part, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                     }
                 }
                 else
                 {
-                    Mote_Animation mote_Animation2 = ability6.MakeAnimation(WN_DefOf.WN_FireAddHit);
+                    Mote_Animation mote_Animation2 = addFire.MakeAnimation(WN_DefOf.WN_FireAddHit);
                     mote_Animation2.Attach(victim);
                     GenSpawn.Spawn(mote_Animation2, victim.PositionHeld, victim.MapHeld, WipeMode.Vanish);
-                    ability6.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, (float)Rand.Range(1, 3), 0f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                    addFire.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, Rand.Range(1, 3), 0f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                     bool flag24 = Rand.Chance(0.1f);
                     if (flag24)
                     {
@@ -568,24 +557,22 @@ namespace NarutoMod
                     }
                 }
             }
-            var ability7 = caster.GetAbility(WN_DefOf.WN_AddWind) as Ability;
-            bool flag25 = ability7 != null && ability7.Active;
-            if (flag25)
+            var addWind = caster.GetAbility(WN_DefOf.WN_AddWind) as Ability;
+            if (addWind != null && addWind.Active)
             {
                 // Add Wind follows the same pattern with cut damage: level 1 for melee only on the
                 // struck part, higher levels for any hit with no part chosen.
-                bool flag26 = ability7.LevelHumanReadable == 1;
-                if (flag26)
+                if (addWind.LevelHumanReadable == 1)
                 {
                     bool flag27 = !rangedAttack;
                     if (flag27)
                     {
-                        ability7.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, (float)Rand.Range(1, 2), 0f, -1f, caster, part, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                        addWind.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, Rand.Range(1, 2), 0f, -1f, caster, part, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                     }
                 }
                 else
                 {
-                    ability7.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, (float)Rand.Range(2, 4), 0f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                    addWind.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, Rand.Range(2, 4), 0f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                 }
             }
         }
