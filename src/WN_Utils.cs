@@ -71,13 +71,12 @@ namespace NarutoMod
                     {
                         foreach (AbilityTierDef abilityTierDef in abilityDef.abilityTiers)
                         {
-                            AbilityTierDef abilityTierDef2 = abilityTierDef;
                             // A tier with no exclusion list gets an empty one first so the Add
                             // calls below have a list to append to.
-                            bool flag5 = abilityTierDef2.cannotBeActiveWithHediffs == null;
+                            bool flag5 = abilityTierDef.cannotBeActiveWithHediffs == null;
                             if (flag5)
                             {
-                                abilityTierDef2.cannotBeActiveWithHediffs = new List<HediffDef>();
+                                abilityTierDef.cannotBeActiveWithHediffs = new List<HediffDef>();
                             }
                             // Once added, a tier of this ability cannot be active while the pawn
                             // has Eight Inner Gates tier 4, 5 or 6.
@@ -90,25 +89,23 @@ namespace NarutoMod
                 // Runs for every ability, not only mod abilities, so savedAIWorkers holds the
                 // original worker of any tier that had one. It must come before ApplySettings,
                 // which may set these workers to null.
-                foreach (AbilityTierDef abilityTierDef3 in abilityDef.abilityTiers)
+                foreach (AbilityTierDef abilityTierDef in abilityDef.abilityTiers)
                 {
-                    bool flag6 = abilityTierDef3.aiAbilityWorker != null;
-                    if (flag6)
+                    if (abilityTierDef.aiAbilityWorker != null)
                     {
-                        WN_Utils.savedAIWorkers[abilityTierDef3] = abilityTierDef3.aiAbilityWorker;
+                        WN_Utils.savedAIWorkers[abilityTierDef] = abilityTierDef.aiAbilityWorker;
                     }
                 }
             }
-            foreach (ThingDef thingDef2 in DefDatabase<ThingDef>.AllDefsListForReading)
+            foreach (ThingDef thingDef in DefDatabase<ThingDef>.AllDefsListForReading)
             {
                 // Any thing def carrying a scroll comp is recorded. IsDisabled later scans
                 // scrollDefs in this DefDatabase order.
-                bool flag7 = thingDef2.GetCompProperties<CompProperties_Scroll>() != null;
-                if (flag7)
+                if (thingDef.GetCompProperties<CompProperties_Scroll>() != null)
                 {
-                    WN_Utils.scrollDefs.Add(thingDef2);
+                    WN_Utils.scrollDefs.Add(thingDef);
                 }
-                ThingExtension modExtension = thingDef2.GetModExtension<ThingExtension>();
+                ThingExtension modExtension = thingDef.GetModExtension<ThingExtension>();
                 bool flag8 = modExtension != null;
                 if (flag8)
                 {
@@ -117,7 +114,7 @@ namespace NarutoMod
                     bool flag9 = modExtension.settlementTradesChance > 0f || modExtension.caravanTradesChance > 0f;
                     if (flag9)
                     {
-                        WN_Utils.tradeableItems.Add(thingDef2);
+                        WN_Utils.tradeableItems.Add(thingDef);
                     }
                     // Items with a positive dungeon chance get their own weighted option in the
                     // vanilla ancient complex room loot table.
@@ -147,7 +144,7 @@ namespace NarutoMod
                                         {
                                             thingDefs = new List<ThingDef>
                                             {
-                                                thingDef2
+                                                thingDef
                                             }
                                         }
                                     }
@@ -181,16 +178,13 @@ namespace NarutoMod
             if (flag)
             {
                 failReason = "WN.PawnLostSight".Translate(pawn.Named("PAWN"));
-                bool result = false;
-                return result;
+                return false;
             }
             // Every Mangekyou blindness hediff is mapped to the body part it sits on, and each of
             // those parts is checked in turn.
             foreach (BodyPartRecord bodyPartRecord in (from hediff in pawn.health.hediffSet.hediffs.Where(delegate(Hediff hediff)
             {
-                HediffDef def = hediff.def;
-                HediffDef wn_MangekyouBlindness = WN_DefOf.WN_MangekyouBlindness;
-                return def == wn_MangekyouBlindness;
+                return hediff.def == WN_DefOf.WN_MangekyouBlindness;
             })
             .ToList<Hediff>()
             select hediff.part))
@@ -219,8 +213,7 @@ namespace NarutoMod
             if (flag)
             {
                 failReason = "WN.PawnLostSight".Translate(pawn.Named("PAWN"));
-                bool result = false;
-                return result;
+                return false;
             }
             failReason = "";
             return true;
@@ -229,10 +222,10 @@ namespace NarutoMod
         /// <summary>
         /// Convenience overload that discards the blocking scroll.
         /// </summary>
-        public static bool IsDisabled(this ResearchProjectDef __instance)
+        public static bool IsDisabled(this ResearchProjectDef project)
         {
             ThingDef thingDef;
-            return __instance.IsDisabled(out thingDef);
+            return project.IsDisabled(out thingDef);
         }
 
         /// <summary>
@@ -241,17 +234,16 @@ namespace NarutoMod
         /// false at once, an unread one returns true and is passed out. If no scroll unlocks the
         /// project, the result is false and the out value stays null.
         /// </summary>
-        public static bool IsDisabled(this ResearchProjectDef __instance, out ThingDef scrollNotRestored)
+        public static bool IsDisabled(this ResearchProjectDef project, out ThingDef scrollNotRestored)
         {
             scrollNotRestored = null;
             foreach (ThingDef thingDef in WN_Utils.scrollDefs)
             {
                 // readScrolls on the game component is the shared record of which scroll defs the
                 // player has read.
-                bool flag = global::NarutoMod.GameComponent_Naruto.Instance.readScrolls.Contains(thingDef);
-                if (flag)
+                if (GameComponent_Naruto.Instance.readScrolls.Contains(thingDef))
                 {
-                    bool flag2 = thingDef.GetCompProperties<CompProperties_Scroll>().unlocksResearchProject != __instance;
+                    bool flag2 = thingDef.GetCompProperties<CompProperties_Scroll>().unlocksResearchProject != project;
                     if (flag2)
                     {
                         // A read scroll for a different project says nothing about this one, so
@@ -262,7 +254,7 @@ namespace NarutoMod
                 }
                 else
                 {
-                    bool flag3 = thingDef.GetCompProperties<CompProperties_Scroll>().unlocksResearchProject == __instance;
+                    bool flag3 = thingDef.GetCompProperties<CompProperties_Scroll>().unlocksResearchProject == project;
                     if (flag3)
                     {
                         scrollNotRestored = thingDef;
@@ -311,19 +303,19 @@ namespace NarutoMod
                     }
                     break;
                 case AIMode.Normal:
-                    foreach (AbilityTierDef abilityTierDef2 in WN_Utils.hardMode)
+                    foreach (AbilityTierDef abilityTierDef in WN_Utils.hardMode)
                     {
-                        abilityTierDef2.aiAbilityWorker = null;
+                        abilityTierDef.aiAbilityWorker = null;
                     }
-                    foreach (AbilityTierDef abilityTierDef3 in WN_Utils.normalMode)
+                    foreach (AbilityTierDef abilityTierDef in WN_Utils.normalMode)
                     {
-                        abilityTierDef3.aiAbilityWorker = WN_Utils.savedAIWorkers[abilityTierDef3];
+                        abilityTierDef.aiAbilityWorker = WN_Utils.savedAIWorkers[abilityTierDef];
                     }
                     break;
                 case AIMode.Hard:
-                    foreach (AbilityTierDef abilityTierDef4 in WN_Utils.normalMode.Concat(WN_Utils.hardMode))
+                    foreach (AbilityTierDef abilityTierDef in WN_Utils.normalMode.Concat(WN_Utils.hardMode))
                     {
-                        abilityTierDef4.aiAbilityWorker = WN_Utils.savedAIWorkers[abilityTierDef4];
+                        abilityTierDef.aiAbilityWorker = WN_Utils.savedAIWorkers[abilityTierDef];
                     }
                     break;
             }
@@ -622,9 +614,9 @@ namespace NarutoMod
         /// <summary>
         /// Only the Invisibility ability counts here; Mole and Burrow Snake do not.
         /// </summary>
-        public static bool HasTransparentBody(this Pawn ___pawn)
+        public static bool HasTransparentBody(this Pawn pawn)
         {
-            Ability ability = ___pawn.GetAbility(WN_DefOf.WN_Invisibility);
+            Ability ability = pawn.GetAbility(WN_DefOf.WN_Invisibility);
             return ability != null && ability.Active;
         }
 
@@ -759,11 +751,10 @@ namespace NarutoMod
             bool flag = victimPawn != null && victimPawn.GetUnlockedAbilityClasses().Any((AbilityClass x) => x.def.abilityResource == WN_DefOf.WN_ChakraEnergy);
             if (flag)
             {
-                int num = Rand.RangeInclusive(4, 8);
-                bool flag3 = gentleFist.abilityResource.energy >= (float)num;
-                if (flag3)
+                int chakraCost = Rand.RangeInclusive(4, 8);
+                if (gentleFist.abilityResource.energy >= chakraCost)
                 {
-                    gentleFist.ConsumeEnergy((float)num);
+                    gentleFist.ConsumeEnergy(chakraCost);
                 }
                 else
                 {
@@ -825,7 +816,7 @@ namespace NarutoMod
             }
             else
             {
-                result = (T)((object)method.Invoke(obj, null));
+                result = (T)method.Invoke(obj, null);
             }
             return result;
         }
