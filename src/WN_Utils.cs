@@ -42,21 +42,18 @@ namespace NarutoMod
             }
             foreach (AbilityDef abilityDef in DefDatabase<AbilityDef>.AllDefsListForReading)
             {
-                bool flag = abilityDef.abilityModGroup == WN_DefOf.WN_NarutoMod;
-                if (flag)
+                if (abilityDef.abilityModGroup == WN_DefOf.WN_NarutoMod)
                 {
                     // The original hidden-when-undrafted state is recorded before the setting
                     // below can overwrite it, so the list still reflects the def as loaded.
-                    bool flag2 = !abilityDef.showWhenNotDrafted;
-                    if (flag2)
+                    if (!abilityDef.showWhenNotDrafted)
                     {
                         WN_Utils.abilitiesDontShowWhenNonDrafted.Add(abilityDef);
                     }
                     // When the setting does not hide combat abilities, every mod ability is forced
                     // visible while undrafted. This is only a def change; nothing here sets it
                     // back.
-                    bool flag3 = !NarutoModSettings.hideCombatAbilitiesWhenNotDrafted;
-                    if (flag3)
+                    if (!NarutoModSettings.hideCombatAbilitiesWhenNotDrafted)
                     {
                         abilityDef.showWhenNotDrafted = true;
                     }
@@ -66,15 +63,13 @@ namespace NarutoMod
                 // adds the three gate hediffs each time.
                 foreach (AbilityTreeDef abilityTreeDef in abilityDef.abilityTrees)
                 {
-                    bool flag4 = WN_DefOf.WN_Ninjutsu.abilityTrees.Contains(abilityTreeDef) || WN_DefOf.WN_Genjutsu.abilityTrees.Contains(abilityTreeDef);
-                    if (flag4)
+                    if (WN_DefOf.WN_Ninjutsu.abilityTrees.Contains(abilityTreeDef) || WN_DefOf.WN_Genjutsu.abilityTrees.Contains(abilityTreeDef))
                     {
                         foreach (AbilityTierDef abilityTierDef in abilityDef.abilityTiers)
                         {
                             // A tier with no exclusion list gets an empty one first so the Add
                             // calls below have a list to append to.
-                            bool flag5 = abilityTierDef.cannotBeActiveWithHediffs == null;
-                            if (flag5)
+                            if (abilityTierDef.cannotBeActiveWithHediffs == null)
                             {
                                 abilityTierDef.cannotBeActiveWithHediffs = new List<HediffDef>();
                             }
@@ -106,24 +101,20 @@ namespace NarutoMod
                     WN_Utils.scrollDefs.Add(thingDef);
                 }
                 ThingExtension modExtension = thingDef.GetModExtension<ThingExtension>();
-                bool flag8 = modExtension != null;
-                if (flag8)
+                if (modExtension != null)
                 {
                     // An item counts as tradeable if either chance is above zero, for example a
                     // settlement chance of 0 and a caravan chance of 0.2.
-                    bool flag9 = modExtension.settlementTradesChance > 0f || modExtension.caravanTradesChance > 0f;
-                    if (flag9)
+                    if (modExtension.settlementTradesChance > 0f || modExtension.caravanTradesChance > 0f)
                     {
                         WN_Utils.tradeableItems.Add(thingDef);
                     }
                     // Items with a positive dungeon chance get their own weighted option in the
                     // vanilla ancient complex room loot table.
-                    bool flag10 = modExtension.ancientDungeonSpawnChance > 0f;
-                    if (flag10)
+                    if (modExtension.ancientDungeonSpawnChance > 0f)
                     {
                         ThingSetMakerDef mapGen_AncientComplexRoomLoot_Default = ThingSetMakerDefOf.MapGen_AncientComplexRoomLoot_Default;
-                        bool flag11 = mapGen_AncientComplexRoomLoot_Default != null;
-                        if (flag11)
+                        if (mapGen_AncientComplexRoomLoot_Default != null)
                         {
                             // The cast requires the loot table's root to be a
                             // ThingSetMaker_RandomOption; its options list is changed in place, so
@@ -174,8 +165,7 @@ namespace NarutoMod
         /// </summary>
         public static bool SharinganAbilityCanActivate(Pawn pawn, out string failReason)
         {
-            bool flag = pawn.health.capacities.GetLevel(PawnCapacityDefOf.Sight) <= 0f;
-            if (flag)
+            if (pawn.health.capacities.GetLevel(PawnCapacityDefOf.Sight) <= 0f)
             {
                 failReason = "WN.PawnLostSight".Translate(pawn.Named("PAWN"));
                 return false;
@@ -191,8 +181,7 @@ namespace NarutoMod
             {
                 // Part efficiency is recalculated from the current hediff set, so a blinded part
                 // that has since been restored to above zero no longer blocks activation.
-                bool flag2 = PawnCapacityUtility.CalculatePartEfficiency(pawn.health.hediffSet, bodyPartRecord, false, null) <= 0f;
-                if (flag2)
+                if (PawnCapacityUtility.CalculatePartEfficiency(pawn.health.hediffSet, bodyPartRecord, false, null) <= 0f)
                 {
                     failReason = "WN.PawnLostSight".Translate(pawn.Named("PAWN"));
                     return false;
@@ -209,8 +198,7 @@ namespace NarutoMod
         /// </summary>
         public static bool ByakuganAbilityCanActivate(Pawn pawn, out string failReason)
         {
-            bool flag = pawn.health.capacities.GetLevel(PawnCapacityDefOf.Sight) <= 0f;
-            if (flag)
+            if (pawn.health.capacities.GetLevel(PawnCapacityDefOf.Sight) <= 0f)
             {
                 failReason = "WN.PawnLostSight".Translate(pawn.Named("PAWN"));
                 return false;
@@ -243,8 +231,7 @@ namespace NarutoMod
                 // player has read.
                 if (GameComponent_Naruto.Instance.readScrolls.Contains(thingDef))
                 {
-                    bool flag2 = thingDef.GetCompProperties<CompProperties_Scroll>().unlocksResearchProject != project;
-                    if (flag2)
+                    if (thingDef.GetCompProperties<CompProperties_Scroll>().unlocksResearchProject != project)
                     {
                         // A read scroll for a different project says nothing about this one, so
                         // the scan moves on.
@@ -254,8 +241,7 @@ namespace NarutoMod
                 }
                 else
                 {
-                    bool flag3 = thingDef.GetCompProperties<CompProperties_Scroll>().unlocksResearchProject == project;
-                    if (flag3)
+                    if (thingDef.GetCompProperties<CompProperties_Scroll>().unlocksResearchProject == project)
                     {
                         scrollNotRestored = thingDef;
                         return true;
@@ -587,25 +573,22 @@ namespace NarutoMod
         public static bool HasInvisibility(this Pawn pawn, out Ability ability)
         {
             ability = pawn.GetAbility(WN_DefOf.WN_Mole);
-            bool flag = ability != null && ability.Active;
             bool result;
-            if (flag)
+            if (ability != null && ability.Active)
             {
                 result = true;
             }
             else
             {
                 ability = pawn.GetAbility(WN_DefOf.WN_BurrowSnake);
-                bool flag2 = ability != null && ability.Active;
-                if (flag2)
+                if (ability != null && ability.Active)
                 {
                     result = true;
                 }
                 else
                 {
                     ability = pawn.GetAbility(WN_DefOf.WN_Invisibility);
-                    bool flag3 = ability != null && ability.Active;
-                    result = flag3;
+                    result = ability != null && ability.Active;
                 }
             }
             return result;
@@ -628,8 +611,7 @@ namespace NarutoMod
         public static Material GetTransparentMat(this Material baseMat)
         {
             Material material;
-            bool flag = !WN_Utils.materials.TryGetValue(baseMat, out material);
-            if (flag)
+            if (!WN_Utils.materials.TryGetValue(baseMat, out material))
             {
                 // Colour channels are kept and only alpha is set to 0.5.
                 WN_Utils.materials[baseMat] = (material = new Material(baseMat));
@@ -668,8 +650,7 @@ namespace NarutoMod
         /// </summary>
         public static void TameAndTrain(Pawn tamer, Pawn tamee)
         {
-            bool flag = tamee.Faction != tamer.Faction;
-            if (flag)
+            if (tamee.Faction != tamer.Faction)
             {
                 tamee.SetFaction(tamer.Faction, tamer);
             }
@@ -763,8 +744,7 @@ namespace NarutoMod
             }
             else
             {
-                bool flag4 = gentleFist.abilityResource.energy >= 1f;
-                if (flag4)
+                if (gentleFist.abilityResource.energy >= 1f)
                 {
                     gentleFist.ConsumeEnergy(1f);
                 }
