@@ -42,21 +42,18 @@ namespace NarutoMod
             }
             foreach (AbilityDef abilityDef in DefDatabase<AbilityDef>.AllDefsListForReading)
             {
-                bool flag = abilityDef.abilityModGroup == WN_DefOf.WN_NarutoMod;
-                if (flag)
+                if (abilityDef.abilityModGroup == WN_DefOf.WN_NarutoMod)
                 {
                     // The original hidden-when-undrafted state is recorded before the setting
                     // below can overwrite it, so the list still reflects the def as loaded.
-                    bool flag2 = !abilityDef.showWhenNotDrafted;
-                    if (flag2)
+                    if (!abilityDef.showWhenNotDrafted)
                     {
                         WN_Utils.abilitiesDontShowWhenNonDrafted.Add(abilityDef);
                     }
                     // When the setting does not hide combat abilities, every mod ability is forced
                     // visible while undrafted. This is only a def change; nothing here sets it
                     // back.
-                    bool flag3 = !NarutoModSettings.hideCombatAbilitiesWhenNotDrafted;
-                    if (flag3)
+                    if (!NarutoModSettings.hideCombatAbilitiesWhenNotDrafted)
                     {
                         abilityDef.showWhenNotDrafted = true;
                     }
@@ -66,18 +63,15 @@ namespace NarutoMod
                 // adds the three gate hediffs each time.
                 foreach (AbilityTreeDef abilityTreeDef in abilityDef.abilityTrees)
                 {
-                    bool flag4 = WN_DefOf.WN_Ninjutsu.abilityTrees.Contains(abilityTreeDef) || WN_DefOf.WN_Genjutsu.abilityTrees.Contains(abilityTreeDef);
-                    if (flag4)
+                    if (WN_DefOf.WN_Ninjutsu.abilityTrees.Contains(abilityTreeDef) || WN_DefOf.WN_Genjutsu.abilityTrees.Contains(abilityTreeDef))
                     {
                         foreach (AbilityTierDef abilityTierDef in abilityDef.abilityTiers)
                         {
-                            AbilityTierDef abilityTierDef2 = abilityTierDef;
                             // A tier with no exclusion list gets an empty one first so the Add
                             // calls below have a list to append to.
-                            bool flag5 = abilityTierDef2.cannotBeActiveWithHediffs == null;
-                            if (flag5)
+                            if (abilityTierDef.cannotBeActiveWithHediffs == null)
                             {
-                                abilityTierDef2.cannotBeActiveWithHediffs = new List<HediffDef>();
+                                abilityTierDef.cannotBeActiveWithHediffs = new List<HediffDef>();
                             }
                             // Once added, a tier of this ability cannot be active while the pawn
                             // has Eight Inner Gates tier 4, 5 or 6.
@@ -90,43 +84,37 @@ namespace NarutoMod
                 // Runs for every ability, not only mod abilities, so savedAIWorkers holds the
                 // original worker of any tier that had one. It must come before ApplySettings,
                 // which may set these workers to null.
-                foreach (AbilityTierDef abilityTierDef3 in abilityDef.abilityTiers)
+                foreach (AbilityTierDef abilityTierDef in abilityDef.abilityTiers)
                 {
-                    bool flag6 = abilityTierDef3.aiAbilityWorker != null;
-                    if (flag6)
+                    if (abilityTierDef.aiAbilityWorker != null)
                     {
-                        WN_Utils.savedAIWorkers[abilityTierDef3] = abilityTierDef3.aiAbilityWorker;
+                        WN_Utils.savedAIWorkers[abilityTierDef] = abilityTierDef.aiAbilityWorker;
                     }
                 }
             }
-            foreach (ThingDef thingDef2 in DefDatabase<ThingDef>.AllDefsListForReading)
+            foreach (ThingDef thingDef in DefDatabase<ThingDef>.AllDefsListForReading)
             {
                 // Any thing def carrying a scroll comp is recorded. IsDisabled later scans
                 // scrollDefs in this DefDatabase order.
-                bool flag7 = thingDef2.GetCompProperties<CompProperties_Scroll>() != null;
-                if (flag7)
+                if (thingDef.GetCompProperties<CompProperties_Scroll>() != null)
                 {
-                    WN_Utils.scrollDefs.Add(thingDef2);
+                    WN_Utils.scrollDefs.Add(thingDef);
                 }
-                ThingExtension modExtension = thingDef2.GetModExtension<ThingExtension>();
-                bool flag8 = modExtension != null;
-                if (flag8)
+                ThingExtension modExtension = thingDef.GetModExtension<ThingExtension>();
+                if (modExtension != null)
                 {
                     // An item counts as tradeable if either chance is above zero, for example a
                     // settlement chance of 0 and a caravan chance of 0.2.
-                    bool flag9 = modExtension.settlementTradesChance > 0f || modExtension.caravanTradesChance > 0f;
-                    if (flag9)
+                    if (modExtension.settlementTradesChance > 0f || modExtension.caravanTradesChance > 0f)
                     {
-                        WN_Utils.tradeableItems.Add(thingDef2);
+                        WN_Utils.tradeableItems.Add(thingDef);
                     }
                     // Items with a positive dungeon chance get their own weighted option in the
                     // vanilla ancient complex room loot table.
-                    bool flag10 = modExtension.ancientDungeonSpawnChance > 0f;
-                    if (flag10)
+                    if (modExtension.ancientDungeonSpawnChance > 0f)
                     {
                         ThingSetMakerDef mapGen_AncientComplexRoomLoot_Default = ThingSetMakerDefOf.MapGen_AncientComplexRoomLoot_Default;
-                        bool flag11 = mapGen_AncientComplexRoomLoot_Default != null;
-                        if (flag11)
+                        if (mapGen_AncientComplexRoomLoot_Default != null)
                         {
                             // The cast requires the loot table's root to be a
                             // ThingSetMaker_RandomOption; its options list is changed in place, so
@@ -147,7 +135,7 @@ namespace NarutoMod
                                         {
                                             thingDefs = new List<ThingDef>
                                             {
-                                                thingDef2
+                                                thingDef
                                             }
                                         }
                                     }
@@ -177,28 +165,23 @@ namespace NarutoMod
         /// </summary>
         public static bool SharinganAbilityCanActivate(Pawn pawn, out string failReason)
         {
-            bool flag = pawn.health.capacities.GetLevel(PawnCapacityDefOf.Sight) <= 0f;
-            if (flag)
+            if (pawn.health.capacities.GetLevel(PawnCapacityDefOf.Sight) <= 0f)
             {
                 failReason = "WN.PawnLostSight".Translate(pawn.Named("PAWN"));
-                bool result = false;
-                return result;
+                return false;
             }
             // Every Mangekyou blindness hediff is mapped to the body part it sits on, and each of
             // those parts is checked in turn.
             foreach (BodyPartRecord bodyPartRecord in (from hediff in pawn.health.hediffSet.hediffs.Where(delegate(Hediff hediff)
             {
-                HediffDef def = hediff.def;
-                HediffDef wn_MangekyouBlindness = WN_DefOf.WN_MangekyouBlindness;
-                return def == wn_MangekyouBlindness;
+                return hediff.def == WN_DefOf.WN_MangekyouBlindness;
             })
             .ToList<Hediff>()
             select hediff.part))
             {
                 // Part efficiency is recalculated from the current hediff set, so a blinded part
                 // that has since been restored to above zero no longer blocks activation.
-                bool flag2 = PawnCapacityUtility.CalculatePartEfficiency(pawn.health.hediffSet, bodyPartRecord, false, null) <= 0f;
-                if (flag2)
+                if (PawnCapacityUtility.CalculatePartEfficiency(pawn.health.hediffSet, bodyPartRecord, false, null) <= 0f)
                 {
                     failReason = "WN.PawnLostSight".Translate(pawn.Named("PAWN"));
                     return false;
@@ -215,12 +198,10 @@ namespace NarutoMod
         /// </summary>
         public static bool ByakuganAbilityCanActivate(Pawn pawn, out string failReason)
         {
-            bool flag = pawn.health.capacities.GetLevel(PawnCapacityDefOf.Sight) <= 0f;
-            if (flag)
+            if (pawn.health.capacities.GetLevel(PawnCapacityDefOf.Sight) <= 0f)
             {
                 failReason = "WN.PawnLostSight".Translate(pawn.Named("PAWN"));
-                bool result = false;
-                return result;
+                return false;
             }
             failReason = "";
             return true;
@@ -229,10 +210,10 @@ namespace NarutoMod
         /// <summary>
         /// Convenience overload that discards the blocking scroll.
         /// </summary>
-        public static bool IsDisabled(this ResearchProjectDef __instance)
+        public static bool IsDisabled(this ResearchProjectDef project)
         {
             ThingDef thingDef;
-            return __instance.IsDisabled(out thingDef);
+            return project.IsDisabled(out thingDef);
         }
 
         /// <summary>
@@ -241,18 +222,16 @@ namespace NarutoMod
         /// false at once, an unread one returns true and is passed out. If no scroll unlocks the
         /// project, the result is false and the out value stays null.
         /// </summary>
-        public static bool IsDisabled(this ResearchProjectDef __instance, out ThingDef scrollNotRestored)
+        public static bool IsDisabled(this ResearchProjectDef project, out ThingDef scrollNotRestored)
         {
             scrollNotRestored = null;
             foreach (ThingDef thingDef in WN_Utils.scrollDefs)
             {
                 // readScrolls on the game component is the shared record of which scroll defs the
                 // player has read.
-                bool flag = global::NarutoMod.GameComponent_Naruto.Instance.readScrolls.Contains(thingDef);
-                if (flag)
+                if (GameComponent_Naruto.Instance.readScrolls.Contains(thingDef))
                 {
-                    bool flag2 = thingDef.GetCompProperties<CompProperties_Scroll>().unlocksResearchProject != __instance;
-                    if (flag2)
+                    if (thingDef.GetCompProperties<CompProperties_Scroll>().unlocksResearchProject != project)
                     {
                         // A read scroll for a different project says nothing about this one, so
                         // the scan moves on.
@@ -262,8 +241,7 @@ namespace NarutoMod
                 }
                 else
                 {
-                    bool flag3 = thingDef.GetCompProperties<CompProperties_Scroll>().unlocksResearchProject == __instance;
-                    if (flag3)
+                    if (thingDef.GetCompProperties<CompProperties_Scroll>().unlocksResearchProject == project)
                     {
                         scrollNotRestored = thingDef;
                         return true;
@@ -311,19 +289,19 @@ namespace NarutoMod
                     }
                     break;
                 case AIMode.Normal:
-                    foreach (AbilityTierDef abilityTierDef2 in WN_Utils.hardMode)
+                    foreach (AbilityTierDef abilityTierDef in WN_Utils.hardMode)
                     {
-                        abilityTierDef2.aiAbilityWorker = null;
+                        abilityTierDef.aiAbilityWorker = null;
                     }
-                    foreach (AbilityTierDef abilityTierDef3 in WN_Utils.normalMode)
+                    foreach (AbilityTierDef abilityTierDef in WN_Utils.normalMode)
                     {
-                        abilityTierDef3.aiAbilityWorker = WN_Utils.savedAIWorkers[abilityTierDef3];
+                        abilityTierDef.aiAbilityWorker = WN_Utils.savedAIWorkers[abilityTierDef];
                     }
                     break;
                 case AIMode.Hard:
-                    foreach (AbilityTierDef abilityTierDef4 in WN_Utils.normalMode.Concat(WN_Utils.hardMode))
+                    foreach (AbilityTierDef abilityTierDef in WN_Utils.normalMode.Concat(WN_Utils.hardMode))
                     {
-                        abilityTierDef4.aiAbilityWorker = WN_Utils.savedAIWorkers[abilityTierDef4];
+                        abilityTierDef.aiAbilityWorker = WN_Utils.savedAIWorkers[abilityTierDef];
                     }
                     break;
             }
@@ -379,9 +357,8 @@ namespace NarutoMod
                     // Snake sage mode adds 3 to 6 toxic scratch damage to the hit part.
                     victim.TakeDamage(new DamageInfo(WN_DefOf.ScratchToxic, Rand.Range(3f, 6f), 1f, -1f, null, part, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                 }
-                var ability_FrogSageMode = caster.GetAbility(WN_DefOf.WN_FrogSageMode) as Ability_FrogSageMode;
-                bool flag7 = ability_FrogSageMode != null && ability_FrogSageMode.Active;
-                if (flag7)
+                var frogSageMode = caster.GetAbility(WN_DefOf.WN_FrogSageMode) as Ability_FrogSageMode;
+                if (frogSageMode != null && frogSageMode.Active)
                 {
                     // The facing is taken from the angle between caster and victim, and the cells
                     // used are the side of the 3x3 square around the caster that faces that way.
@@ -393,7 +370,7 @@ namespace NarutoMod
                     List<IntVec3> edgeCells = rect.GetEdgeCells(rot).ToList<IntVec3>();
                     // The main victim is damaged on the struck part, and other pawns on the facing
                     // edge are damaged with no part.
-                    ability_FrogSageMode.DamagePawn(victim, part);
+                    frogSageMode.DamagePawn(victim, part);
                     foreach (IntVec3 c in edgeCells)
                     {
                         // Each cell's pawns are copied into a new list and walked from the end, so
@@ -404,35 +381,32 @@ namespace NarutoMod
                         int i = list.Count - 1;
                         while (i >= 0)
                         {
-                            Pawn pawn2 = list[i];
+                            Pawn edgePawn = list[i];
                             // The main victim is skipped here so a victim standing on an edge cell
                             // is not hit twice.
-                            bool flag9 = pawn != pawn2;
-                            if (flag9)
+                            if (pawn != edgePawn)
                             {
-                                ability_FrogSageMode.DamagePawn(pawn2, null);
+                                frogSageMode.DamagePawn(edgePawn, null);
                             }
                             i--;
                         }
                     }
                 }
-                var ability = caster.GetAbility(WN_DefOf.WN_MorningPeacock) as Ability;
-                bool flag8 = ability != null && ability.Active;
-                if (flag8)
+                var morningPeacock = caster.GetAbility(WN_DefOf.WN_MorningPeacock) as Ability;
+                if (morningPeacock != null && morningPeacock.Active)
                 {
-                    Mote_Animation mote_Animation = ability.MakeAnimation(WN_DefOf.WN_MorningPeacockAnimation);
+                    Mote_Animation mote_Animation = morningPeacock.MakeAnimation(WN_DefOf.WN_MorningPeacockAnimation);
                     mote_Animation.Attach(victim);
                     GenSpawn.Spawn(mote_Animation, victim.PositionHeld, victim.MapHeld, WipeMode.Vanish);
                     // Morning Peacock attaches its hit animation to the victim and adds 7 burn
                     // damage with no armour penetration.
-                    ability.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, 7f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                    morningPeacock.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, 7f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                 }
-                var ability2 = caster.GetAbility(WN_DefOf.WN_SwordOfKarasuAbility) as Ability;
-                bool flag10 = ability2 != null && ability2.Active;
-                if (flag10)
+                var swordOfKarasu = caster.GetAbility(WN_DefOf.WN_SwordOfKarasuAbility) as Ability;
+                if (swordOfKarasu != null && swordOfKarasu.Active)
                 {
                     // The Karasu sword adds a flat 18 burn damage with no armour penetration.
-                    ability2.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, 18f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                    swordOfKarasu.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, 18f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                 }
                 var ability_ChakraLeech = caster.GetAbility(WN_DefOf.WN_ChakraLeech) as Ability_ChakraLeech;
                 bool flag11 = ability_ChakraLeech != null && ability_ChakraLeech.Active;
@@ -453,20 +427,18 @@ namespace NarutoMod
                         ability_Kubikiribocho.DoDurabilityHeal(caster);
                     }
                 }
-                var ability3 = caster.GetAbility(WN_DefOf.WN_GentleFist) as Ability;
-                bool flag14 = ability3 != null && ability3.Active;
-                if (flag14)
+                var gentleFist = caster.GetAbility(WN_DefOf.WN_GentleFist) as Ability;
+                if (gentleFist != null && gentleFist.Active)
                 {
-                    WN_Utils.DoGentleFist(caster, pawn, ability3);
+                    WN_Utils.DoGentleFist(caster, pawn, gentleFist);
                 }
-                var ability4 = caster.GetAbility(WN_DefOf.WN_Rasengan) as Ability;
-                bool flag15 = ability4 != null && ability4.Active;
-                if (flag15)
+                var rasengan = caster.GetAbility(WN_DefOf.WN_Rasengan) as Ability;
+                if (rasengan != null && rasengan.Active)
                 {
                     // Rasengan knocks the pawn back from the ability owner's cell with a force
                     // value of 6, then deals 54 blunt damage.
-                    Ability_CrashingWave.TryToKnockBack(ability4.pawn.Position, pawn, 6f);
-                    ability4.DoDamage(pawn, new DamageInfo(DamageDefOf.Blunt, 54f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                    Ability_CrashingWave.TryToKnockBack(rasengan.pawn.Position, pawn, 6f);
+                    rasengan.DoDamage(pawn, new DamageInfo(DamageDefOf.Blunt, 54f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                 }
                 bool flag16 = caster.HasActiveAbility(WN_DefOf.WN_LightningChakraMode);
                 if (flag16)
@@ -475,27 +447,25 @@ namespace NarutoMod
                     // the caster, with 50 damage and the caster as instigator.
                     GenExplosion.DoExplosion(caster.Position, caster.Map, 1.5f, DamageDefOf.EMP, caster, 50, -1f, null, null, null, null, null, 0f, 1, null, false, null, 0f, 1, 0f, false, null, null, null, true, 1f, 0f, true, null, 1f);
                 }
-                var ability5 = caster.GetAbility(WN_DefOf.WN_LightningBlade) as Ability;
-                bool flag17 = ability5 != null && ability5.Active;
-                if (flag17)
+                var lightningBlade = caster.GetAbility(WN_DefOf.WN_LightningBlade) as Ability;
+                if (lightningBlade != null && lightningBlade.Active)
                 {
                     // Level 1 gives 14 burn and 19 cut, and higher levels give 16 burn and 21 cut.
-                    int num = (ability5.LevelHumanReadable == 1) ? 14 : 16;
-                    int num2 = (ability5.LevelHumanReadable == 1) ? 19 : 21;
+                    int burnDamage = (lightningBlade.LevelHumanReadable == 1) ? 14 : 16;
+                    int cutDamage = (lightningBlade.LevelHumanReadable == 1) ? 19 : 21;
                     bool flag18 = pawn != null;
                     if (flag18)
                     {
                         // The damage is aimed at the victim's torso if it still has one. Otherwise
                         // the part is null and the game picks a part.
-                        BodyPartRecord bodyPartRecord = pawn.health.hediffSet.GetNotMissingParts(BodyPartHeight.Undefined, BodyPartDepth.Undefined, null, null).FirstOrDefault((BodyPartRecord x) => x.def == BodyPartDefOf.Torso);
-                        BodyPartRecord bodyPartRecord2 = bodyPartRecord;
+                        BodyPartRecord torso = pawn.health.hediffSet.GetNotMissingParts(BodyPartHeight.Undefined, BodyPartDepth.Undefined, null, null).FirstOrDefault((BodyPartRecord x) => x.def == BodyPartDefOf.Torso);
                         bool isMechanoid = pawn.RaceProps.IsMechanoid;
                         if (isMechanoid)
                         {
                             // Mechanoids take triple cut damage, 57 at level 1 or 63 above it,
                             // with 3 armour penetration, and no burn. They then die outright 75%
                             // of the time if still alive.
-                            ability5.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, (float)(num2 * 3), 3f, -1f, caster, bodyPartRecord2, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                            lightningBlade.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, cutDamage * 3, 3f, -1f, caster, torso, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                             bool flag19 = Rand.Chance(0.75f) && !pawn.Dead;
                             if (flag19)
                             {
@@ -504,12 +474,11 @@ namespace NarutoMod
                         }
                         else
                         {
-                            ability5.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, (float)num2, 3f, -1f, caster, bodyPartRecord2, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
-                            ability5.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, (float)num, 0f, -1f, caster, bodyPartRecord2, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
-                            Pawn pawn2 = pawn;
-                            if (pawn2 != null)
+                            lightningBlade.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, cutDamage, 3f, -1f, caster, torso, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                            lightningBlade.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, burnDamage, 0f, -1f, caster, torso, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                            if (pawn != null)
                             {
-                                Pawn_StanceTracker stances = pawn2.stances;
+                                Pawn_StanceTracker stances = pawn.stances;
                                 if (stances != null)
                                 {
                                     // Organic pawns are stunned for 60 ticks after the cut and
@@ -523,12 +492,12 @@ namespace NarutoMod
                     {
                         // Non-pawn victims such as buildings take the same cut and burn damage
                         // with no part.
-                        ability5.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, (float)num2, 3f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
-                        ability5.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, (float)num, 0f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                        lightningBlade.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, cutDamage, 3f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                        lightningBlade.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, burnDamage, 0f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                     }
                     // At level 1 the caster is stunned for 180 ticks unless they have Sharingan or
                     // Byakugan active.
-                    bool flag20 = ability5.LevelHumanReadable == 1 && !Thing_TakeDamage_Patch.HasSharinganOrByakuganActive(caster);
+                    bool flag20 = lightningBlade.LevelHumanReadable == 1 && !Thing_TakeDamage_Patch.HasSharinganOrByakuganActive(caster);
                     if (flag20)
                     {
                         Pawn_StanceTracker stances2 = caster.stances;
@@ -539,28 +508,26 @@ namespace NarutoMod
                     }
                 }
             }
-            var ability6 = caster.GetAbility(WN_DefOf.WN_AddFire) as Ability;
-            bool flag21 = ability6 != null && ability6.Active;
-            if (flag21)
+            var addFire = caster.GetAbility(WN_DefOf.WN_AddFire) as Ability;
+            if (addFire != null && addFire.Active)
             {
                 // Level 1 Add Fire adds burn only to melee hits, on the struck part. Higher levels
                 // also apply to ranged hits, play a hit animation, and have a 10% chance to set
                 // the victim on fire.
-                bool flag22 = ability6.LevelHumanReadable == 1;
-                if (flag22)
+                if (addFire.LevelHumanReadable == 1)
                 {
                     bool flag23 = !rangedAttack;
                     if (flag23)
                     {
-                        ability6.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, (float)Rand.Range(1, 2), 0f, -1f, caster, part, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                        addFire.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, Rand.Range(1, 2), 0f, -1f, caster, part, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                     }
                 }
                 else
                 {
-                    Mote_Animation mote_Animation2 = ability6.MakeAnimation(WN_DefOf.WN_FireAddHit);
+                    Mote_Animation mote_Animation2 = addFire.MakeAnimation(WN_DefOf.WN_FireAddHit);
                     mote_Animation2.Attach(victim);
                     GenSpawn.Spawn(mote_Animation2, victim.PositionHeld, victim.MapHeld, WipeMode.Vanish);
-                    ability6.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, (float)Rand.Range(1, 3), 0f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                    addFire.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, Rand.Range(1, 3), 0f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                     bool flag24 = Rand.Chance(0.1f);
                     if (flag24)
                     {
@@ -568,24 +535,22 @@ namespace NarutoMod
                     }
                 }
             }
-            var ability7 = caster.GetAbility(WN_DefOf.WN_AddWind) as Ability;
-            bool flag25 = ability7 != null && ability7.Active;
-            if (flag25)
+            var addWind = caster.GetAbility(WN_DefOf.WN_AddWind) as Ability;
+            if (addWind != null && addWind.Active)
             {
                 // Add Wind follows the same pattern with cut damage: level 1 for melee only on the
                 // struck part, higher levels for any hit with no part chosen.
-                bool flag26 = ability7.LevelHumanReadable == 1;
-                if (flag26)
+                if (addWind.LevelHumanReadable == 1)
                 {
                     bool flag27 = !rangedAttack;
                     if (flag27)
                     {
-                        ability7.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, (float)Rand.Range(1, 2), 0f, -1f, caster, part, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                        addWind.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, Rand.Range(1, 2), 0f, -1f, caster, part, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                     }
                 }
                 else
                 {
-                    ability7.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, (float)Rand.Range(2, 4), 0f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
+                    addWind.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, Rand.Range(2, 4), 0f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                 }
             }
         }
@@ -608,25 +573,22 @@ namespace NarutoMod
         public static bool HasInvisibility(this Pawn pawn, out Ability ability)
         {
             ability = pawn.GetAbility(WN_DefOf.WN_Mole);
-            bool flag = ability != null && ability.Active;
             bool result;
-            if (flag)
+            if (ability != null && ability.Active)
             {
                 result = true;
             }
             else
             {
                 ability = pawn.GetAbility(WN_DefOf.WN_BurrowSnake);
-                bool flag2 = ability != null && ability.Active;
-                if (flag2)
+                if (ability != null && ability.Active)
                 {
                     result = true;
                 }
                 else
                 {
                     ability = pawn.GetAbility(WN_DefOf.WN_Invisibility);
-                    bool flag3 = ability != null && ability.Active;
-                    result = flag3;
+                    result = ability != null && ability.Active;
                 }
             }
             return result;
@@ -635,9 +597,9 @@ namespace NarutoMod
         /// <summary>
         /// Only the Invisibility ability counts here; Mole and Burrow Snake do not.
         /// </summary>
-        public static bool HasTransparentBody(this Pawn ___pawn)
+        public static bool HasTransparentBody(this Pawn pawn)
         {
-            Ability ability = ___pawn.GetAbility(WN_DefOf.WN_Invisibility);
+            Ability ability = pawn.GetAbility(WN_DefOf.WN_Invisibility);
             return ability != null && ability.Active;
         }
 
@@ -649,8 +611,7 @@ namespace NarutoMod
         public static Material GetTransparentMat(this Material baseMat)
         {
             Material material;
-            bool flag = !WN_Utils.materials.TryGetValue(baseMat, out material);
-            if (flag)
+            if (!WN_Utils.materials.TryGetValue(baseMat, out material))
             {
                 // Colour channels are kept and only alpha is set to 0.5.
                 WN_Utils.materials[baseMat] = (material = new Material(baseMat));
@@ -689,8 +650,7 @@ namespace NarutoMod
         /// </summary>
         public static void TameAndTrain(Pawn tamer, Pawn tamee)
         {
-            bool flag = tamee.Faction != tamer.Faction;
-            if (flag)
+            if (tamee.Faction != tamer.Faction)
             {
                 tamee.SetFaction(tamer.Faction, tamer);
             }
@@ -772,11 +732,10 @@ namespace NarutoMod
             bool flag = victimPawn != null && victimPawn.GetUnlockedAbilityClasses().Any((AbilityClass x) => x.def.abilityResource == WN_DefOf.WN_ChakraEnergy);
             if (flag)
             {
-                int num = Rand.RangeInclusive(4, 8);
-                bool flag3 = gentleFist.abilityResource.energy >= (float)num;
-                if (flag3)
+                int chakraCost = Rand.RangeInclusive(4, 8);
+                if (gentleFist.abilityResource.energy >= chakraCost)
                 {
-                    gentleFist.ConsumeEnergy((float)num);
+                    gentleFist.ConsumeEnergy(chakraCost);
                 }
                 else
                 {
@@ -785,8 +744,7 @@ namespace NarutoMod
             }
             else
             {
-                bool flag4 = gentleFist.abilityResource.energy >= 1f;
-                if (flag4)
+                if (gentleFist.abilityResource.energy >= 1f)
                 {
                     gentleFist.ConsumeEnergy(1f);
                 }
@@ -838,7 +796,7 @@ namespace NarutoMod
             }
             else
             {
-                result = (T)((object)method.Invoke(obj, null));
+                result = (T)method.Invoke(obj, null);
             }
             return result;
         }
