@@ -17,7 +17,7 @@ public class Ability_Quake : Ability
         Quake quake = (ThingMaker.MakeThing(LevelHumanReadable == 1 ? WN_DefOf.WN_Quake_TierI : WN_DefOf.WN_Quake_TierII) as Quake);
         // The lifetime is counted from the tick recorded in SpawnSetup. 2500 ticks at 60 per
         // second is about 42 seconds.
-        quake.expireInTick = 2500;
+        quake.expireInTick = GenDate.TicksPerHour;
         quake.hediff = LevelHumanReadable == 1 ? WN_DefOf.WN_Quake_Tier1 : WN_DefOf.WN_Quake_Tier2;
         // The ability reference is needed because building damage goes through ability.DoDamage.
         quake.ability = this;
@@ -130,10 +130,10 @@ public class Quake : ThingWithComps
     private void RemoveHediff(Pawn pawn)
     {
         // Only the first hediff of this def is removed.
-        var hedifff = pawn.health.hediffSet.GetFirstHediffOfDef(hediff);
-        if (hedifff != null)
+        var existing = pawn.health.hediffSet.GetFirstHediffOfDef(hediff);
+        if (existing != null)
         {
-            pawn.health.RemoveHediff(hedifff);
+            pawn.health.RemoveHediff(existing);
         }
     }
 
