@@ -29,9 +29,9 @@ namespace NarutoMod
         public override void Tick()
         {
             base.Tick();
-            // TicksGame % 2500 is true once every 2500 ticks, so a mech at 50% energy reaches 60%
+            // TicksGame % TicksPerHour is true once every 2500 ticks, so a mech at 50% energy reaches 60%
             // at the next such tick.
-            if (Active && Find.TickManager.TicksGame % 2500 == 0)
+            if (Active && Find.TickManager.TicksGame % GenDate.TicksPerHour == 0)
             {
                 GetAssignedMechs();
                 foreach (AssignedMech assignedMech in tmpAssignedMechs)
