@@ -25,7 +25,7 @@ namespace NarutoMod
                 pawn = pawn,
                 map = pawn.Map,
                 pos = pawn.Position,
-                tickToAppear = Find.TickManager.TicksGame + 60000 * 7,
+                tickToAppear = Find.TickManager.TicksGame + GenDate.TicksPerDay * 7,
                 sourceAbility = this
             });
 
