@@ -21,8 +21,8 @@ public class Ability_Rotation : Ability_Toggleable
         {
             if (Rand.MTBEventOccurs(DustMoteSpawnMTB, 1f, 1.TicksToSeconds()))
             {
-                var vector = pawn.DrawPos;
-                FleckMaker.ThrowDustPuffThick(new Vector3(vector.x, 0f, vector.z)
+                var drawPos = pawn.DrawPos;
+                FleckMaker.ThrowDustPuffThick(new Vector3(drawPos.x, 0f, drawPos.z)
                 {
                     y = AltitudeLayer.MetaOverlays.AltitudeFor()
                 }, pawn.Map, Rand.Range(1.5f, 3f), new Color(1f, 1f, 1f, 2.5f));
@@ -39,7 +39,7 @@ public class Ability_Rotation : Ability_Toggleable
                     Ability_CrashingWave.TryToKnockBack(pawn.Position, affected, 2f);
                     // 60 ticks is one second. A pawn with no stances tracker gets no stun but
                     // still takes damage.
-                    affected.stances?.stunner.StunFor(1 * 60, pawn);
+                    affected.stances?.stunner.StunFor(GenTicks.TicksPerRealSecond, pawn);
                     DoDamage(affected, new DamageInfo(DamageDefOf.Blunt, 14));
                 }   
             }
