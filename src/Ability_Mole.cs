@@ -67,7 +67,7 @@ public class Ability_Mole : Ability_Toggleable
                 ConsumeEnergy(CostPerCell);
             }
 
-            var vector = pawn.DrawPos;
+            var drawPos = pawn.DrawPos;
             if (Rand.MTBEventOccurs(FilthSpawnMTB, 1f, 1.TicksToSeconds()))
             {
                 FilthMaker.TryMakeFilth(pawn.Position, pawn.Map, filthTypes.RandomElement());
@@ -75,7 +75,7 @@ public class Ability_Mole : Ability_Toggleable
 
             if (Rand.MTBEventOccurs(DustMoteSpawnMTB, 1f, 1.TicksToSeconds()))
             {
-                FleckMaker.ThrowDustPuffThick(new Vector3(vector.x, 0f, vector.z)
+                FleckMaker.ThrowDustPuffThick(new Vector3(drawPos.x, 0f, drawPos.z)
                 {
                     y = AltitudeLayer.MetaOverlays.AltitudeFor()
                 }, pawn.Map, Rand.Range(1.5f, 3f), new Color(1f, 1f, 1f, 2.5f));
