@@ -21,10 +21,10 @@ namespace NarutoMod
         {
             get
             {
-                Hediff firstHediffOfDef = this.pawn.health.hediffSet.GetFirstHediffOfDef(AbilityTier.hediffProps.hediff);
+                Hediff tierHediff = this.pawn.health.hediffSet.GetFirstHediffOfDef(AbilityTier.hediffProps.hediff);
                 // Either condition keeps it active, so fires still burning after the hediff
                 // expires keep the cancel command shown.
-                return firstHediffOfDef != null || blackFires.Any(x => !x.DestroyedOrNull());
+                return tierHediff != null || blackFires.Any(x => !x.DestroyedOrNull());
             }
         }
 
@@ -68,16 +68,16 @@ namespace NarutoMod
 
             if (ShouldShowGizmos && Active)
             {
-                Command_Action command_Action = new Command_Action();
-                command_Action.defaultLabel = "WN.CancelKagutsuchi".Translate();
-                command_Action.defaultDesc = "WN.CancelKagutsuchiDesc".Translate();
-                command_Action.icon = ContentFinder<Texture2D>.Get("UI/Icons/MangekyouS/CancelKagutsuchi");
-                command_Action.action = delegate
+                Command_Action command = new Command_Action();
+                command.defaultLabel = "WN.CancelKagutsuchi".Translate();
+                command.defaultDesc = "WN.CancelKagutsuchiDesc".Translate();
+                command.icon = ContentFinder<Texture2D>.Get("UI/Icons/MangekyouS/CancelKagutsuchi");
+                command.action = delegate
                 {
                     End();
                 };
-                command_Action.Order = order;
-                yield return command_Action;
+                command.Order = order;
+                yield return command;
             }
         }
 
