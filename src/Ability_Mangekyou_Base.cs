@@ -47,7 +47,7 @@ namespace NarutoMod
             {
                 // Returns an empty string when the helper passes and the helper's reason text
                 // otherwise.
-                return WN_Utils.SharinganAbilityCanActivate(this.pawn, out var validator) ? "" : validator;
+                return WN_Utils.SharinganAbilityCanActivate(this.pawn, out var failReason) ? "" : failReason;
             };
         }
     }

@@ -39,7 +39,7 @@ namespace NarutoMod
         {
             return () =>
             {
-                return WN_Utils.SharinganAbilityCanActivate(this.pawn, out var validator) ? "" : validator;
+                return WN_Utils.SharinganAbilityCanActivate(this.pawn, out var failReason) ? "" : failReason;
             };
         }
     }
