@@ -17,11 +17,11 @@ namespace NarutoMod
             base.Start(consumeEnergy);
 
            // The targets are listed first, because knockback moves pawns while the loop runs.
-           foreach(var thing in GenRadial.RadialDistinctThingsAround(pawn.Position, pawn.Map, 1.5f, true).OfType<Pawn>().Where(x => x != pawn).ToList())
+           foreach(var victim in GenRadial.RadialDistinctThingsAround(pawn.Position, pawn.Map, 1.5f, true).OfType<Pawn>().Where(x => x != pawn).ToList())
            {
-                Ability_CrashingWave.TryToKnockBack(pawn.Position, thing, 2);
-                thing.stances?.stunner.StunFor(240, pawn);
-                DoDamage(thing, new DamageInfo(DamageDefOf.Blunt, 32, 0, -1, pawn));
+                Ability_CrashingWave.TryToKnockBack(pawn.Position, victim, 2);
+                victim.stances?.stunner.StunFor(240, pawn);
+                DoDamage(victim, new DamageInfo(DamageDefOf.Blunt, 32, 0, -1, pawn));
             }
 
             var position = pawn.Rotation.FacingCell + pawn.Position;

@@ -24,11 +24,11 @@ namespace NarutoMod
                 FleckMaker.ThrowDustPuff(cell.ToVector3Shifted() + Gen.RandomHorizontalVector(0.6f), pawn.Map, 2f);
                 // ToList copies the pawns first, because knockback and damage can change the
                 // cell's thing list during the loop.
-                foreach (Pawn t in cell.GetThingList(pawn.Map).OfType<Pawn>().Where(struck.Add).ToList())
+                foreach (Pawn victim in cell.GetThingList(pawn.Map).OfType<Pawn>().Where(struck.Add).ToList())
                 {
-                    Ability_CrashingWave.TryToKnockBack(curTarget.Cell, t, 2f);
+                    Ability_CrashingWave.TryToKnockBack(curTarget.Cell, victim, 2f);
                     // No instigator is given, so the damage is credited to no pawn.
-                    t.TakeDamage(new DamageInfo(DamageDefOf.Crush, 60));
+                    victim.TakeDamage(new DamageInfo(DamageDefOf.Crush, 60));
                 }
                 if (cell.GetRoof(pawn.Map) != null)
                 {
@@ -38,10 +38,10 @@ namespace NarutoMod
                 // about 1.41, the next ring 2), so the rocks fill a 3x3 block.
                 if (cell.DistanceTo(curTarget.Cell) <= 1.9f)
                 {
-                    Thing thing = GenSpawn.Spawn(ThingDefOf.CollapsedRocks, cell, pawn.Map);
-                    if (thing.def.rotatable)
+                    Thing rocks = GenSpawn.Spawn(ThingDefOf.CollapsedRocks, cell, pawn.Map);
+                    if (rocks.def.rotatable)
                     {
-                        thing.Rotation = Rot4.Random;
+                        rocks.Rotation = Rot4.Random;
                     }
                 }
                 FilthMaker.TryMakeFilth(cell, pawn.Map, ThingDefOf.Filth_RubbleRock, 1);
