@@ -14,13 +14,13 @@ namespace NarutoMod
     {
         public void DoDurabilityHeal(Pawn pawn)
         {
-            foreach (var a in pawn.apparel.WornApparel)
+            foreach (var apparel in pawn.apparel.WornApparel)
             {
-                a.HitPoints += 4;
+                apparel.HitPoints += 4;
 
-                if (a.HitPoints > a.MaxHitPoints)
+                if (apparel.HitPoints > apparel.MaxHitPoints)
                 {
-                    a.HitPoints = a.MaxHitPoints;
+                    apparel.HitPoints = apparel.MaxHitPoints;
                 }
             }
 
