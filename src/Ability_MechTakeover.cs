@@ -19,15 +19,15 @@ namespace NarutoMod
         {
             // Only hostile pawns that don't already carry a temporary link hediff are valid, so no
             // pawn can be taken over twice at once.
-            if (target.Thing is not Pawn pawn)
+            if (target.Thing is not Pawn targetPawn)
             {
                 return false;
             }
-            if (pawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_ChakraEnhanced_Target_Temporary) is Hediff_LinkTarget)
+            if (targetPawn.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_ChakraEnhanced_Target_Temporary) is Hediff_LinkTarget)
             {
                 return false;
             }
-            if (!GenHostility.HostileTo(pawn, this.pawn))
+            if (!GenHostility.HostileTo(targetPawn, this.pawn))
             {
                 return false;
             }
