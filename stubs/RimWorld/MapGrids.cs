@@ -122,11 +122,6 @@ namespace Verse.Noise
     public abstract partial class ModuleBase { }
 }
 
-namespace UnityEngine.Scripting
-{
-    public static partial class GarbageCollector { }
-}
-
 namespace RimWorld
 {
     using Verse;

@@ -132,6 +132,4 @@ namespace RimWorld
     {
         public static MessageTypeDef CautionInput, PositiveEvent;
     }
-
-    public partial class ColonistBar { }
 }
