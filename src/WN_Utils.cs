@@ -317,25 +317,21 @@ namespace NarutoMod
         public static void TryGiveAdditionalDamages(Pawn caster, Thing victim, bool rangedAttack, BodyPartRecord part)
         {
             HediffAbility hediffAbility = caster.health.hediffSet.GetFirstHediffOfDef(WN_DefOf.WN_Kagutsuchi, false) as HediffAbility;
-            bool flag = hediffAbility != null;
-            if (flag)
+            if (hediffAbility != null)
             {
                 // Kagutsuchi deals a flat 10 burn damage to the hit part on every hit, ranged or
                 // melee.
                 victim.TakeDamage(new DamageInfo(DamageDefOf.Burn, 10f, 1f, -1f, null, part, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
-                bool flag2 = Rand.Chance(0.5f);
-                if (flag2)
+                if (Rand.Chance(0.5f))
                 {
                     // Half the time a black fire is attached to the victim. If that fails, a black
                     // fire is placed on the victim's cell instead.
                     CustomFire customFire = CustomFire.TryAttachFire(victim, WN_DefOf.WN_BlackFire, 0.1f);
-                    bool flag3 = customFire == null;
-                    if (flag3)
+                    if (customFire == null)
                     {
                         customFire = CustomFire.GetCustomFire(WN_DefOf.WN_BlackFire, victim.Position, victim.Map, 0.1f);
                     }
-                    bool flag4 = customFire != null;
-                    if (flag4)
+                    if (customFire != null)
                     {
                         // The fire is added to the ability's blackFires list so the Kagutsuchi
                         // ability keeps track of the fires it has created.
@@ -348,11 +344,9 @@ namespace NarutoMod
                 }
             }
             Pawn pawn = victim as Pawn;
-            bool flag5 = !rangedAttack;
-            if (flag5)
+            if (!rangedAttack)
             {
-                bool flag6 = caster.HasActiveAbility(WN_DefOf.WN_SnakeSageMode);
-                if (flag6)
+                if (caster.HasActiveAbility(WN_DefOf.WN_SnakeSageMode))
                 {
                     // Snake sage mode adds 3 to 6 toxic scratch damage to the hit part.
                     victim.TakeDamage(new DamageInfo(WN_DefOf.ScratchToxic, Rand.Range(3f, 6f), 1f, -1f, null, part, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
@@ -409,14 +403,12 @@ namespace NarutoMod
                     swordOfKarasu.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, 18f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                 }
                 var ability_ChakraLeech = caster.GetAbility(WN_DefOf.WN_ChakraLeech) as Ability_ChakraLeech;
-                bool flag11 = ability_ChakraLeech != null && ability_ChakraLeech.Active;
-                if (flag11)
+                if (ability_ChakraLeech != null && ability_ChakraLeech.Active)
                 {
                     ability_ChakraLeech.DoChakraLeech(pawn);
                 }
                 var ability_Kubikiribocho = caster.GetAbility(WN_DefOf.WN_Kubikiribocho) as Ability_Kubikiribocho;
-                bool flag12 = ability_Kubikiribocho != null && ability_Kubikiribocho.Active;
-                if (flag12)
+                if (ability_Kubikiribocho != null && ability_Kubikiribocho.Active)
                 {
                     // The heal runs only for a pawn victim. It runs either when the victim is not
                     // a mechanoid, or when both its flesh type is not mechanoid and its blood def
@@ -440,8 +432,7 @@ namespace NarutoMod
                     Ability_CrashingWave.TryToKnockBack(rasengan.pawn.Position, pawn, 6f);
                     rasengan.DoDamage(pawn, new DamageInfo(DamageDefOf.Blunt, 54f, 0f, -1f, null, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                 }
-                bool flag16 = caster.HasActiveAbility(WN_DefOf.WN_LightningChakraMode);
-                if (flag16)
+                if (caster.HasActiveAbility(WN_DefOf.WN_LightningChakraMode))
                 {
                     // Lightning chakra mode sets off a small EMP burst of radius 1.5 centred on
                     // the caster, with 50 damage and the caster as instigator.
@@ -453,8 +444,7 @@ namespace NarutoMod
                     // Level 1 gives 14 burn and 19 cut, and higher levels give 16 burn and 21 cut.
                     int burnDamage = (lightningBlade.LevelHumanReadable == 1) ? 14 : 16;
                     int cutDamage = (lightningBlade.LevelHumanReadable == 1) ? 19 : 21;
-                    bool flag18 = pawn != null;
-                    if (flag18)
+                    if (pawn != null)
                     {
                         // The damage is aimed at the victim's torso if it still has one. Otherwise
                         // the part is null and the game picks a part.
@@ -466,8 +456,7 @@ namespace NarutoMod
                             // with 3 armour penetration, and no burn. They then die outright 75%
                             // of the time if still alive.
                             lightningBlade.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, cutDamage * 3, 3f, -1f, caster, torso, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
-                            bool flag19 = Rand.Chance(0.75f) && !pawn.Dead;
-                            if (flag19)
+                            if (Rand.Chance(0.75f) && !pawn.Dead)
                             {
                                 victim.Kill(null, null);
                             }
@@ -497,8 +486,7 @@ namespace NarutoMod
                     }
                     // At level 1 the caster is stunned for 180 ticks unless they have Sharingan or
                     // Byakugan active.
-                    bool flag20 = lightningBlade.LevelHumanReadable == 1 && !Thing_TakeDamage_Patch.HasSharinganOrByakuganActive(caster);
-                    if (flag20)
+                    if (lightningBlade.LevelHumanReadable == 1 && !Thing_TakeDamage_Patch.HasSharinganOrByakuganActive(caster))
                     {
                         Pawn_StanceTracker stances2 = caster.stances;
                         if (stances2 != null)
@@ -516,8 +504,7 @@ namespace NarutoMod
                 // the victim on fire.
                 if (addFire.LevelHumanReadable == 1)
                 {
-                    bool flag23 = !rangedAttack;
-                    if (flag23)
+                    if (!rangedAttack)
                     {
                         addFire.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, Rand.Range(1, 2), 0f, -1f, caster, part, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                     }
@@ -528,8 +515,7 @@ namespace NarutoMod
                     mote_Animation2.Attach(victim);
                     GenSpawn.Spawn(mote_Animation2, victim.PositionHeld, victim.MapHeld, WipeMode.Vanish);
                     addFire.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, Rand.Range(1, 3), 0f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
-                    bool flag24 = Rand.Chance(0.1f);
-                    if (flag24)
+                    if (Rand.Chance(0.1f))
                     {
                         victim.TryAttachFire(0.1f);
                     }
@@ -542,8 +528,7 @@ namespace NarutoMod
                 // struck part, higher levels for any hit with no part chosen.
                 if (addWind.LevelHumanReadable == 1)
                 {
-                    bool flag27 = !rangedAttack;
-                    if (flag27)
+                    if (!rangedAttack)
                     {
                         addWind.DoDamage(victim, new DamageInfo(DamageDefOf.Cut, Rand.Range(1, 2), 0f, -1f, caster, part, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                     }
@@ -680,16 +665,14 @@ namespace NarutoMod
         public static void LinkTarget(Pawn caster, Pawn target, HediffDef casterHediff, HediffDef targetHediff, int duration = 0)
         {
             Hediff_LinkCaster hediff_LinkCaster = caster.health.hediffSet.GetFirstHediffOfDef(casterHediff, false) as Hediff_LinkCaster;
-            bool flag = hediff_LinkCaster == null;
-            if (flag)
+            if (hediff_LinkCaster == null)
             {
                 hediff_LinkCaster = HediffMaker.MakeHediff(casterHediff, caster, null) as Hediff_LinkCaster;
                 caster.health.AddHediff(hediff_LinkCaster, null, null, null);
             }
             Pawn previousCaster = null;
             Hediff_LinkTarget hediff_LinkTarget = target.health.hediffSet.GetFirstHediffOfDef(targetHediff, false) as Hediff_LinkTarget;
-            bool flag2 = hediff_LinkTarget == null;
-            if (flag2)
+            if (hediff_LinkTarget == null)
             {
                 hediff_LinkTarget = (HediffMaker.MakeHediff(targetHediff, target, null) as Hediff_LinkTarget);
                 hediff_LinkTarget.caster = caster;
@@ -700,8 +683,7 @@ namespace NarutoMod
                 previousCaster = hediff_LinkTarget.caster;
                 hediff_LinkTarget.caster = caster;
             }
-            bool flag3 = duration > 0;
-            if (flag3)
+            if (duration > 0)
             {
                 hediff_LinkTarget.TryGetComp<HediffComp_Disappears>().ticksToDisappear = duration;
             }
@@ -709,12 +691,10 @@ namespace NarutoMod
             hediff_LinkCaster.targets[target] = targetHediff;
             // The previous caster loses the target only if it is a different pawn, and only if it
             // still has a caster hediff of this def.
-            bool flag4 = previousCaster != null && previousCaster != caster;
-            if (flag4)
+            if (previousCaster != null && previousCaster != caster)
             {
                 Hediff_LinkCaster hediff_LinkCaster2 = previousCaster.health.hediffSet.GetFirstHediffOfDef(casterHediff, false) as Hediff_LinkCaster;
-                bool flag5 = hediff_LinkCaster2 != null;
-                if (flag5)
+                if (hediff_LinkCaster2 != null)
                 {
                     hediff_LinkCaster2.targets.Remove(target);
                 }
@@ -729,8 +709,7 @@ namespace NarutoMod
         /// </summary>
         private static void DoGentleFist(Pawn caster, Pawn victimPawn, Ability gentleFist)
         {
-            bool flag = victimPawn != null && victimPawn.GetUnlockedAbilityClasses().Any((AbilityClass x) => x.def.abilityResource == WN_DefOf.WN_ChakraEnergy);
-            if (flag)
+            if (victimPawn != null && victimPawn.GetUnlockedAbilityClasses().Any((AbilityClass x) => x.def.abilityResource == WN_DefOf.WN_ChakraEnergy))
             {
                 int chakraCost = Rand.RangeInclusive(4, 8);
                 if (gentleFist.abilityResource.energy >= chakraCost)
@@ -753,8 +732,7 @@ namespace NarutoMod
                     return;
                 }
             }
-            bool flag7 = victimPawn != null;
-            if (flag7)
+            if (victimPawn != null)
             {
                 Mote_Animation mote_Animation = gentleFist.MakeAnimation(WN_DefOf.WN_GentleFistHit);
                 mote_Animation.Attach(victimPawn);
@@ -767,12 +745,10 @@ namespace NarutoMod
                                                      select x;
                 // A hit on an organ happens 45% of the time when at least one candidate is
                 // present, and deals 4 blunt damage to one organ chosen at random.
-                bool flag8 = source.Any<BodyPartRecord>() && Rand.Chance(0.45f);
-                if (flag8)
+                if (source.Any<BodyPartRecord>() && Rand.Chance(0.45f))
                 {
                     BodyPartRecord part;
-                    bool flag9 = source.TryRandomElement(out part);
-                    if (flag9)
+                    if (source.TryRandomElement(out part))
                     {
                         gentleFist.DoDamage(victimPawn, new DamageInfo(DamageDefOf.Blunt, 4f, 0f, -1f, caster, part, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                     }
@@ -788,9 +764,8 @@ namespace NarutoMod
         public static T Clone<T>(this T obj)
         {
             MethodInfo method = obj.GetType().GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
-            bool flag = method == null;
             T result;
-            if (flag)
+            if (method == null)
             {
                 result = default(T);
             }
