@@ -413,8 +413,8 @@ namespace NarutoMod
                     // The heal runs only for a pawn victim. It runs either when the victim is not
                     // a mechanoid, or when both its flesh type is not mechanoid and its blood def
                     // is not machine bits.
-                    bool flag13 = pawn != null && pawn.RaceProps.BloodDef != ThingDefOf.Filth_MachineBits;
-                    if (pawn != null && (!pawn.RaceProps.IsMechanoid || (pawn.RaceProps.FleshType != FleshTypeDefOf.Mechanoid && flag13)))
+                    bool bloodIsNotMachineBits = pawn != null && pawn.RaceProps.BloodDef != ThingDefOf.Filth_MachineBits;
+                    if (pawn != null && (!pawn.RaceProps.IsMechanoid || (pawn.RaceProps.FleshType != FleshTypeDefOf.Mechanoid && bloodIsNotMachineBits)))
                     {
                         ability_Kubikiribocho.DoDurabilityHeal(caster);
                     }
@@ -488,10 +488,10 @@ namespace NarutoMod
                     // Byakugan active.
                     if (lightningBlade.LevelHumanReadable == 1 && !Thing_TakeDamage_Patch.HasSharinganOrByakuganActive(caster))
                     {
-                        Pawn_StanceTracker stances2 = caster.stances;
-                        if (stances2 != null)
+                        Pawn_StanceTracker casterStances = caster.stances;
+                        if (casterStances != null)
                         {
-                            stances2.stunner?.StunFor(180, caster, true, true);
+                            casterStances.stunner?.StunFor(180, caster, true, true);
                         }
                     }
                 }
@@ -511,9 +511,9 @@ namespace NarutoMod
                 }
                 else
                 {
-                    Mote_Animation mote_Animation2 = addFire.MakeAnimation(WN_DefOf.WN_FireAddHit);
-                    mote_Animation2.Attach(victim);
-                    GenSpawn.Spawn(mote_Animation2, victim.PositionHeld, victim.MapHeld, WipeMode.Vanish);
+                    Mote_Animation addFireAnimation = addFire.MakeAnimation(WN_DefOf.WN_FireAddHit);
+                    addFireAnimation.Attach(victim);
+                    GenSpawn.Spawn(addFireAnimation, victim.PositionHeld, victim.MapHeld, WipeMode.Vanish);
                     addFire.DoDamage(victim, new DamageInfo(DamageDefOf.Burn, Rand.Range(1, 3), 0f, -1f, caster, null, null, DamageInfo.SourceCategory.ThingOrUnknown, null, true, true));
                     if (Rand.Chance(0.1f))
                     {
@@ -641,10 +641,10 @@ namespace NarutoMod
             }
             foreach (TrainableDef trainableDef in DefDatabase<TrainableDef>.AllDefs)
             {
-                bool flag2;
+                bool visible;
                 // The out flag from CanAssignToTrain is not used; only whether the assignment is
                 // accepted matters.
-                bool accepted = tamee.training.CanAssignToTrain(trainableDef, out flag2).Accepted;
+                bool accepted = tamee.training.CanAssignToTrain(trainableDef, out visible).Accepted;
                 if (accepted)
                 {
                     // Marking the trainable wanted, and its prerequisites through the recursive
@@ -693,10 +693,10 @@ namespace NarutoMod
             // still has a caster hediff of this def.
             if (previousCaster != null && previousCaster != caster)
             {
-                Hediff_LinkCaster hediff_LinkCaster2 = previousCaster.health.hediffSet.GetFirstHediffOfDef(casterHediff, false) as Hediff_LinkCaster;
-                if (hediff_LinkCaster2 != null)
+                Hediff_LinkCaster previousCasterLink = previousCaster.health.hediffSet.GetFirstHediffOfDef(casterHediff, false) as Hediff_LinkCaster;
+                if (previousCasterLink != null)
                 {
-                    hediff_LinkCaster2.targets.Remove(target);
+                    previousCasterLink.targets.Remove(target);
                 }
             }
         }
