@@ -370,12 +370,12 @@ namespace NarutoMod
                         // Each cell's pawns are copied into a new list and walked from the end, so
                         // damage that kills or moves a pawn does not change the collection being
                         // iterated.
-                        List<Pawn> list = (from obj in c.GetThingList(caster.Map).OfType<Pawn>()
-                                           select obj).ToList<Pawn>();
-                        int i = list.Count - 1;
+                        List<Pawn> cellPawns = (from cellPawn in c.GetThingList(caster.Map).OfType<Pawn>()
+                                                select cellPawn).ToList<Pawn>();
+                        int i = cellPawns.Count - 1;
                         while (i >= 0)
                         {
-                            Pawn edgePawn = list[i];
+                            Pawn edgePawn = cellPawns[i];
                             // The main victim is skipped here so a victim standing on an edge cell
                             // is not hit twice.
                             if (pawn != edgePawn)
