@@ -172,7 +172,7 @@ namespace NarutoMod
                 // Two or more added parts on eyes are refused unless a tomoe hediff is found. Both
                 // failures show the same message.
                 if (this.pawn.health.hediffSet.hediffs.Where(x => x is Hediff_AddedPart).Where(x => x.Part?.def == BodyPartDefOf.Eye).ToList().Count >= 2
-                    && !PawnGraphicSet_PawnGraphicSet_Patch.HasTomoeHediff(this.pawn, out _))
+                    && !PawnGraphicSet_ResolveGeneGraphics_Patch.HasTomoeHediff(this.pawn, out _))
                 {
                     return "WN.SharinganEyeMustBeImplanted".Translate();
                 }

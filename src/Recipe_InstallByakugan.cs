@@ -25,7 +25,7 @@ namespace NarutoMod
             {
                 List<Hediff> byakuganHediffs;
                 // The list of hediffs that were found is not used here.
-                if (PawnGraphicSet_PawnGraphicSet_Patch.HasByakuganHediff(pawn, out byakuganHediffs))
+                if (PawnGraphicSet_ResolveGeneGraphics_Patch.HasByakuganHediff(pawn, out byakuganHediffs))
                 {
                     return "WN.AlreadyHasByakugan".Translate();
                 }

@@ -24,7 +24,7 @@ namespace NarutoMod
             if (thing is Pawn pawn)
             {
                 // The list of tomoe hediffs that were found is not read.
-                if (PawnGraphicSet_PawnGraphicSet_Patch.HasTomoeHediff(pawn, out List<Hediff> sharinganHediffs) && !canImplant)
+                if (PawnGraphicSet_ResolveGeneGraphics_Patch.HasTomoeHediff(pawn, out List<Hediff> sharinganHediffs) && !canImplant)
                 {
                     return "WN.AlreadyHasSharinganTomoe".Translate();
                 }

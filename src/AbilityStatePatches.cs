@@ -228,7 +228,7 @@ namespace NarutoMod
     /// matching implant conditions but not the gene itself.
     /// </summary>
     [HarmonyPatch(typeof(PawnGraphicSet), "ResolveGeneGraphics")]
-    public static class PawnGraphicSet_PawnGraphicSet_Patch
+    public static class PawnGraphicSet_ResolveGeneGraphics_Patch
     {
         public static void Postfix(PawnGraphicSet __instance)
         {
