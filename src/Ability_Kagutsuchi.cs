@@ -68,16 +68,16 @@ namespace NarutoMod
 
             if (ShouldShowGizmos && Active)
             {
-                Command_Action command = new Command_Action();
-                command.defaultLabel = "WN.CancelKagutsuchi".Translate();
-                command.defaultDesc = "WN.CancelKagutsuchiDesc".Translate();
-                command.icon = ContentFinder<Texture2D>.Get("UI/Icons/MangekyouS/CancelKagutsuchi");
-                command.action = delegate
+                Command_Action cancelCommand = new Command_Action();
+                cancelCommand.defaultLabel = "WN.CancelKagutsuchi".Translate();
+                cancelCommand.defaultDesc = "WN.CancelKagutsuchiDesc".Translate();
+                cancelCommand.icon = ContentFinder<Texture2D>.Get("UI/Icons/MangekyouS/CancelKagutsuchi");
+                cancelCommand.action = delegate
                 {
                     End();
                 };
-                command.Order = order;
-                yield return command;
+                cancelCommand.Order = order;
+                yield return cancelCommand;
             }
         }
 
